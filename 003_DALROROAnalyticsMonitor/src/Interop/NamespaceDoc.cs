@@ -1,0 +1,7 @@
+namespace DALRORO.Analytics.Monitor.Interop {
+  /// <summary>
+  /// Placeholder type for namespace documentation.
+  /// </summary>
+  class NamespaceDoc {
+  }
+}

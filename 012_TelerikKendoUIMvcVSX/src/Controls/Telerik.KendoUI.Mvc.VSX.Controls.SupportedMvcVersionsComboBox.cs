@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Telerik.VSX.Controls;
+using Telerik.VSX.Controls.Models;
+using Telerik.VSX.Web.Helpers;
+using Telerik.VSX.WizardEngine;
+using Telerik.VSX.WizardEngine.Configuration;
+using Telerik.WizardFramework;
+using Telerik.VSX.Internal;
+
+namespace Telerik.KendoUI.Mvc.VSX.Controls
+{
+    class SupportedMvcVersionsComboBox : ComboBox
+    {
+        bool syncNeeded;
+        string binariesFolderPath;
+
+        public SupportedMvcVersionsComboBox(FieldInfo fieldInfo)
+            : base(fieldInfo)
+        {
+        }
+
+        public override void ReInit(IPropertyDataDictionary allPropertyValues, WizardContext context)
+        {
+            // Both properties are needed; without them the list is left as built in InitModel.
+            if (allPropertyValues.ContainsKey("MainAssemblyLoadInformation") && allPropertyValues.ContainsKey("SupportedMvcVersions"))
+            {
+                this.ReInitModel(allPropertyValues);
+                this.RefreshUI();
+
+                // Sync is raised on the re-init after one that found no versions, then cleared, so
+                // an empty list triggers exactly one later sync.
+                if (this.syncNeeded)
+                {
+                    this.RaiseSyncNeeded();
+                    this.syncNeeded = false;
+                }
+                else if (this.Model.Items.Count == 0)
+                {
+                    this.syncNeeded = true;
+                }
+            }
+
+            base.ReInit(allPropertyValues, context);
+        }
+
+        protected override void InitModel(IPropertyDataDictionary allPropertyValues, WizardContext context)
+        {
+            base.InitModel(allPropertyValues, context);
+
+            if (allPropertyValues.ContainsKey("SupportedMvcVersions"))
+            {
+                IList<TargetMvcVersion> supportedVersions = (IList<TargetMvcVersion>)allPropertyValues["SupportedMvcVersions"].Value;
+                this.SetListModelItems(supportedVersions.Select((x) => this.GetMvcListModelItem(x)).ToList());
+            }
+        }
+
+        ListModelItem GetMvcListModelItem(TargetMvcVersion targetMvcVersion)
+        {
+            switch (targetMvcVersion)
+            {
+                case TargetMvcVersion.V5: return new ListModelItem() { Text = "ASP.NET MVC 5", Value = targetMvcVersion.ToString() };
+                case TargetMvcVersion.V4: return new ListModelItem() { Text = "ASP.NET MVC 4", Value = targetMvcVersion.ToString() };
+                case TargetMvcVersion.V3: return new ListModelItem() { Text = "ASP.NET MVC 3", Value = targetMvcVersion.ToString() };
+                // Unknown versions map to null, which then ends up as a list item.
+                default: return null;
+            }
+        }
+
+        private void ReInitModel(IPropertyDataDictionary allPropertyValues)
+        {
+            this.GetBinariesFolderPath(allPropertyValues["MainAssemblyLoadInformation"].Value.ToString());
+            var distributionMVcVersions = this.GetDistributionMvcVersions();
+
+            var supportedMvcVersions = (IList<TargetMvcVersion>) allPropertyValues["SupportedMvcVersions"].Value;
+
+            // Keeps distribution order, V5 then V4 then V3, dropping versions the project does not
+            // support.
+            var filteredVersions = this.GetFilteredMvcVersions(supportedMvcVersions, distributionMVcVersions);
+
+            // Selection is cleared because the previous choice may no longer be in the filtered
+            // list.
+            this.Model.SelectedItemValue = string.Empty;
+            this.Model.SelectedItemText = string.Empty;
+
+            this.SetListModelItems(filteredVersions.Select((x) => this.GetMvcListModelItem(x)).ToList());
+        }
+
+        void GetBinariesFolderPath(string mainAssemblyLoadInformation)
+        {
+            string mainAssemblyFolderPath = Path.GetDirectoryName(mainAssemblyLoadInformation);
+            // Parent of the assembly's folder, which holds one subfolder per MVC version name,
+            // such as V5.
+            string binariesFolderPath = Path.GetDirectoryName(mainAssemblyFolderPath);
+
+            this.binariesFolderPath = binariesFolderPath;
+        }
+
+        IList<TargetMvcVersion> GetDistributionMvcVersions()
+        {
+            IList<TargetMvcVersion> mvcVersions = new List<TargetMvcVersion>();
+
+            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.V5)))
+            {
+                mvcVersions.Add(TargetMvcVersion.V5);
+            }
+
+            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.V4)))
+            {
+                mvcVersions.Add(TargetMvcVersion.V4);
+            }
+
+            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.V3)))
+            {
+                mvcVersions.Add(TargetMvcVersion.V3);
+            }
+
+            return mvcVersions;
+        }
+
+        IList<TargetMvcVersion> GetFilteredMvcVersions(IList<TargetMvcVersion> supportedVersions, IList<TargetMvcVersion> distribuitonSupportedVersions)
+        {
+            IList<TargetMvcVersion> filteredVersions = new List<TargetMvcVersion>();
+
+            foreach (var distributionSupportedVersion in distribuitonSupportedVersions)
+            {
+                if (supportedVersions.Contains(distributionSupportedVersion))
+                {
+                    filteredVersions.Add(distributionSupportedVersion);
+                }
+            }
+
+            return filteredVersions;
+        }
+
+        string GetMainAssemblyPath(TargetMvcVersion targetMvcVersion)
+        {
+            // Example: binaries folder plus V4 gives binaries\V4\Kendo.Mvc.dll.
+            string mainAssemblyPath = Path.Combine(this.binariesFolderPath, targetMvcVersion.ToString(), "Kendo.Mvc.dll");
+            return mainAssemblyPath;
+        }
+    }
+}
