@@ -11,7 +11,7 @@ namespace DALRORO.Analytics.Monitor
     /// Owns the in-memory statistics and a background thread that auto-saves and auto-sends on
     /// timers. All state changes are guarded by m_Lock.
     /// </summary>
-    internal class StatisticsMonitor : IStatisticsMonitor, IMessageReceptionHandler
+    internal partial class StatisticsMonitor : IStatisticsMonitor, IMessageReceptionHandler
     {
         private readonly object m_Lock = new object();
         private readonly EventWaitHandle _ResetEvent;
@@ -40,7 +40,7 @@ namespace DALRORO.Analytics.Monitor
             _AccessInfo = Guard.IsNotNull(accessInfo, "accessInfo");
             _InstallationId = installationId;
             _Log = Guard.IsNotNull(log, "log");
-            _InternalSettings = Guard.IsNotNull(internalSettings, "log");
+            _InternalSettings = Guard.IsNotNull(internalSettings, "internalSettings");
             _ResetEvent = Timing.GetWaitHandle();
             _Stats = new Statistics();
             _AutoSaveInterval = autoSaveInterval;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace DALRORO.Analytics.Monitor
@@ -49,7 +50,7 @@ namespace DALRORO.Analytics.Monitor
 		{
 			// Fixed invariant pattern, so COM clients can parse it regardless of thread culture,
 			// e.g. "2024-03-05 14:07:09"; HH gives 24-hour time.
-			get { return _args.ReleaseDate.ToString("yyyy-MM-dd HH:mm:ss"); }
+			get { return _args.ReleaseDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
 		}
 
 		[ComVisible(true)]
