@@ -10,7 +10,6 @@ using SyriLin.Sdk.Core.Query.Definition.Filtering;
 using SyriLin.Sdk.Core.Query.Definition.Filtering.Array;
 using SyriLin.Sdk.Core.Query.Definition.Sorting;
 using SyriLin.Sdk.Core.Result;
-using Telerik.Windows.Synchronization;
 
 using System.Threading.Tasks;
 using SyriLin.Sdk.Core.Facades.Write;

@@ -145,9 +145,9 @@ namespace Telerik.Windows.Cloud
                 throw new InvalidOperationException("No existing relation to " + this.GetType().FullName + " found on " + typeof(TItem).FullName + ".");
             }
 
-            // Single throws when several relation properties point at this type or none do, so the
-            // null check after it is reached only by a match.
-            var targetInfo = possibleProperties.Single(info => info.GetCustomAttribute<RelationAttribute>().RelatedType == this.GetType());
+            // SingleOrDefault gives null when no relation property points at this type, so the null
+            // check below reports it; several matching properties still throw.
+            var targetInfo = possibleProperties.SingleOrDefault(info => info.GetCustomAttribute<RelationAttribute>().RelatedType == this.GetType());
             if (targetInfo == null)
             {
                 throw new InvalidOperationException("No existing relation to " + this.GetType().FullName + " found on " + typeof(TItem).FullName + ".");

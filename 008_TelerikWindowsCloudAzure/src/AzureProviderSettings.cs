@@ -1,6 +1,3 @@
-using Telerik.Windows.Cloud.Auth;
-using Telerik.Windows.Cloud.Bamboo;
-using Telerik.Windows.Cloud.Providers.Memory;
 
 namespace Telerik.Windows.Cloud.Azure
 {

@@ -8,6 +8,11 @@ namespace Telerik.Windows.Cloud
         Success,
         WrongUsernameOrPassword,
         ServerError,
-        UnknownFailure
+        UnknownFailure,
+        // Names the Azure provider and the login control use for the same results.
+        Succeeded = Success,
+        InvalidCredentials = WrongUsernameOrPassword,
+        WithError = ServerError,
+        Failed = UnknownFailure
     }
 }

@@ -10,6 +10,11 @@ namespace Telerik.Windows.Cloud
         CreatedLocally,
         CreatedOnServer,
         UpdatedLocally,
-        UpdatedOnServer
+        UpdatedOnServer,
+        // Names the cloud services record their server calls under.
+        Create = CreatedOnServer,
+        Update = UpdatedOnServer,
+        Delete = DeletedOnServer,
+        Synchronized = UpdatedOnServer
     }
 }

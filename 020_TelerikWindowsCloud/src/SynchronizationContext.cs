@@ -201,6 +201,8 @@ namespace Telerik.Windows.Cloud
                                 else if (this.resolutionMode == CollisionResolutionMode.PreferLocal)
                                 {
                                     serverItem.SynchWithObject(item);
+                                    // The server copy stands in for the local record from here on, so it takes its local key.
+                                    serverItem.LocalStorageId = item.LocalStorageId;
                                     serverItem.SynchronizationId = this.identificatorProvider.GetSynchronizationId();
                                     T[] serverItemArray = new T[] { serverItem };
                                     await this.cloudService.UpdateAsync(serverItemArray, progress);
@@ -314,8 +316,15 @@ namespace Telerik.Windows.Cloud
             }
             catch (Exception e)
             {
-                this.OnSynchronizationEvent(string.Format("Synchronization exception: {0}. ID: {1}", e.Message, this.identificatorProvider.GetSynchronizationId()), LogEventType.SynchronizationErrorMessage);
-                throw new SynchronizationException(progress, e);
+                // A failure while reporting (a handler, or reading the id) must not replace the original error.
+                try
+                {
+                    this.OnSynchronizationEvent(string.Format("Synchronization exception: {0}. ID: {1}", e.Message, this.identificatorProvider.GetSynchronizationId()), LogEventType.SynchronizationErrorMessage);
+                }
+                finally
+                {
+                    throw new SynchronizationException(progress, e);
+                }
             }
             finally
             {

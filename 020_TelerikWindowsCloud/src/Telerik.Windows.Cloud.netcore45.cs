@@ -20,5 +20,9 @@ namespace Telerik.Windows.Cloud
 		// Summary:
 		//     Just launches the application.
 		AppNavigation = 3,
+		// Names the notification control uses for the same tasks.
+		MarketPlaceAppDetailsTask = MarketplaceDetail,
+		WebBrowserTask = WebBrowser,
+		NavigateInApp = AppNavigation,
 	}
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
 using SyriLin.Sdk.Core.Model.Base;
-using Telerik.Windows.Controls.Primitives;
 
 namespace Telerik.Windows.Cloud
 {

@@ -1,5 +1,4 @@
 using Telerik.Windows.Cloud;
-using Telerik.Windows.Cloud.Data;
 
 namespace Telerik.Windows.Cloud
 {
