@@ -13,7 +13,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// <summary>
         /// Static, so every LocalizedStrings instance returns the same Resources object.
         /// </summary>
-        private static Resources _localizedResources = new Resources();
+        private static Resources.Resources _localizedResources = new Resources.Resources();
 
         /// <summary>
         /// Initializes a new instance of the LocalizedStrings class.
@@ -25,7 +25,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// <summary>
         /// Gets the localized resources.
         /// </summary>
-        public Resources LocalizedResources
+        public Resources.Resources LocalizedResources
         {
             get
             {

@@ -67,7 +67,7 @@ namespace Telerik.Windows.Controls.Cloud
             // including through a style or binding, is kept.
             if (this.GetValue(EmptyContentProperty) == DependencyProperty.UnsetValue || this.EmptyContent == null)
             {
-                this.EmptyContent = Resources.NoFeedbackMessage;
+                this.EmptyContent = Cloud.Resources.Resources.NoFeedbackMessage;
             }
 
             // In the designer the control shows only the empty content and never contacts the

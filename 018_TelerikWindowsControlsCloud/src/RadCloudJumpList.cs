@@ -16,7 +16,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// Identifies the IsBusyIndicatorEnabled dependency property.
         /// </summary>
         public static readonly DependencyProperty IsBusyIndicatorEnabledProperty =
-            DependencyProperty.Register("IsBusyIndicatorEnabled", typeof(bool), typeof(RadCloudLogin), new PropertyMetadata(true));
+            DependencyProperty.Register("IsBusyIndicatorEnabled", typeof(bool), typeof(RadCloudJumpList), new PropertyMetadata(true));
 
         /// <summary>
         /// Stays null when the template has no indicator or the flag was off at template time; the

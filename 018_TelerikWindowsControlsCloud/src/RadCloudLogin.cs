@@ -15,7 +15,6 @@ namespace Telerik.Windows.Controls.Cloud
     using Telerik.Windows.Cloud;
     using Telerik.Windows.Controls.Cloud.Authentication;
     using Telerik.Windows.Controls.Primitives;
-    using Resources = Telerik.Windows.Controls.Cloud.Resources.Resources;
 
     /// <summary>
     /// Represents a built-in login control for easy authentication.
@@ -26,7 +25,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// This browser page is used only when SocialLoginTokenProvider is null. The pack URI
         /// points into this assembly.
         /// </summary>
-        private const string SocialLoginBrowserPageUri = "/Telerik.Windows.Controls.Cloud;component/Authentication/Login/Pages/SocialLoginBrowserPage.xaml";
+        private const string SocialLoginBrowserPageUri = "/Telerik.Windows.Controls.Cloud;component/Authentication/SocialLoginBrowserPage.xaml";
         /// <summary>
         /// These are isolated storage file names. Renaming one leaves files already written under
         /// the old name unread and undeleted.
@@ -360,7 +359,7 @@ namespace Telerik.Windows.Controls.Cloud
 
             this.loginProviders = this.GetTemplatePart<ItemsControl>("PART_LoginProvidersPanel", true);
             this.loginProviders.ItemsSource = this.LoginProviders;
-            this.loginProviders.Tap += this.OnLoginProviders_Tap;
+            this.loginProviders.MouseLeftButtonUp += this.OnLoginProviders_Tap;
 
             // Optional parts are fetched only when their Is...Enabled flag is true at template
             // time. Setting a flag later does not fetch the part, and code using the field checks
@@ -617,7 +616,7 @@ namespace Telerik.Windows.Controls.Cloud
             style.Setters.Add(new Setter(TextBox.InputScopeProperty, inputScope));
 
             var result = await RadInputPrompt.ShowAsync(
-                Resources.EnterEmailMessage,
+                Cloud.Resources.Resources.EnterEmailMessage,
                 MessageBoxButtons.Ok,
                 textBoxStyle: style);
 
@@ -634,11 +633,11 @@ namespace Telerik.Windows.Controls.Cloud
 
             if (reset)
             {
-                await RadMessageBox.ShowAsync(Resources.CheckEmailMessage, string.Empty, MessageBoxButtons.Ok);
+                await RadMessageBox.ShowAsync(string.Empty, MessageBoxButtons.Ok, Cloud.Resources.Resources.CheckEmailMessage);
             }
             else
             {
-                await RadMessageBox.ShowAsync(Resources.EmailNotFoundMessage, string.Empty, MessageBoxButtons.Ok);
+                await RadMessageBox.ShowAsync(string.Empty, MessageBoxButtons.Ok, Cloud.Resources.Resources.EmailNotFoundMessage);
             }
         }
 
@@ -774,7 +773,7 @@ namespace Telerik.Windows.Controls.Cloud
             }
         }
 
-        private async void OnLoginProviders_Tap(object sender, GestureEventArgs e)
+        private async void OnLoginProviders_Tap(object sender, MouseButtonEventArgs e)
         {
             // Taps land on the whole panel, so the code walks up from the tapped element to the
             // item's ContentPresenter. Taps outside any item find none and are ignored.
@@ -957,7 +956,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         private static void WriteDataToFile(byte[] credentialsData, string fileName)
         {
-            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
             {
                 // FileMode.Create truncates an existing file, so writing shorter data leaves no
                 // old trailing bytes behind.
@@ -977,7 +976,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             byte[] bytes = null;
 
-            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
             {
                 // A missing file yields null, which the Load methods turn into an empty string or
                 // the default provider.
@@ -1003,7 +1002,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             // All four files are removed, so both a password login and a social login stop
             // happening automatically on the next load.
-            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
             {
                 if (store.FileExists(UsernameFileName))
                 {

@@ -225,7 +225,7 @@ namespace Telerik.Windows.Controls.Cloud
 
             try
             {
-                using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForDomain())
                 {
                     // The old file is deleted first so the new XML fully replaces it.
                     if (file.FileExists(SavedNotificationsFileName))
@@ -253,7 +253,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             try
             {
-                using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForDomain())
                 {
                     if (file.FileExists(SavedNotificationsFileName))
                     {

@@ -346,7 +346,7 @@ namespace Telerik.Windows.Controls.Cloud
                 return;
             }
 
-            using (IsolatedStorageFile savedImageLocation = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile savedImageLocation = IsolatedStorageFile.GetUserStoreForDomain())
             {
                 // Make sure the file is properly cleared before the next usage
                 if (savedImageLocation.FileExists("TempIMAGE"))
@@ -420,7 +420,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             try
             {
-                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                using (var store = IsolatedStorageFile.GetUserStoreForDomain())
                 {
                     return store.FileExists(ShareSettingsFileName);
                 }
@@ -435,7 +435,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             try
             {
-                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                using (var store = IsolatedStorageFile.GetUserStoreForDomain())
                 {
                     if (!store.FileExists(ShareSettingsFileName))
                     {

@@ -64,8 +64,11 @@ namespace DeveloperTools.Tests.Analytics
         [Fact]
         public void Tracked_usage_reaches_the_server()
         {
+            _Monitor.AddEventListener(_Listener);
             Assert.True(_Monitor.InitializeMonitorWithSettingsObj(Settings()));
             _Monitor.Start();
+            // The first send (and its save, which splits running spans) is over before tracking.
+            Assert.True(WaitUntil(() => _Listener.CountMessages("Result of sending statistics message") > 0));
             _Monitor.TrackFeature("Open");
             _Monitor.TrackFeature("Open");
             _Monitor.TrackFeatureStart("Export");

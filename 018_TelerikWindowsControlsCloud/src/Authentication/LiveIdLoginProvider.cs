@@ -123,7 +123,7 @@ namespace Telerik.Windows.Controls.Cloud
                         await writter.FlushAsync();
                     }
 
-                    using (WebResponse response = await request.GetResponseAsync())
+                    using (WebResponse response = await HttpWebRequestExt.GetResponseAsync(request))
                     {
                         var stream = response.GetResponseStream();
                         string jsonString = await new StreamReader(stream).ReadToEndAsync();

@@ -21,9 +21,9 @@ namespace Telerik.Windows.Controls.Cloud.PictureGallery
 
         private void OnImageEditor_ImageSaving(object sender, ImageSavingEventArgs e)
         {
-            // The editor's own save is cancelled, so saving here writes nothing and only leaves
-            // the page.
+            // The editor's own save is cancelled; the edited picture is saved to the cloud instead.
             e.Cancel = true;
+            new SaveImageToCloudCommand().Execute(null);
 
             // GoBack throws when the back stack is empty, so the page stays open when there is
             // nothing to return to.

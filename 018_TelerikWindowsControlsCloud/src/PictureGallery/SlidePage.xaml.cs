@@ -30,13 +30,13 @@ namespace Telerik.Windows.Controls.Cloud.PictureGallery
             this.ApplicationBar = new ApplicationBar() { Mode = ApplicationBarMode.Minimized };
 
             // Create the ApplicationBar menuItems
-            ApplicationBarMenuItem shareMenuItem = new ApplicationBarMenuItem(Resources.ShareText);
+            ApplicationBarMenuItem shareMenuItem = new ApplicationBarMenuItem(Cloud.Resources.Resources.ShareText);
             shareMenuItem.Click += this.OnShare_Click;
 
-            ApplicationBarMenuItem editMenuItem = new ApplicationBarMenuItem(Resources.EditText);
+            ApplicationBarMenuItem editMenuItem = new ApplicationBarMenuItem(Cloud.Resources.Resources.EditText);
             editMenuItem.Click += this.OnEdit_Click;
 
-            ApplicationBarMenuItem deleteMenuItem = new ApplicationBarMenuItem(Resources.DeleteText);
+            ApplicationBarMenuItem deleteMenuItem = new ApplicationBarMenuItem(Cloud.Resources.Resources.DeleteText);
             deleteMenuItem.Click += this.OnDelete_Click;
 
             // Add the menuItems to the ApplicationBar

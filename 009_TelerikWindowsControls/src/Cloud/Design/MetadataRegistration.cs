@@ -117,7 +117,7 @@ namespace Telerik.Windows.Controls.Cloud.Design
                     b.AddCustomAttributes(
                         ToolboxBrowsableAttribute.Yes,
                         new DefaultPropertyAttribute("CustomContent"),
-                        new DefaultEventAttribute("Logging"));
+                        new DefaultEventAttribute("LoggingIn"));
 
                     b.AddCustomAttributes(
                         "CustomContent", 
