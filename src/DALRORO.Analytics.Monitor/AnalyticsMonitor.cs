@@ -16,7 +16,6 @@ namespace DALRORO.Analytics.Monitor
         private const int StopTimeoutMilliSec = 5000;
         private static readonly TimeSpan s_AutoSaveInterval = TimeSpan.FromMinutes(1);
         private readonly object m_Lock = new object();
-        private readonly IAnalyticsMonitorSettings _Settings;
         private readonly ILogAnalyticsMonitor _Log;
         private readonly InternalSettings _InternalSettings = new InternalSettings();
         private readonly AccessInfo _AccessInfo = new AccessInfo();
@@ -31,7 +30,7 @@ namespace DALRORO.Analytics.Monitor
 
         internal AnalyticsMonitor(IAnalyticsMonitorSettings settings)
         {
-            _Settings = Guard.IsNotNull(settings, "settings");
+            Guard.IsNotNull(settings, "settings");
             _Log = Guard.IsNotNull(settings.LoggingInterface, "settings.LoggingInterface");
             _MessageFactory = new MessageFactory(settings, _AccessInfo);
             _MessagingSubSystem = new MessagingSubSystem(settings, _AccessInfo, _Log);
@@ -138,7 +137,7 @@ namespace DALRORO.Analytics.Monitor
         }
 
         /// <summary>
-        /// Kept for sessions started later and sent with every following message.
+        /// Sent with every following message; sessions take the id set before the first Start.
         /// </summary>
         internal void SetInstallationInfo(string installationId, Dictionary<string, string> properties)
         {

@@ -33,9 +33,7 @@ namespace DALRORO.Analytics.Server
         /// <summary>The version to announce to clients that send an older one; null announces none.</summary>
         public Version NewVersion { get; set; }
         public string DownloadUri { get; set; }
-        public string VersionDescription { get; set; }
         public bool CurrentVersionDeprecated { get; set; }
-        public DateTime ReleaseDate { get; set; }
         /// <summary>When set, each reply asks the client to send nothing for this long.</summary>
         public TimeSpan? BlockingTime { get; set; }
         /// <summary>When set, each reply names this address for the client's next messages.</summary>
@@ -103,15 +101,14 @@ namespace DALRORO.Analytics.Server
             if (newVersion != null && newVersion > new Version((string)message.Attribute("version")))
             {
                 reply.Add(new XElement("Version", new XAttribute("official", newVersion), new XAttribute("downloadUri", DownloadUri ?? ""),
-                    new XAttribute("description", VersionDescription ?? ""), new XAttribute("deprecated", CurrentVersionDeprecated),
-                    new XAttribute("releaseDate", ReleaseDate)));
+                    new XAttribute("deprecated", CurrentVersionDeprecated)));
             }
             return reply;
         }
 
         /// <summary>
         /// What the server holds for a product, from every message received so far: each session
-        /// counts with its latest state; exceptions and logs count once however often they came.
+        /// counts with its latest state; exceptions count once however often they came.
         /// </summary>
         public ProductRecord GetRecord(string productId)
         {
@@ -142,7 +139,6 @@ namespace DALRORO.Analytics.Server
                                 record.Exceptions.Add(exception);
                             }
                         }
-                        record.Logs.AddRange(session.Elements("Log").Select(l => l.Value).Except(record.Logs).ToList());
                     }
                 }
             }
@@ -157,7 +153,6 @@ namespace DALRORO.Analytics.Server
                         record.Features[(string)f.Attribute("name")] = feature = new FeatureRecord();
                     }
                     feature.Hits += (int)f.Attribute("hits");
-                    feature.ActiveHits += (int)f.Attribute("activeHits");
                     feature.TimedCount += (int)f.Attribute("activeCount");
                     feature.ActiveTime += (TimeSpan)f.Attribute("activeTime");
                     feature.Cancels += (int)f.Attribute("cancels");
@@ -184,13 +179,11 @@ namespace DALRORO.Analytics.Server
         public Dictionary<string, TimeSpan> Sessions = new Dictionary<string, TimeSpan>();
         public Dictionary<string, FeatureRecord> Features = new Dictionary<string, FeatureRecord>();
         public List<ExceptionRecord> Exceptions = new List<ExceptionRecord>();
-        public List<string> Logs = new List<string>();
     }
 
     public class FeatureRecord
     {
         public int Hits;
-        public int ActiveHits;
         public int TimedCount;
         public TimeSpan ActiveTime;
         public int Cancels;

@@ -28,7 +28,8 @@ namespace DeveloperTools.Tests.Analytics
                 AccessInfo accessInfo = new AccessInfo();
                 StatisticsMonitor monitor = CreateMonitor(_Product, server.Uri, accessInfo, _Log);
                 monitor.StartSession();
-                Assert.True(WaitUntil(() => accessInfo.Cookie.Length > 0));
+                Assert.True(WaitUntil(() => _Log.CountMessages("Result of sending statistics message") > 0));
+                Assert.NotEmpty(accessInfo.Cookie);
                 Assert.Equal(_ClosedUri, accessInfo.AlternativeUri);
                 Assert.True(accessInfo.IsBlocking);
 

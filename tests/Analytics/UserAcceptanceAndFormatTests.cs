@@ -13,13 +13,16 @@ namespace DeveloperTools.Tests.Analytics
         {
             UserAcceptanceInfo info = new UserAcceptanceInfo();
             Assert.False(string.IsNullOrEmpty(info.DefaultInfoTxt));
-            info.AcceptState = UserAcceptState.Rejected;
-            info.PostponeCounter = 4;
+            // Both values differ from what an earlier run left in the store.
+            UserAcceptState state = info.AcceptState == UserAcceptState.Rejected ? UserAcceptState.Accepted : UserAcceptState.Rejected;
+            int counter = info.PostponeCounter + 1;
+            info.AcceptState = state;
+            info.PostponeCounter = counter;
             info.Save();
 
             UserAcceptanceInfo loaded = new UserAcceptanceInfo();
-            Assert.Equal(UserAcceptState.Rejected, loaded.AcceptState);
-            Assert.Equal(4, loaded.PostponeCounter);
+            Assert.Equal(state, loaded.AcceptState);
+            Assert.Equal(counter, loaded.PostponeCounter);
         }
 
         [Fact]

@@ -88,11 +88,12 @@ namespace DALRORO.Analytics.Monitor.Messaging
         public void WaitForIdle(int timeoutMilliSec)
         {
             Stopwatch waited = Stopwatch.StartNew();
+            long remaining;
             lock (m_Lock)
             {
-                while (_ActiveRequestCount > 0 && waited.ElapsedMilliseconds < timeoutMilliSec)
+                while (_ActiveRequestCount > 0 && (remaining = timeoutMilliSec - waited.ElapsedMilliseconds) > 0)
                 {
-                    System.Threading.Monitor.Wait(m_Lock, (int)(timeoutMilliSec - waited.ElapsedMilliseconds));
+                    System.Threading.Monitor.Wait(m_Lock, (int)remaining);
                 }
             }
         }
