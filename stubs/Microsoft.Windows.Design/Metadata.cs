@@ -31,13 +31,10 @@ namespace Microsoft.Windows.Design.Metadata
     {
         private readonly Dictionary<string, List<Attribute>> attributes;
 
-        internal AttributeCallbackBuilder(Type callbackType, Dictionary<string, List<Attribute>> attributes)
+        internal AttributeCallbackBuilder(Dictionary<string, List<Attribute>> attributes)
         {
-            this.CallbackType = callbackType;
             this.attributes = attributes;
         }
-
-        public Type CallbackType { get; private set; }
 
         public void AddCustomAttributes(params Attribute[] attributes)
         {
@@ -71,12 +68,6 @@ namespace Microsoft.Windows.Design.Metadata
             get { return this.callbacks; }
         }
 
-        /// <summary>The types that have attributes in this table.</summary>
-        public IEnumerable<Type> AttributedTypes
-        {
-            get { return this.callbacks.Keys; }
-        }
-
         /// <summary>The attributes of a type (memberName null) or of one of its members.</summary>
         public IEnumerable<Attribute> GetCustomAttributes(Type type, string memberName = null)
         {
@@ -85,7 +76,7 @@ namespace Microsoft.Windows.Design.Metadata
                 members = new Dictionary<string, List<Attribute>>();
                 if (this.callbacks.TryGetValue(type, out List<AttributeCallback> list))
                 {
-                    var builder = new AttributeCallbackBuilder(type, members);
+                    var builder = new AttributeCallbackBuilder(members);
                     foreach (AttributeCallback callback in list.ToList())
                     {
                         callback(builder);

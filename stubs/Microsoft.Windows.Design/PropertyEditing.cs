@@ -4,7 +4,7 @@ using System;
 namespace Microsoft.Windows.Design.PropertyEditing
 {
     /// <summary>A place in the property grid's order inside a category; a smaller one is listed first.</summary>
-    public sealed class PropertyOrder : IComparable<PropertyOrder>
+    public sealed class PropertyOrder
     {
         private readonly double rank;
 
@@ -18,11 +18,6 @@ namespace Microsoft.Windows.Design.PropertyEditing
         public static PropertyOrder CreateBefore(PropertyOrder reference)
         {
             return new PropertyOrder(reference.rank - 0.5);
-        }
-
-        public int CompareTo(PropertyOrder other)
-        {
-            return this.rank.CompareTo(other.rank);
         }
     }
 
