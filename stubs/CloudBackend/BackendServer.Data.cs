@@ -1,6 +1,6 @@
 // Part of the cloud backend stand-in: the data SDK's REST surface under v1/{apiKey}/ — items of any type, users and
 // their tokens, files. Every collection is kept per API key. Filters, sorting and field lists come in the
-// X-Everlive-Filter / -Sort / -Fields / -Skip / -Take headers as JSON; answers are wrapped in {"Result": ...}.
+// X-Everlive-Filter / -Sort / -Fields / -Take headers as JSON; answers are wrapped in {"Result": ...}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,7 +143,6 @@ namespace CloudBackend
                 }
 
                 IEnumerable<JObject> result = JsonQuery.Sort(matching, header("X-Everlive-Sort"));
-                result = result.Skip(int.Parse(request.Headers["X-Everlive-Skip"] ?? "0"));
                 if (request.Headers["X-Everlive-Take"] != null) result = result.Take(int.Parse(request.Headers["X-Everlive-Take"]));
                 var fields = header("X-Everlive-Fields");
                 Respond(context, 200, new JObject { { "Result", new JArray(result.Select(i => JsonQuery.Project(output(i), fields))) }, { "Count", matching.Count } });

@@ -8,14 +8,12 @@ namespace SyriLin.Sdk.Core
 {
     public class EverliveAppSettings
     {
-        /// <summary>Host and port of the backend service used when ServiceUrl is not set (e.g. "127.0.0.1:3000").</summary>
+        /// <summary>Host and port of the backend service (e.g. "127.0.0.1:3000").</summary>
         public static string DefaultServiceUrl = "127.0.0.1:3000";
 
         public string ApiKey { get; set; }
 
         public bool UseHttps { get; set; }
-
-        public string ServiceUrl { get; set; }
     }
 
     public class EverliveApp
@@ -24,11 +22,6 @@ namespace SyriLin.Sdk.Core
         {
             this.AppSettings = settings;
             this.Client = new HttpClient();
-        }
-
-        public EverliveApp(string apiKey)
-            : this(new EverliveAppSettings { ApiKey = apiKey })
-        {
         }
 
         public EverliveAppSettings AppSettings { get; private set; }
@@ -42,7 +35,7 @@ namespace SyriLin.Sdk.Core
         {
             get
             {
-                return (this.AppSettings.UseHttps ? "https://" : "http://") + (this.AppSettings.ServiceUrl ?? EverliveAppSettings.DefaultServiceUrl).TrimEnd('/')
+                return (this.AppSettings.UseHttps ? "https://" : "http://") + EverliveAppSettings.DefaultServiceUrl.TrimEnd('/')
                     + "/v1/" + Uri.EscapeDataString(this.AppSettings.ApiKey ?? string.Empty) + "/";
             }
         }
@@ -71,11 +64,6 @@ namespace SyriLin.Sdk.Core
         public DataFacade<object> Data(Type itemsType)
         {
             return new DataFacade<object>(this.app, itemsType.Name, itemsType);
-        }
-
-        public UsersFacade<T> Users<T>()
-        {
-            return new UsersFacade<T>(this.app, typeof(T));
         }
 
         /// <summary>Users of a type known only at run time.</summary>

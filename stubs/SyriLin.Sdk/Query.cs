@@ -1,5 +1,5 @@
 // Stand-in for the backend SDK's query definitions (SyriLin.Sdk.Core.Query.*): the get-all request with where, order,
-// field list, skip and take, the conditions, and the translation of a LINQ predicate into the backend's filter.
+// field list and take, the conditions, and the translation of a LINQ predicate into the backend's filter.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,11 +38,6 @@ namespace SyriLin.Sdk.Core.Query
             return this.Sort(ExpressionFilter.FieldName(key.Body), SortDirection.Ascending);
         }
 
-        public QueryRequest<T> OrderByDescending<TKey>(Expression<Func<T, TKey>> key)
-        {
-            return this.Sort(ExpressionFilter.FieldName(key.Body), SortDirection.Descending);
-        }
-
         public QueryRequest<T> Sort(string field, SortDirection direction)
         {
             JToken sort;
@@ -58,12 +53,6 @@ namespace SyriLin.Sdk.Core.Query
         public QueryRequest<T> IncludeFields(params Expression<Func<T, object>>[] fields)
         {
             this.Headers["X-Everlive-Fields"] = new JObject(fields.Select(f => new JProperty(ExpressionFilter.FieldName(f.Body), 1)));
-            return this;
-        }
-
-        public QueryRequest<T> Skip(int count)
-        {
-            this.Headers["X-Everlive-Skip"] = count;
             return this;
         }
 

@@ -67,7 +67,7 @@ namespace Tests.Cloud
         }
 
         [Fact]
-        public async Task ItemSyncResolvesCollisionsByMode()
+        public async Task ItemAndFullSyncResolveCollisionsByMode()
         {
             var provider = Backend.InitEverlive();
             var context = new EverliveSynchronizationContextFactory().GetSynchronizationContext<SyncTask>(
@@ -96,6 +96,23 @@ namespace Tests.Cloud
             await b.SynchronizeAsync();
             Assert.Equal("local b", (await ServerCopy<SyncTask>(provider, b.Id)).Title);
             Assert.Equal(SynchronizationState.NotModified, await context.GetSynchronizationStateAsync(b));
+
+            // A full synchronization settles the same collision in its download stage, by the same modes.
+            foreach (var mode in new[] { CollisionResolutionMode.PreferServer, CollisionResolutionMode.PreferLocal })
+            {
+                var remote = await ServerCopy<SyncTask>(provider, a.Id);
+                remote.Title = "server " + mode;
+                remote.SynchronizationId = Guid.NewGuid();
+                await provider.UpdateDataItemAsync(remote);
+                a.Title = "local " + mode;
+                await context.UpdateAsync(a);
+                context.ResolutionMode = mode;
+                await context.SynchronizeAsync();
+                var winner = (mode == CollisionResolutionMode.PreferServer ? "server " : "local ") + mode;
+                Assert.Equal(winner, (await ServerCopy<SyncTask>(provider, a.Id)).Title);
+                Assert.Equal(winner, a.Title);
+            }
+
             context.ResolutionMode = CollisionResolutionMode.PreferServer;
         }
 
