@@ -10,14 +10,10 @@ using Telerik.KendoUI.Mvc.VSX.ProjectConfigurators;
 using Telerik.VSX.Helpers;
 using Telerik.VSX.Internal;
 using Telerik.VSX.Internal.ProjectManagement;
-using Telerik.VSX.Internal.ProjectManagement.MSBuildConstructsWriting;
 using Telerik.VSX.ProjectConfiguration;
-using Telerik.VSX.Project.References;
 using Telerik.VSX.ProjectManagement;
-using Telerik.VSX.Utils;
 using Telerik.VSX.Web.Helpers;
 using Telerik.VSX.VSPackage;
-using Telerik.VSX.VSPackage.HelpEntry;
 using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace Telerik.KendoUI.Mvc.VSPackage

@@ -1,6 +1,5 @@
 using Telerik.VSX.Web;
 using Telerik.VSX.Web.Helpers;
-using Telerik.VSX.WizardEngine.WizardSettings;
 
 namespace Telerik.KendoUI.Mvc.VSX
 {

@@ -15,7 +15,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
     /// <summary>
     /// Supports copying of script files and content files containing style sheets
     /// </summary>
-    class CopyResourcesAction : ProjectActionBase
+    partial class CopyResourcesAction : ProjectActionBase
     {
         /// <summary>
         /// Scripts and content are copied into a per-version subfolder under these roots, for

@@ -1,7 +1,6 @@
 using Telerik.VSX.DistributionListing.DistributionDiscovery;
 using Telerik.VSX.Web.Actions;
 using Telerik.VSX.Web.Helpers;
-using Telerik.VSX.Web.MVC;
 
 namespace Telerik.KendoUI.Mvc.VSX.Actions
 {

@@ -1,7 +1,6 @@
 using Telerik.KendoUI.Mvc.VSX.Helpers;
 using Telerik.VSX.Internal.ProjectManagement;
 using Telerik.VSX.Web.Actions;
-using Telerik.VSX.Web.Configuration;
 using Telerik.VSX.Web.Helpers;
 using Telerik.VSX.Web.WebConfigMerger;
 using Telerik.VSX.WizardEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Telerik.VSX.DistributionListing.DistributionDiscovery;
 using Telerik.VSX.IO;
 using Telerik.VSX.Web.Helpers;
-using Telerik.VSX.Web.MasterPages.Configuration;
 
 namespace Telerik.KendoUI.Mvc.VSX.AssemblyDiscovery
 {

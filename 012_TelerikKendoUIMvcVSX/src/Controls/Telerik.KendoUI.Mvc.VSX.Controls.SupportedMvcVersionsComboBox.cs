@@ -61,9 +61,9 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
         {
             switch (targetMvcVersion)
             {
-                case TargetMvcVersion.V5: return new ListModelItem() { Text = "ASP.NET MVC 5", Value = targetMvcVersion.ToString() };
-                case TargetMvcVersion.V4: return new ListModelItem() { Text = "ASP.NET MVC 4", Value = targetMvcVersion.ToString() };
-                case TargetMvcVersion.V3: return new ListModelItem() { Text = "ASP.NET MVC 3", Value = targetMvcVersion.ToString() };
+                case TargetMvcVersion.Mvc5: return new ListModelItem() { Text = "ASP.NET MVC 5", Value = targetMvcVersion.ToString() };
+                case TargetMvcVersion.Mvc4: return new ListModelItem() { Text = "ASP.NET MVC 4", Value = targetMvcVersion.ToString() };
+                case TargetMvcVersion.Mvc3: return new ListModelItem() { Text = "ASP.NET MVC 3", Value = targetMvcVersion.ToString() };
                 // Unknown versions map to null, which then ends up as a list item.
                 default: return null;
             }
@@ -76,7 +76,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
 
             var supportedMvcVersions = (IList<TargetMvcVersion>) allPropertyValues["SupportedMvcVersions"].Value;
 
-            // Keeps distribution order, V5 then V4 then V3, dropping versions the project does not
+            // Keeps distribution order, Mvc5 then Mvc4 then Mvc3, dropping versions the project does not
             // support.
             var filteredVersions = this.GetFilteredMvcVersions(supportedMvcVersions, distributionMVcVersions);
 
@@ -92,7 +92,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
         {
             string mainAssemblyFolderPath = Path.GetDirectoryName(mainAssemblyLoadInformation);
             // Parent of the assembly's folder, which holds one subfolder per MVC version name,
-            // such as V5.
+            // such as Mvc5.
             string binariesFolderPath = Path.GetDirectoryName(mainAssemblyFolderPath);
 
             this.binariesFolderPath = binariesFolderPath;
@@ -102,19 +102,19 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
         {
             IList<TargetMvcVersion> mvcVersions = new List<TargetMvcVersion>();
 
-            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.V5)))
+            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.Mvc5)))
             {
-                mvcVersions.Add(TargetMvcVersion.V5);
+                mvcVersions.Add(TargetMvcVersion.Mvc5);
             }
 
-            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.V4)))
+            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.Mvc4)))
             {
-                mvcVersions.Add(TargetMvcVersion.V4);
+                mvcVersions.Add(TargetMvcVersion.Mvc4);
             }
 
-            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.V3)))
+            if (File.Exists(this.GetMainAssemblyPath(TargetMvcVersion.Mvc3)))
             {
-                mvcVersions.Add(TargetMvcVersion.V3);
+                mvcVersions.Add(TargetMvcVersion.Mvc3);
             }
 
             return mvcVersions;
@@ -137,7 +137,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
 
         string GetMainAssemblyPath(TargetMvcVersion targetMvcVersion)
         {
-            // Example: binaries folder plus V4 gives binaries\V4\Kendo.Mvc.dll.
+            // Example: binaries folder plus Mvc4 gives binaries\Mvc4\Kendo.Mvc.dll.
             string mainAssemblyPath = Path.Combine(this.binariesFolderPath, targetMvcVersion.ToString(), "Kendo.Mvc.dll");
             return mainAssemblyPath;
         }

@@ -54,19 +54,19 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 		}
 
 		/// <summary>
-		/// Any target other than V3, V4 or V5, such as Undefined, passes with no check.
+		/// Any target other than Mvc3, Mvc4 or Mvc5, such as None, passes with no check.
 		/// </summary>
 		public bool CheckPrerequisitesMet(DTE dte, TargetMvcVersion targetMVC)
 		{
-			if (targetMVC == TargetMvcVersion.V3)
+			if (targetMVC == TargetMvcVersion.Mvc3)
 			{
 				return this.CheckAspNetMVC3Installed(dte);
 			}
-			else if (targetMVC == TargetMvcVersion.V4)
+			else if (targetMVC == TargetMvcVersion.Mvc4)
 			{
 				return this.CheckAspNetMVC4Installed(dte);
 			}
-			if (targetMVC == TargetMvcVersion.V5)
+			if (targetMVC == TargetMvcVersion.Mvc5)
 			{
 				return this.CheckAspNetMVC5Installed(dte);
 			}

@@ -53,7 +53,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 					return false;
 				}
 
-				if (this.GetMvcVersion() == TargetMvcVersion.Undefined)
+				if (this.GetMvcVersion() == TargetMvcVersion.None)
 				{
 					return false;
 				}
@@ -170,7 +170,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 
 		/// <summary>
 		/// Returns the major version of the System.Web.MVC reference as the enum value. Versions
-		/// above the highest enum value are clamped to it, so major 6 gives V5 when V5 is the
+		/// above the highest enum value are clamped to it, so major 6 gives Mvc5 when Mvc5 is the
 		/// maximum.
 		/// </summary>
 		public virtual TargetMvcVersion GetMvcVersion()
@@ -178,7 +178,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 			ProjectAssemblyReferenceBase mvcAssemblRef = GetAssemblyReference(AspNetMvcAssemblyName);
 			if (mvcAssemblRef == null || mvcAssemblRef.Version == null)
 			{
-				return TargetMvcVersion.Undefined;
+				return TargetMvcVersion.None;
 			}
 
 			var possibleTargetMvcVersions = Enum.GetValues(typeof(TargetMvcVersion)).Cast<TargetMvcVersion>();

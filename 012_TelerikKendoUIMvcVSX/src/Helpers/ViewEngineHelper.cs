@@ -15,7 +15,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 		public static IList<ViewEngine> GetAvailableViewEngines(TargetMvcVersion targetMVC)
 		{
 			// MVC 5 projects offer Razor only.
-			if (targetMVC == TargetMvcVersion.V5)
+			if (targetMVC == TargetMvcVersion.Mvc5)
 			{
 				return new ViewEngine[] { ViewEngine.Razor };
 			}

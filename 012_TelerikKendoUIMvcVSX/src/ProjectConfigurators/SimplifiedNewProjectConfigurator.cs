@@ -5,7 +5,6 @@ using Telerik.VSX;
 using Telerik.VSX.Internal.ProjectManagement;
 using Telerik.VSX.ProjectConfiguration;
 using Telerik.VSX.Web.Helpers;
-using Telerik.VSX.Wizard;
 
 namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
 {

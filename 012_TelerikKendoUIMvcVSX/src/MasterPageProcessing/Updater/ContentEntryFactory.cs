@@ -21,7 +21,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
             {
                 case ViewEngine.Razor:
                     return new ContentEntries.RazorScriptEntry(version, searchPattern, name, cdnUrl, createIfMissing);
-                case ViewEngine.ASPX:
+                case ViewEngine.Aspx:
                     return new ContentEntries.AspxScriptEntry(version, searchPattern, name, cdnUrl, createIfMissing);
                 default:
                     throw new System.InvalidOperationException("View engine not supported.");
@@ -42,7 +42,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
             {
                 case ViewEngine.Razor:
                     return new ContentEntries.RazorStyleEntry(name, searchPattern, version, createIfMissing);
-                case ViewEngine.ASPX:
+                case ViewEngine.Aspx:
                     return new ContentEntries.AspxStyleEntry(name, searchPattern, version, createIfMissing);
                 default:
                     throw new System.InvalidOperationException("View engine not supported.");

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater.ContentEntries;
 using Telerik.VSX.Web.Helpers;
-using Telerik.VSX.Web.MasterPages.Updating.ContentEntries;
-using Telerik.VSX.Web.MasterPages.Updating.Updaters;
 
 namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
 {

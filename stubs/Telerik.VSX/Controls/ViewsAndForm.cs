@@ -1,0 +1,140 @@
+// Plain stand-ins for the extension framework's wizard views (Telerik.VSX.Web.Controls.UI) and wizard form
+// (Telerik.VSX.WizardEngine.UI): they hold what a view would show; the form's user is played by UserChoices.
+using System;
+using System.Collections.Generic;
+using Telerik.VSX.Web.Helpers;
+using Telerik.WizardFramework.ScenarioDriven;
+
+namespace Telerik.VSX.Web.Controls.UI
+{
+    public interface IMasterPageEnsurerUI : IWizardControlUI
+    {
+        event EventHandler ShouldCreateMasterPageChanged;
+
+        event EventHandler SelectedViewEngineChanged;
+
+        bool ShouldCreateMasterPage { get; set; }
+
+        ViewEngine SelectedViewEngine { get; set; }
+
+        void SetVisible(bool visible);
+
+        void SetViewEngines(IList<ViewEngine> viewEngines);
+
+        void SetShouldShowViewEngineChoice(bool show);
+
+        void SetViewEngineChoiceEnabled(bool enabled);
+    }
+
+    public class MasterPageEnsurerUI : IMasterPageEnsurerUI
+    {
+        private bool shouldCreateMasterPage;
+        private ViewEngine selectedViewEngine;
+
+        public event EventHandler ShouldCreateMasterPageChanged;
+
+        public event EventHandler SelectedViewEngineChanged;
+
+        public bool Visible { get; private set; }
+
+        public IList<ViewEngine> ViewEngines { get; private set; }
+
+        public bool ShouldCreateMasterPage
+        {
+            get { return this.shouldCreateMasterPage; }
+            set { this.shouldCreateMasterPage = value; Raise(this.ShouldCreateMasterPageChanged, this); }
+        }
+
+        public ViewEngine SelectedViewEngine
+        {
+            get { return this.selectedViewEngine; }
+            set { this.selectedViewEngine = value; Raise(this.SelectedViewEngineChanged, this); }
+        }
+
+        public void SetVisible(bool visible)
+        {
+            this.Visible = visible;
+        }
+
+        public void SetViewEngines(IList<ViewEngine> viewEngines)
+        {
+            this.ViewEngines = viewEngines;
+        }
+
+        public void SetShouldShowViewEngineChoice(bool show)
+        {
+        }
+
+        public void SetViewEngineChoiceEnabled(bool enabled)
+        {
+        }
+
+        internal static void Raise(EventHandler handler, object sender)
+        {
+            if (handler != null)
+            {
+                handler(sender, EventArgs.Empty);
+            }
+        }
+    }
+
+    public interface IMasterPageSelectorUI : IWizardControlUI
+    {
+        event EventHandler ShouldUpdateAspxMasterPageChanged;
+
+        event EventHandler ShouldUpdateRazorMasterPageChanged;
+
+        bool Visible { get; set; }
+
+        bool ShouldUpdateAspxMasterPage { get; set; }
+
+        bool ShouldUpdateRazorMasterPage { get; set; }
+    }
+
+    public class MasterPageSelectorUI : IMasterPageSelectorUI
+    {
+        private bool shouldUpdateAspxMasterPage;
+        private bool shouldUpdateRazorMasterPage;
+
+        public event EventHandler ShouldUpdateAspxMasterPageChanged;
+
+        public event EventHandler ShouldUpdateRazorMasterPageChanged;
+
+        public bool Visible { get; set; }
+
+        public bool ShouldUpdateAspxMasterPage
+        {
+            get { return this.shouldUpdateAspxMasterPage; }
+            set { this.shouldUpdateAspxMasterPage = value; MasterPageEnsurerUI.Raise(this.ShouldUpdateAspxMasterPageChanged, this); }
+        }
+
+        public bool ShouldUpdateRazorMasterPage
+        {
+            get { return this.shouldUpdateRazorMasterPage; }
+            set { this.shouldUpdateRazorMasterPage = value; MasterPageEnsurerUI.Raise(this.ShouldUpdateRazorMasterPageChanged, this); }
+        }
+    }
+}
+
+namespace Telerik.VSX.WizardEngine.UI
+{
+    /// <summary>
+    /// The wizard form. Headless, its pages are walked by the project configurator; UserChoices holds what the user picks,
+    /// by field name (a skin name, a check box's bool, a distribution version, project names), and is left to the caller to clear.
+    /// </summary>
+    public class WizardForm
+    {
+        public static readonly Dictionary<string, object> UserChoices = new Dictionary<string, object>();
+
+        public string Title { get; private set; }
+
+        public System.Drawing.Image Icon { get; private set; }
+
+        public System.Drawing.Image Background { get; private set; }
+
+        public static WizardForm Create(string title, System.Drawing.Image icon, System.Drawing.Image background)
+        {
+            return new WizardForm { Title = title, Icon = icon, Background = background };
+        }
+    }
+}

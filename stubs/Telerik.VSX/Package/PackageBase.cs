@@ -1,0 +1,461 @@
+// Stand-in for the extension framework's package base and its helpers (Telerik.VSX.VSPackage,
+// Telerik.VSX.CommandStateResolving, Telerik.VSX.Helpers): the package implements IVsPackage and IOleCommandTarget
+// itself, since the served Shell package base cannot run under Mono. Update checks and notices are plain stand-ins.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using EnvDTE;
+using Microsoft.VisualStudio.OLE.Interop;
+using IServiceProvider = System.IServiceProvider;
+using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TemplateWizard;
+using Telerik.VSX.CommandStateResolving;
+using Telerik.VSX.DistributionListing.DistributionDiscovery;
+using Telerik.VSX.Helpers;
+using Telerik.VSX.Internal;
+using Telerik.VSX.Internal.ProjectManagement;
+using Telerik.VSX.ProjectConfiguration;
+using Telerik.VSX.ProjectManagement;
+using Telerik.VSX.UserSettings;
+
+namespace Telerik.VSX.CommandStateResolving
+{
+    public interface ICommandExecutor
+    {
+        void Execute(uint commandId);
+    }
+
+    /// <summary>A Create… command is always enabled; the others need a selected web application project.</summary>
+    public abstract class CommandStateControllerBase
+    {
+        private const string WebApplicationProjectTypeGuid = "{349C5851-65DF-11DA-9384-00065B846F21}";
+
+        public virtual bool GetCommandEnabled(string commandName, IServiceProvider serviceProvider)
+        {
+            if (commandName.StartsWith("Create", StringComparison.Ordinal))
+            {
+                return true;
+            }
+
+            var project = SelectedProjectHelper.GetFirstSelectedProject(serviceProvider);
+            return project != null && this.IsSupportedProject(project);
+        }
+
+        protected virtual bool IsSupportedProject(Project project)
+        {
+            string projectFile = PathHelper.Normalize(project.FullName);
+            if (string.IsNullOrEmpty(projectFile) || !File.Exists(projectFile))
+            {
+                return false;
+            }
+
+            var typeGuids = XDocument.Load(projectFile).Descendants().FirstOrDefault(e => e.Name.LocalName == "ProjectTypeGuids");
+            return typeGuids != null && typeGuids.Value.IndexOf(WebApplicationProjectTypeGuid, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+    }
+}
+
+namespace Telerik.VSX.Helpers
+{
+    using Telerik.VSX.UserSettings;
+
+    public interface IUpdateCheckLauncher
+    {
+        void CheckForUpdates(IServiceProvider serviceProvider);
+    }
+
+    /// <summary>Plain stand-in for the host's message boxes: the message goes to the standard error stream.</summary>
+    public static class MessageDialog
+    {
+        public static void Show(string message)
+        {
+            Console.Error.WriteLine(message);
+        }
+    }
+
+    /// <summary>Whether an online update check is due: allowed by the user and the product's interval (days) passed since the last one.</summary>
+    public class OnlineUpdateSettings
+    {
+        private readonly GeneralUserSettings settings;
+        private readonly string productCode;
+
+        public OnlineUpdateSettings(GeneralUserSettings settings, string productCode)
+        {
+            this.settings = settings;
+            this.productCode = productCode;
+        }
+
+        public bool CheckShouldCheckForOnlineUpdates()
+        {
+            if (!this.settings.ShouldCheckForOnlineUpdates)
+            {
+                return false;
+            }
+
+            DateTime lastCheck = this.settings.GetValue(UpdateChecker.LastCheckSettingId(this.productCode), DateTime.MinValue);
+            return (DateTime.UtcNow - lastCheck).TotalDays >= this.settings.PerProductUpdateCheckInterval;
+        }
+    }
+
+    /// <summary>Plain stand-in for the online update service, which is not reachable here: it only records that a check ran.</summary>
+    public class UpdateChecker
+    {
+        private readonly IProductVersionInfo productInfo;
+        private readonly GeneralUserSettings settings;
+
+        public UpdateChecker(IServiceProvider serviceProvider, IProductVersionInfo productInfo, Version latestInstalled, GeneralUserSettings settings)
+        {
+            this.productInfo = productInfo;
+            this.settings = settings;
+            this.LatestInstalled = latestInstalled;
+        }
+
+        public Version LatestInstalled { get; private set; }
+
+        public void CheckForUpdate()
+        {
+            this.settings.SetValue(LastCheckSettingId(this.productInfo.ProductCode), DateTime.UtcNow);
+        }
+
+        internal static string LastCheckSettingId(string productCode)
+        {
+            return productCode + "LastOnlineUpdateCheck";
+        }
+    }
+
+    public static class VSTemplateDialogHelper
+    {
+        /// <summary>Opens the host's New Project dialog on the named category and template.</summary>
+        public static void SelectProjectTemplate(IServiceProvider serviceProvider, string projectTypesCategory, string projectTemplate)
+        {
+            var dte = (DTE)serviceProvider.GetService(typeof(DTE));
+            dte.ExecuteCommand("File.NewProject", string.Format("/category:\"{0}\" /template:\"{1}\"", projectTypesCategory, projectTemplate));
+        }
+    }
+}
+
+namespace Telerik.VSX.ProjectManagement
+{
+    /// <summary>
+    /// Watches the solution's projects for a reference older than the newest of the distributions it was given; the notice it
+    /// then shows (Notification) offers the upgrade, and taking it (RequestUpdate) raises UpdateRequested.
+    /// </summary>
+    public class UpgradeAvailabilityMonitor
+    {
+        private readonly IList<DistributionToken> distributions;
+        private readonly IServiceProvider serviceProvider;
+        private readonly string productName;
+
+        public UpgradeAvailabilityMonitor(IList<DistributionToken> distributionsToMonitor, IServiceProvider serviceProvider, string productName)
+        {
+            this.distributions = distributionsToMonitor;
+            this.serviceProvider = serviceProvider;
+            this.productName = productName;
+        }
+
+        public event EventHandler UpdateRequested;
+
+        public string Notification { get; private set; }
+
+        public void Start()
+        {
+            this.Notification = this.CheckForUpgrade();
+        }
+
+        public void RequestUpdate()
+        {
+            var handler = this.UpdateRequested;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        private string CheckForUpgrade()
+        {
+            var newest = this.distributions.OrderByDescending(d => d.Version).FirstOrDefault();
+            var dte = (DTE)this.serviceProvider.GetService(typeof(DTE));
+            if (newest == null || dte == null)
+            {
+                return null;
+            }
+
+            string assemblyName = Path.GetFileNameWithoutExtension(newest.MainAssemblyPath);
+            foreach (Project project in dte.Solution.Projects)
+            {
+                var reference = ApplicationProjectAssemblyReference.Retrieve(project, assemblyName);
+                Version referenced;
+                if (reference != null && Version.TryParse(reference.Version, out referenced) && referenced < newest.Version)
+                {
+                    return string.Format("{0} {1} is available for {2} (it uses {3}). Upgrade?", this.productName, newest.Version, project.Name, referenced);
+                }
+            }
+
+            return null;
+        }
+    }
+}
+
+namespace Telerik.VSX.VSPackage
+{
+    using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
+
+    public class SolutionEventsSynchtonizer
+    {
+        private static readonly SolutionEventsSynchtonizer instance = new SolutionEventsSynchtonizer();
+
+        public static SolutionEventsSynchtonizer Instance
+        {
+            get { return instance; }
+        }
+
+        public bool ShouldHandleSoulutionOpenedEvent { get; set; }
+    }
+
+    /// <summary>
+    /// The product's package: on SetSite it registers the command ids of CommandsType on MainCmdSet, reads the options of
+    /// UserSettingsType, runs the update check and starts the upgrade monitor. The site must be a System.IServiceProvider too.
+    /// </summary>
+    public abstract class PackageBase : IVsPackage, IOleCommandTarget, IServiceProvider
+    {
+        private const int S_OK = 0;
+        private const int E_NOTIMPL = unchecked((int)0x80004001);
+        private const int UnknownGroup = unchecked((int)0x80040104);
+        private const int NotSupported = unchecked((int)0x80040100);
+        private readonly Dictionary<uint, string> commands = new Dictionary<uint, string>();
+        private IServiceProvider site;
+        private CommandStateControllerBase commandStateController;
+        private ICommandExecutor commandExecutor;
+
+        public IList<uint> RegisteredCommandIds
+        {
+            get { return this.commands.Keys.ToList(); }
+        }
+
+        /// <summary>The options page's entries: the settings of UserSettingsType that carry a UserSettingInfo.</summary>
+        public IList<UserSettingInfoAttribute> UserSettingOptions { get; private set; }
+
+        public GeneralUserSettings UserSettings { get; private set; }
+
+        public UpgradeAvailabilityMonitor UpgradeMonitor { get; private set; }
+
+        protected abstract Type UserSettingsType { get; }
+
+        protected abstract Type CommandsType { get; }
+
+        protected abstract Guid MainCmdSet { get; }
+
+        protected abstract string ProductCode { get; }
+
+        protected abstract string ProductName { get; }
+
+        protected abstract string MainAssemblyName { get; }
+
+        protected abstract bool ShowNotifications { get; }
+
+        protected abstract string SolutionDirectory { get; }
+
+        protected abstract bool IsSolutionDistributionSupported { get; }
+
+        public object GetService(Type serviceType)
+        {
+            return this.site == null ? null : this.site.GetService(serviceType);
+        }
+
+        int IVsPackage.SetSite(IOleServiceProvider psp)
+        {
+            if (psp == null)
+            {
+                this.site = null;
+                return S_OK;
+            }
+
+            this.site = psp as IServiceProvider;
+            if (this.site == null)
+            {
+                throw new ArgumentException("The package site must also be a System.IServiceProvider.");
+            }
+
+            this.Initialize();
+            return S_OK;
+        }
+
+        int IVsPackage.QueryClose(out int pfCanClose)
+        {
+            pfCanClose = 1;
+            return S_OK;
+        }
+
+        int IVsPackage.Close()
+        {
+            return S_OK;
+        }
+
+        int IVsPackage.GetAutomationObject(string pszPropName, out object ppDisp)
+        {
+            ppDisp = null;
+            return E_NOTIMPL;
+        }
+
+        int IVsPackage.CreateTool(ref Guid rguidPersistenceSlot)
+        {
+            return E_NOTIMPL;
+        }
+
+        int IVsPackage.ResetDefaults(uint grfFlags)
+        {
+            return S_OK;
+        }
+
+        int IVsPackage.GetPropertyPage(ref Guid rguidPage, VSPROPSHEETPAGE[] ppage)
+        {
+            return E_NOTIMPL;
+        }
+
+        int IOleCommandTarget.QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
+        {
+            if (pguidCmdGroup != this.MainCmdSet)
+            {
+                return UnknownGroup;
+            }
+
+            for (int i = 0; i < cCmds; i++)
+            {
+                string name;
+                if (!this.commands.TryGetValue(prgCmds[i].cmdID, out name))
+                {
+                    return NotSupported;
+                }
+
+                uint flags = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED);
+                prgCmds[i].cmdf = this.commandStateController.GetCommandEnabled(name, this) ? flags : (uint)OLECMDF.OLECMDF_SUPPORTED;
+            }
+
+            return S_OK;
+        }
+
+        int IOleCommandTarget.Exec(ref Guid pguidCmdGroup, uint nCmdID, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
+        {
+            if (pguidCmdGroup != this.MainCmdSet)
+            {
+                return UnknownGroup;
+            }
+
+            if (!this.commands.ContainsKey(nCmdID))
+            {
+                return NotSupported;
+            }
+
+            this.commandExecutor.Execute(nCmdID);
+            return S_OK;
+        }
+
+        protected abstract StreamlinedProjectConfiguration CreateStreamlinedProjectConfiguration();
+
+        protected abstract CommandStateControllerBase CreateCommandStateController();
+
+        protected abstract ICommandExecutor CreateCommandExecutor();
+
+        protected abstract IUpdateCheckLauncher GetUpdateCheckLauncher();
+
+        protected abstract UpgradeAvailabilityMonitor GetUpgradeAvailabilityMonitor();
+
+        private void Initialize()
+        {
+            foreach (var value in Enum.GetValues(this.CommandsType))
+            {
+                this.commands[Convert.ToUInt32(value)] = Enum.GetName(this.CommandsType, value);
+            }
+
+            this.commandStateController = this.CreateCommandStateController();
+            this.commandExecutor = this.CreateCommandExecutor();
+            this.UserSettings = (GeneralUserSettings)Activator.CreateInstance(this.UserSettingsType, true);
+            this.UserSettingOptions = this.UserSettingsType.GetProperties()
+                .Select(p => p.GetCustomAttribute<UserSettingInfoAttribute>())
+                .Where(a => a != null)
+                .OrderBy(a => a.SortOrder)
+                .ToList();
+
+            this.GetUpdateCheckLauncher().CheckForUpdates(this);
+            this.UpgradeMonitor = this.GetUpgradeAvailabilityMonitor();
+            if (this.ShowNotifications)
+            {
+                this.UpgradeMonitor.Start();
+            }
+        }
+    }
+
+    /// <summary>Base of the inner template wizards: every step does nothing unless overridden.</summary>
+    public abstract class WizardBase : IWizard
+    {
+        public virtual void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
+        {
+        }
+
+        public virtual void ProjectFinishedGenerating(Project project)
+        {
+        }
+
+        public virtual void ProjectItemFinishedGenerating(ProjectItem projectItem)
+        {
+        }
+
+        public virtual bool ShouldAddProjectItem(string filePath)
+        {
+            return true;
+        }
+
+        public virtual void BeforeOpeningFile(ProjectItem projectItem)
+        {
+        }
+
+        public virtual void RunFinished()
+        {
+        }
+    }
+
+    /// <summary>Base of a product's entry point template wizards.</summary>
+    public abstract class TemplateWizardBase : WizardBase
+    {
+        protected abstract string ProductCode { get; }
+
+        /// <summary>The template's framework; a missing or malformed value throws.</summary>
+        protected Version GetTargetFramework(Dictionary<string, string> replacementsDictionary)
+        {
+            return new Version(replacementsDictionary["$targetframeworkversion$"]);
+        }
+
+        /// <summary>
+        /// The MVC versions a new project of that framework can target: MVC 5 from .NET 4.5 on, MVC 4 and MVC 3 from .NET 4.0 on
+        /// when their runtimes are registered, newest first.
+        /// </summary>
+        protected List<Telerik.VSX.Web.Helpers.TargetMvcVersion> GetMvcChoices(Version targetFramework)
+        {
+            var choices = new List<Telerik.VSX.Web.Helpers.TargetMvcVersion>();
+            if (targetFramework >= new Version(4, 5))
+            {
+                choices.Add(Telerik.VSX.Web.Helpers.TargetMvcVersion.Mvc5);
+            }
+
+            if (targetFramework >= new Version(4, 0) && !string.IsNullOrEmpty(Telerik.VSX.Web.Helpers.Registry.GetAspNetMVC4RuntimeFolder()))
+            {
+                choices.Add(Telerik.VSX.Web.Helpers.TargetMvcVersion.Mvc4);
+            }
+
+            if (targetFramework >= new Version(4, 0) && !string.IsNullOrEmpty(Telerik.VSX.Web.Helpers.Registry.GetAspNetMVC3RuntimeFolder()))
+            {
+                choices.Add(Telerik.VSX.Web.Helpers.TargetMvcVersion.Mvc3);
+            }
+
+            return choices;
+        }
+    }
+
+    /// <summary>Base of the template wizards whose templates install NuGet packages.</summary>
+    public abstract class NuGetTemplateWizardBase : WizardBase
+    {
+    }
+}

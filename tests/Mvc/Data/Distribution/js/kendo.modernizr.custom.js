@@ -1,0 +1,1 @@
+/* Stand-in distribution script kendo.modernizr.custom.js */

@@ -1,0 +1,1 @@
+/* Stand-in IntelliSense script */
