@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.VisualStudio.OLE.Interop;
@@ -22,18 +21,6 @@ namespace MvcExtensionExample
 
         public static int Main()
         {
-            if (Type.GetType("Mono.Runtime") != null && Environment.GetEnvironmentVariable("MONO_IOMAP") == null)
-            {
-                // The extension's own code builds Windows paths (..\..\styles); Mono maps them only with MONO_IOMAP set at its start.
-                var start = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\"") { UseShellExecute = false };
-                start.EnvironmentVariables["MONO_IOMAP"] = "all";
-                using (var process = Process.Start(start))
-                {
-                    process.WaitForExit();
-                    return process.ExitCode;
-                }
-            }
-
             string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MvcData");
             string work = Path.Combine(Path.GetTempPath(), "MvcExtensionExample-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             string projectFolder = Path.Combine(work, "MvcApp");
@@ -49,7 +36,7 @@ namespace MvcExtensionExample
             var commands = (IOleCommandTarget)package;
 
             Environment.SetEnvironmentVariable(InstallFoldersVariable, olderDistribution);
-            Execute(commands, CommandIds.CommandName.ConvertProject, projectFolder, "Convert to a Telerik UI for ASP.NET MVC application (distribution 2015.1.224)");
+            Execute(commands, CommandIds.CommandName.ConvertProject, projectFolder, "Convert to the distribution 2015.1.224");
 
             WizardForm.UserChoices["SkinName"] = "silver";
             Execute(commands, CommandIds.CommandName.ConfigureProject, projectFolder, "Configure with the silver skin");

@@ -14,16 +14,25 @@ namespace DeveloperTools.Tests.Mvc
     [Collection("MvcExtension")]
     public class HostTests
     {
+        private const uint Supported = 1; // OLECMDF_SUPPORTED
         private const uint Enabled = 2; // OLECMDF_ENABLED
         private const int NotSupported = unchecked((int)0x80040100); // OLECMDERR_E_NOTSUPPORTED
 
         [Fact]
         public void PackageLoad_RegistersTheCommandsEnabledOnlyForASupportedSelectedProject()
         {
+            const string LastUpdateCheck = "KENDOUIMVCLastOnlineUpdateCheck";
+            var settings = new Telerik.KendoUI.Mvc.VSX.UserSettings.UserSettings();
+            settings.SetValue(LastUpdateCheck, DateTime.MinValue);
             using (var session = new HostSession())
             {
-                var ids = Enum.GetValues(typeof(CommandIds.CommandName)).Cast<uint>().OrderBy(x => x);
-                Assert.Equal(ids, session.Package.RegisteredCommandIds.OrderBy(x => x));
+                foreach (CommandIds.CommandName id in Enum.GetValues(typeof(CommandIds.CommandName)))
+                {
+                    Assert.Equal(Supported, session.QueryStatus(id) & Supported);
+                }
+
+                Assert.Equal(new[] { "KendoUIMvcShouldCheckForOnlineUpdates", "KendoUIMvcShouldUseInternalBuilds" }, session.Package.UserSettingOptions.Select(o => o.SettingId));
+                Assert.NotEqual(DateTime.MinValue, settings.GetValue(LastUpdateCheck, DateTime.MinValue));
                 Assert.Equal(Enabled, session.QueryStatus(CommandIds.CommandName.ConvertProject) & Enabled);
 
                 session.VisualStudio.Select();

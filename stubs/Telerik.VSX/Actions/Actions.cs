@@ -247,7 +247,6 @@ namespace Telerik.VSX.Web.WebConfigMerger
         protected virtual void InitializeMergers()
         {
             this.AddMerger("/configuration/system.web/pages/namespaces", new MergerDefinition<GenericNodeMerger>());
-            this.AddMerger("/configuration/system.web/compilation/assemblies", new MergerDefinition<GenericNodeMerger>());
         }
 
         protected void AddMerger(string nodePath, IMergerDefinition definition)

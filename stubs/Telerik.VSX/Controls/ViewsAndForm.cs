@@ -35,10 +35,6 @@ namespace Telerik.VSX.Web.Controls.UI
 
         public event EventHandler SelectedViewEngineChanged;
 
-        public bool Visible { get; private set; }
-
-        public IList<ViewEngine> ViewEngines { get; private set; }
-
         public bool ShouldCreateMasterPage
         {
             get { return this.shouldCreateMasterPage; }
@@ -53,12 +49,10 @@ namespace Telerik.VSX.Web.Controls.UI
 
         public void SetVisible(bool visible)
         {
-            this.Visible = visible;
         }
 
         public void SetViewEngines(IList<ViewEngine> viewEngines)
         {
-            this.ViewEngines = viewEngines;
         }
 
         public void SetShouldShowViewEngineChoice(bool show)
@@ -128,13 +122,9 @@ namespace Telerik.VSX.WizardEngine.UI
 
         public string Title { get; private set; }
 
-        public System.Drawing.Image Icon { get; private set; }
-
-        public System.Drawing.Image Background { get; private set; }
-
         public static WizardForm Create(string title, System.Drawing.Image icon, System.Drawing.Image background)
         {
-            return new WizardForm { Title = title, Icon = icon, Background = background };
+            return new WizardForm { Title = title };
         }
     }
 }

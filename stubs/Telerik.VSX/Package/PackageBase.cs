@@ -110,10 +110,7 @@ namespace Telerik.VSX.Helpers
         {
             this.productInfo = productInfo;
             this.settings = settings;
-            this.LatestInstalled = latestInstalled;
         }
-
-        public Version LatestInstalled { get; private set; }
 
         public void CheckForUpdate()
         {
@@ -230,15 +227,8 @@ namespace Telerik.VSX.VSPackage
         private CommandStateControllerBase commandStateController;
         private ICommandExecutor commandExecutor;
 
-        public IList<uint> RegisteredCommandIds
-        {
-            get { return this.commands.Keys.ToList(); }
-        }
-
         /// <summary>The options page's entries: the settings of UserSettingsType that carry a UserSettingInfo.</summary>
         public IList<UserSettingInfoAttribute> UserSettingOptions { get; private set; }
-
-        public GeneralUserSettings UserSettings { get; private set; }
 
         public UpgradeAvailabilityMonitor UpgradeMonitor { get; private set; }
 
@@ -372,7 +362,6 @@ namespace Telerik.VSX.VSPackage
 
             this.commandStateController = this.CreateCommandStateController();
             this.commandExecutor = this.CreateCommandExecutor();
-            this.UserSettings = (GeneralUserSettings)Activator.CreateInstance(this.UserSettingsType, true);
             this.UserSettingOptions = this.UserSettingsType.GetProperties()
                 .Select(p => p.GetCustomAttribute<UserSettingInfoAttribute>())
                 .Where(a => a != null)

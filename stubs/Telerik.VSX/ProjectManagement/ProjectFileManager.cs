@@ -287,8 +287,7 @@ namespace Telerik.VSX.WizardEngine.Helpers
             return new MainLogData
             {
                 Succeeded = this.items.Count(i => i.LogItemType == LogItemType.Success),
-                Warnings = this.items.Count(i => i.LogItemType == LogItemType.Warning),
-                Errors = this.items.Count(i => i.LogItemType == LogItemType.Error)
+                Warnings = this.items.Count(i => i.LogItemType == LogItemType.Warning)
             };
         }
 
@@ -306,8 +305,6 @@ namespace Telerik.VSX.WizardEngine.Helpers
             public int Succeeded { get; set; }
 
             public int Warnings { get; set; }
-
-            public int Errors { get; set; }
         }
     }
 }

@@ -42,8 +42,6 @@ namespace Telerik.VSX.WizardEngine.Configuration
             {
                 case "bool":
                     return bool.Parse(value);
-                case "int":
-                    return int.Parse(value);
                 default:
                     return value;
             }

@@ -18,18 +18,9 @@ namespace Telerik.VSX.UserSettings
         public UserSettingInfoAttribute(string settingId, string text, string groupName, bool defaultValue)
         {
             this.SettingId = settingId;
-            this.Text = text;
-            this.GroupName = groupName;
-            this.DefaultValue = defaultValue;
         }
 
         public string SettingId { get; private set; }
-
-        public string Text { get; private set; }
-
-        public string GroupName { get; private set; }
-
-        public bool DefaultValue { get; private set; }
 
         public int SortOrder { get; set; }
 
@@ -72,8 +63,6 @@ namespace Telerik.VSX.Helpers
 {
     public interface IProductVersionInfo
     {
-        string ProductName { get; }
-
         string ProductCode { get; }
     }
 
@@ -81,16 +70,10 @@ namespace Telerik.VSX.Helpers
     {
         public ProductInfo(string productName, string productCode, System.Drawing.Image icon)
         {
-            this.ProductName = productName;
             this.ProductCode = productCode;
-            this.Icon = icon;
         }
 
-        public string ProductName { get; private set; }
-
         public string ProductCode { get; private set; }
-
-        public System.Drawing.Image Icon { get; private set; }
 
         public virtual string SolutionDirectory
         {
