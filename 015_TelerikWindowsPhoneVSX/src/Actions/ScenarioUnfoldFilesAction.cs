@@ -82,6 +82,29 @@ namespace Telerik.WindowsPhone.VSX.Actions
         }
 
         /// <summary>
+        /// A selected file stands for its containing folder; with no selected project item the
+        /// project folder is used.
+        /// </summary>
+        string GetSelectedFolder(WizardContext wizardContext)
+        {
+            var selectedItems = wizardContext.DTE.SelectedItems;
+            var selectedItem = selectedItems.Count > 0 ? selectedItems.Item(1) : null;
+            if (selectedItem != null && selectedItem.ProjectItem != null)
+            {
+                // FileNames is 1-based in the DTE automation model.
+                var selectedFolderPath = selectedItem.ProjectItem.FileNames[1];
+                if (File.Exists(selectedFolderPath))
+                {
+                    selectedFolderPath = Path.GetDirectoryName(selectedFolderPath);
+                }
+
+                return selectedFolderPath;
+            }
+
+            return wizardContext.Project.ProjectFolderPath;
+        }
+
+        /// <summary>
         /// This assumes the selected folder lies inside the project folder. The prefix is cut by
         /// length without comparing text, so a path that does not start with the project path
         /// yields wrong text or throws.

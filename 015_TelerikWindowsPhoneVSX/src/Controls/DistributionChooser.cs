@@ -1,6 +1,5 @@
 using System;
 using Telerik.VSX.Controls.Models;
-using Telerik.VSX.Controls.UI;
 using Telerik.VSX.DistributionListing.DistributionDiscovery;
 using Telerik.VSX.Internal;
 using Telerik.VSX.WizardEngine;

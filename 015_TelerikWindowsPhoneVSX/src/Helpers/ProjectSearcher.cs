@@ -8,6 +8,24 @@ namespace Telerik.WindowsPhone.VSX.Helpers
     /// </summary>
     internal class ProjectSearcher : Telerik.VSX.ProjectListing.ProjectSearcher
     {
+        public ProjectSearcher(EnvDTE.Solution solution)
+            : base(solution)
+        {
+        }
+
+        /// <summary>
+        /// Whether the solution has a phone project of that target framework that uses the suite.
+        /// </summary>
+        public bool CheckIfProjectsExist(System.Version targetFramework)
+        {
+            return this.GetTelerikEnabledProjects().Exists(p => p.TargetFramework == targetFramework);
+        }
+
+        protected override IProjectWrapUIComponents GetProjectWrap(EnvDTE.Project project)
+        {
+            return ProjectWrapFactory.Instance.GetForProject(project);
+        }
+
         protected override ProjectAssemblyReferenceBase GetMainAssemblyReference(IProjectWrapUIComponents projectWrap)
         {
             return projectWrap.GetAssemblyReference("Telerik.Windows.Core");

@@ -3,7 +3,6 @@ namespace Telerik.WindowsPhone.VSX.Helpers
     using System;
     using System.Runtime.Versioning;
     using Telerik.VSX;
-    using Telerik.VSX.Framework.VisualStudio;
     using Telerik.VSX.Internal;
     using Telerik.VSX.Internal.Helpers;
     using Telerik.VSX.Internal.ProjectManagement;

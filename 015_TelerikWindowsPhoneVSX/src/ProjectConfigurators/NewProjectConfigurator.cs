@@ -31,6 +31,11 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             return targetFramework;
         }
 
+        protected override Telerik.VSX.Internal.ProjectManagement.IProjectWrap GetProjectWrap(EnvDTE.Project project)
+        {
+            return ProjectWrapFactory.Instance.GetForProject(project);
+        }
+
         protected override ProjectConfigurator GetProjectConfigurator()
         {
             // No project exists yet for a new project, so the context is created with a null

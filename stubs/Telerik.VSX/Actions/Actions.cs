@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Telerik.VSX.Internal;
 using Telerik.VSX.Internal.ProjectManagement;
+using Telerik.VSX.ProjectConfiguration;
 using Telerik.VSX.WizardEngine;
 using Telerik.WizardFramework;
 
@@ -101,6 +102,71 @@ namespace Telerik.VSX.Actions
     /// </summary>
     public abstract class AdvancedUpdateReferencesAction : UpdateReferencesAction
     {
+        public const string ShouldAddDistributionToSolutionKey = "ShouldAddDistributionToSolution";
+
+        /// <summary>
+        /// Updates the main reference, then the project's other references to assemblies of the old distribution folder that the new one
+        /// holds, then hands them on (HandleInProjectReferences). The references are kept in the solution's copy of the distribution when
+        /// ShouldAddDistributionToSolution is set or when the old main reference lay in the solution's product folder.
+        /// </summary>
+        public override void Execute(WizardContext wizardContext, IPropertyDataDictionary arguments, IProjectWrap projectWrap)
+        {
+            var old = projectWrap.GetAssemblyReference(this.MainAssemblyShortName);
+            string oldFolder = old == null || string.IsNullOrEmpty(old.Path) ? null : Path.GetDirectoryName(PathHelper.Normalize(old.Path));
+            base.Execute(wizardContext, arguments, projectWrap);
+            var main = projectWrap.GetAssemblyReference(this.MainAssemblyShortName);
+            if (main == null || string.IsNullOrEmpty(main.Path))
+            {
+                return;
+            }
+
+            string folder = Path.GetDirectoryName(PathHelper.Normalize(main.Path));
+            var assemblyReferences = new List<string> { PathHelper.Normalize(main.Path) };
+            var projectReferences = ((VSLangProj.VSProject)projectWrap.DteProject.Object).References;
+            foreach (var reference in projectReferences.Cast<VSLangProj.Reference>().ToList())
+            {
+                string path = PathHelper.Normalize(reference.Path);
+                string updated = string.IsNullOrEmpty(path) ? null : Path.Combine(folder, Path.GetFileName(path));
+                if (oldFolder == null || reference.Name == main.Name || !string.Equals(Path.GetDirectoryName(path), oldFolder, StringComparison.OrdinalIgnoreCase) || !File.Exists(updated))
+                {
+                    continue;
+                }
+
+                if (!string.Equals(path, updated, StringComparison.OrdinalIgnoreCase))
+                {
+                    reference.Remove();
+                    projectReferences.Add(updated);
+                }
+
+                assemblyReferences.Add(updated);
+            }
+
+            string solutionFolder = this.GetSolutionDistributionFolder(wizardContext, arguments, oldFolder, main.Version);
+            this.HandleInProjectReferences(new InProjectReferenceManager(projectWrap, folder, solutionFolder), assemblyReferences);
+        }
+
+        protected virtual void HandleInProjectReferences(InProjectReferenceManager inprojectReferenceManager, IList<string> assemblyReferences)
+        {
+            inprojectReferenceManager.UpdateReferences(assemblyReferences);
+        }
+
+        /// <summary>&lt;solution folder&gt;\&lt;product folder&gt;\&lt;version&gt; when the references are to be kept in the solution, else null.</summary>
+        private string GetSolutionDistributionFolder(WizardContext wizardContext, IPropertyDataDictionary arguments, string oldFolder, string version)
+        {
+            var context = wizardContext as Telerik.VSX.WizardFramework.WizardContextUIComponentsBase;
+            string solutionDirectory = wizardContext.GetSolutionDirectory();
+            if (context == null || solutionDirectory == null)
+            {
+                return null;
+            }
+
+            string productFolder = Path.Combine(solutionDirectory, context.ProductInfo.SolutionDirectory);
+            PropertyData shouldAdd;
+            bool add = arguments.TryGetValue(ShouldAddDistributionToSolutionKey, out shouldAdd) && shouldAdd.Value != null && bool.Parse(shouldAdd.Value.ToString());
+            bool wasInSolution = oldFolder != null && (oldFolder + Path.DirectorySeparatorChar).StartsWith(productFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+            return add || wasInSolution ? Path.Combine(productFolder, version) : null;
+        }
+
         protected override string GetAssemblyPath(string mainAssemblyLoadInformation, ProjectAssemblyReferenceBase existingReference)
         {
             if (existingReference == null)

@@ -175,6 +175,9 @@ namespace Telerik.VSX.Controls.Models
         public IList<DistributionToken> Distributions { get; set; }
 
         public string SelectedLoadInformation { get; set; }
+
+        /// <summary>The framework the offered distributions are built for (the product's filter may read it).</summary>
+        public Version TargetFramework { get; set; }
     }
 
     public class ProjectListerModel : IWizardControlModel
@@ -348,12 +351,31 @@ namespace Telerik.VSX.Controls
         }
     }
 
-    /// <summary>Lists the installed distributions the product's searcher and filter leave; the newest is preselected.</summary>
-    public abstract class DistributionChooser : WizardControl<DistributionChooserModel, IWizardControlUI>
+    /// <summary>
+    /// Lists the installed distributions the product's searcher and filter leave; its list (the view) selects the preselected one,
+    /// else the newest, whenever it is shown with nothing selected.
+    /// </summary>
+    public abstract class DistributionChooser : WizardControl<DistributionChooserModel, IWizardControlUI>, ISyncInitiator
     {
+        private DistributionSearcher distributionSearcher;
+        private CompositeFilter distributionFilter;
+        private string preselected;
+
         protected DistributionChooser(FieldInfo fieldInfo)
             : base(fieldInfo)
         {
+        }
+
+        public event EventHandler SyncNeeded;
+
+        protected DistributionSearcher DistributionSearcher
+        {
+            get { return this.distributionSearcher ?? (this.distributionSearcher = this.CreateDistributionSearcher()); }
+        }
+
+        protected CompositeFilter DistributionFilter
+        {
+            get { return this.distributionFilter ?? (this.distributionFilter = this.CreateDistributionFilter()); }
         }
 
         public override object GetPropertyValue(string propertyName)
@@ -379,14 +401,37 @@ namespace Telerik.VSX.Controls
             return new DistributionChooserModel();
         }
 
+        /// <summary>The target framework is the project's, or the wizard's for a project not yet created.</summary>
         protected override void InitModel(IPropertyDataDictionary allPropertyValues, WizardContext context)
         {
-            var distributions = this.CreateDistributionSearcher().GetDistributions();
-            this.CreateDistributionFilter().ApplyTo(distributions);
-            this.Model.Distributions = distributions;
+            this.Model.TargetFramework = context.Project != null ? context.Project.TargetFramework : context.GetTargetFramework();
+            this.Model.Distributions = this.DistributionFilter.GetFilteredDistributions(this.DistributionSearcher.GetDistributions());
+            this.preselected = PathHelper.Normalize(this.GetPreselectedValue(allPropertyValues));
+        }
 
-            string preselected = PathHelper.Normalize(this.GetPreselectedValue(allPropertyValues));
-            this.Select(distributions.FirstOrDefault(d => this.GetLoadInformation(d) == preselected) ?? distributions.FirstOrDefault());
+        protected override void InitUI()
+        {
+            if (string.IsNullOrEmpty(this.Model.SelectedLoadInformation))
+            {
+                var distributions = this.Model.Distributions;
+                this.Select(distributions.FirstOrDefault(d => this.GetLoadInformation(d) == this.preselected) ?? distributions.FirstOrDefault());
+            }
+        }
+
+        /// <summary>Hands the chooser's values on to the wizard (the controls that depend on them).</summary>
+        protected void RaiseSyncNeeded()
+        {
+            var handler = this.SyncNeeded;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>The next use of DistributionFilter creates it again (from the model's current values).</summary>
+        protected void ResetDistributionFilter()
+        {
+            this.distributionFilter = null;
         }
 
         protected abstract DistributionSearcher CreateDistributionSearcher();
@@ -418,6 +463,8 @@ namespace Telerik.VSX.Controls
         {
         }
 
+        public const string TargetFrameworkKey = "TargetFramework";
+
         /// <summary>When set, the page is valid only with a project selected.</summary>
         protected bool CausePageValidation { get; set; }
 
@@ -448,9 +495,17 @@ namespace Telerik.VSX.Controls
 
         protected abstract ProjectSearcher CreateProjectSearcher(Solution solution);
 
+        /// <summary>The product's projects; with a "TargetFramework" argument (a version), only those of that target framework.</summary>
         protected virtual List<IProjectWrapUIComponents> GetProjectsList(IPropertyDataDictionary arguments, WizardContext context)
         {
-            return this.CreateProjectSearcher(context.DTE.Solution).GetTelerikEnabledProjects();
+            var projects = this.CreateProjectSearcher(context.DTE.Solution).GetTelerikEnabledProjects();
+            PropertyData targetFramework;
+            if (arguments.TryGetValue(TargetFrameworkKey, out targetFramework) && targetFramework.Value is Version)
+            {
+                projects = projects.Where(p => p.TargetFramework == (Version)targetFramework.Value).ToList();
+            }
+
+            return projects;
         }
 
         private void UpdateValidState()

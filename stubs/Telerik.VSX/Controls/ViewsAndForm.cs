@@ -116,7 +116,7 @@ namespace Telerik.VSX.WizardEngine.UI
     /// The wizard form. Headless, its pages are walked by the project configurator; UserChoices holds what the user picks,
     /// by field name (a skin name, a check box's bool, a distribution version, project names), and is left to the caller to clear.
     /// </summary>
-    public class WizardForm
+    public class WizardForm : Telerik.WizardFramework.UI.IWizardUI
     {
         public static readonly Dictionary<string, object> UserChoices = new Dictionary<string, object>();
 
@@ -126,5 +126,14 @@ namespace Telerik.VSX.WizardEngine.UI
         {
             return new WizardForm { Title = title };
         }
+    }
+}
+
+namespace Telerik.WizardFramework.UI
+{
+    /// <summary>A wizard's window; headless, it only has its title.</summary>
+    public interface IWizardUI
+    {
+        string Title { get; }
     }
 }

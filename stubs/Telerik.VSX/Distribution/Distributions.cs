@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using Telerik.VSX.Internal;
 using Telerik.VSX.Internal.ProjectManagement;
-using Telerik.VSX.IO;
 
 namespace Telerik.VSX.DistributionListing.DistributionDiscovery
 {
@@ -50,6 +49,12 @@ namespace Telerik.VSX.DistributionListing.DistributionDiscovery
         public string FolderPath { get; set; }
 
         public string MainAssemblyPath { get; set; }
+
+        /// <summary>What a chooser hands on to load the distribution: its main assembly's path.</summary>
+        public string GetLoadInformation()
+        {
+            return this.MainAssemblyPath;
+        }
     }
 
     public abstract class DistributionTokenFactory
@@ -176,19 +181,33 @@ namespace Telerik.VSX.DistributionListing.DistributionDiscovery
         }
     }
 
-    public abstract class DistributionFilterBase
+    public interface IDistributionFilter
+    {
+        bool ShouldRemoveItem(IList<DistributionToken> distributions, int itemIndex);
+    }
+
+    public abstract class DistributionFilterBase : IDistributionFilter
     {
         public abstract bool ShouldRemoveItem(IList<DistributionToken> distributions, int itemIndex);
     }
 
+    /// <summary>Applies its filters in order; each removes items from the last to the first.</summary>
     public class CompositeFilter
     {
-        public CompositeFilter()
+        private readonly List<IDistributionFilter> filters = new List<IDistributionFilter>();
+
+        protected virtual List<IDistributionFilter> Filters
         {
-            this.Filters = new List<DistributionFilterBase>();
+            get { return this.filters; }
         }
 
-        public List<DistributionFilterBase> Filters { get; private set; }
+        /// <summary>A filtered copy; the given list stays as it is.</summary>
+        public IList<DistributionToken> GetFilteredDistributions(IList<DistributionToken> distributions)
+        {
+            var result = distributions.ToList();
+            this.ApplyTo(result);
+            return result;
+        }
 
         public void ApplyTo(IList<DistributionToken> distributions)
         {
@@ -210,16 +229,17 @@ namespace Telerik.VSX.DistributionListing.DistributionDiscovery
     {
         public DistinctAssemblyWrapFilterer()
         {
-            this.Filters.Add(new DistinctFilter());
+            this.Filters.Add(new DistinctDistributionFilter());
         }
+    }
 
-        private class DistinctFilter : DistributionFilterBase
+    /// <summary>Removes a distribution that an earlier one repeats (same main assembly file).</summary>
+    public class DistinctDistributionFilter : DistributionFilterBase
+    {
+        public override bool ShouldRemoveItem(IList<DistributionToken> distributions, int itemIndex)
         {
-            public override bool ShouldRemoveItem(IList<DistributionToken> distributions, int itemIndex)
-            {
-                var token = distributions[itemIndex];
-                return distributions.Take(itemIndex).Any(t => string.Equals(Path.GetFullPath(t.MainAssemblyPath), Path.GetFullPath(token.MainAssemblyPath), StringComparison.OrdinalIgnoreCase));
-            }
+            var token = distributions[itemIndex];
+            return distributions.Take(itemIndex).Any(t => string.Equals(Path.GetFullPath(t.MainAssemblyPath), Path.GetFullPath(token.MainAssemblyPath), StringComparison.OrdinalIgnoreCase));
         }
     }
 

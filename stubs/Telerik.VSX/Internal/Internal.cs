@@ -148,7 +148,31 @@ namespace Telerik.VSX.Internal
 
 namespace Telerik.VSX.IO
 {
+    /// <summary>
+    /// The stand-in's settings of the host machine (its registry, its installation keys): each is the environment variable of that
+    /// name, compared without case.
+    /// </summary>
+    internal static class StandInSettings
+    {
+        internal static string Read(string variableName)
+        {
+            foreach (DictionaryEntry variable in Environment.GetEnvironmentVariables())
+            {
+                if (string.Equals((string)variable.Key, variableName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return (string)variable.Value;
+                }
+            }
+
+            return null;
+        }
+    }
+}
+
+namespace Telerik.VSX.DistributionListing.DistributionDiscovery
+{
     using Telerik.VSX.Internal;
+    using Telerik.VSX.IO;
 
     /// <summary>
     /// Stand-in for the installation keys in the Windows registry: the key value is read from the environment variable
@@ -160,7 +184,7 @@ namespace Telerik.VSX.IO
 
         public static IList<string> GetInstallFolders(string productInstallationKeyName)
         {
-            var value = RegistryValue(VariablePrefix + productInstallationKeyName);
+            var value = StandInSettings.Read(VariablePrefix + productInstallationKeyName);
             if (string.IsNullOrEmpty(value))
             {
                 return new List<string>();
@@ -170,19 +194,6 @@ namespace Telerik.VSX.IO
                 .Select(PathHelper.Normalize)
                 .Where(Directory.Exists)
                 .ToList();
-        }
-
-        internal static string RegistryValue(string name)
-        {
-            foreach (DictionaryEntry variable in Environment.GetEnvironmentVariables())
-            {
-                if (string.Equals((string)variable.Key, name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return (string)variable.Value;
-                }
-            }
-
-            return null;
         }
     }
 }

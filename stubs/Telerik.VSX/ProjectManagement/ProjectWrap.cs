@@ -27,6 +27,8 @@ namespace Telerik.VSX.Internal.ProjectManagement
 
         bool IsSupportedProject { get; }
 
+        Version TargetFramework { get; }
+
         ProjectAssemblyReferenceBase GetAssemblyReference(string assemblyName);
 
         ProjectAssemblyReferenceBase GetMainAssemblyReference();
@@ -41,7 +43,7 @@ namespace Telerik.VSX.Internal.ProjectManagement
         Version DistributionTargetFramework { get; }
     }
 
-    public abstract class ProjectWrapUIComponentsBase : IProjectWrapUIComponents
+    public abstract class ProjectWrapUIComponentsBase : Telerik.VSX.ProjectManagement.ProjectWrapBase, IProjectWrapUIComponents
     {
         protected ProjectWrapUIComponentsBase(Project dteProject)
         {
@@ -61,6 +63,16 @@ namespace Telerik.VSX.Internal.ProjectManagement
         }
 
         public abstract bool IsSupportedProject { get; }
+
+        /// <summary>The version of the project's target framework moniker (e.g. 4.5 for ".NETFramework,Version=v4.5"), else the empty version.</summary>
+        public virtual Version TargetFramework
+        {
+            get
+            {
+                var moniker = GetProjectProperty(this.DteProject, "TargetFrameworkMoniker") as string;
+                return string.IsNullOrEmpty(moniker) ? TargetFrameworkConstants.EmptyTargetFrameworkVersion : new System.Runtime.Versioning.FrameworkName(moniker).Version;
+            }
+        }
 
         public abstract string TelerikControlsAssemblyName { get; }
 

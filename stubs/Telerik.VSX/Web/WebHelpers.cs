@@ -12,12 +12,31 @@ namespace Telerik.VSX
     public class ConfigurationConstants
     {
     }
+
+    public class GlobalConstants
+    {
+    }
 }
 
 namespace Telerik.VSX.Web
 {
     public class GlobalConstants
     {
+    }
+}
+
+namespace Telerik.VSX.Internal
+{
+    /// <summary>The target frameworks the products name: .NET versions, and Silverlight for Windows Phone by phone OS version.</summary>
+    public static class TargetFrameworkConstants
+    {
+        public static readonly Version EmptyTargetFrameworkVersion = new Version();
+        public static readonly Version Net20Version = new Version(2, 0);
+        public static readonly Version Net35Version = new Version(3, 5);
+        public static readonly Version Net40Version = new Version(4, 0);
+        public static readonly Version SilverlightForWindowsPhone70 = new Version(7, 0);
+        public static readonly Version SilverlightForWindowsPhone71 = new Version(7, 1);
+        public static readonly Version SilverlightForWindowsPhone80 = new Version(8, 0);
     }
 }
 
@@ -38,14 +57,6 @@ namespace Telerik.VSX.Web.Helpers
         Razor,
         Aspx,
         Both
-    }
-
-    public static class TargetFrameworkConstants
-    {
-        public static readonly Version EmptyTargetFrameworkVersion = new Version();
-        public static readonly Version Net20Version = new Version(2, 0);
-        public static readonly Version Net35Version = new Version(3, 5);
-        public static readonly Version Net40Version = new Version(4, 0);
     }
 
     /// <summary>
@@ -76,7 +87,7 @@ namespace Telerik.VSX.Web.Helpers
 
         private static string Read(string name)
         {
-            return Telerik.VSX.IO.InstallationRegistrySearcher.RegistryValue("TELERIK_VSX_REGISTRY_" + name);
+            return Telerik.VSX.IO.StandInSettings.Read("TELERIK_VSX_REGISTRY_" + name);
         }
     }
 }

@@ -125,12 +125,19 @@ namespace Telerik.VSX
 
         public ProjectManagementFolders ProjectManagementFolders
         {
-            get
-            {
-                // The code base, not the location: a test runner may run a shadow copy of the assembly.
-                string assemblyFile = new Uri(this.GetType().Assembly.CodeBase).LocalPath;
-                return new ProjectManagementFolders(Path.Combine(Path.GetDirectoryName(assemblyFile), "ProjectManagement"));
-            }
+            get { return new ProjectManagementFolders(Path.Combine(this.AssemblyFolder, "ProjectManagement")); }
+        }
+
+        /// <summary>The item scenarios (pages, controls), ControlScenarios beside the product's assembly.</summary>
+        public string ControlScenariosFolderPath
+        {
+            get { return Path.Combine(this.AssemblyFolder, "ControlScenarios"); }
+        }
+
+        private string AssemblyFolder
+        {
+            // The code base, not the location: a test runner may run a shadow copy of the assembly.
+            get { return Path.GetDirectoryName(new Uri(this.GetType().Assembly.CodeBase).LocalPath); }
         }
 
         protected abstract GeneralUserSettings CreateUserSettings();
@@ -198,7 +205,7 @@ namespace Telerik.VSX.WizardEngine
 
 namespace Telerik.VSX.WizardFramework
 {
-    using Telerik.VSX.IO;
+    using Telerik.VSX.DistributionListing.DistributionDiscovery;
     using Telerik.VSX.WizardEngine;
     using Telerik.WizardFramework;
 
