@@ -19,11 +19,15 @@ namespace DeveloperTools.Tests.Mvc
         internal static readonly string NewerDistribution = Path.Combine(Data, "KendoUI", "2015.2.805.545");
 
         private readonly string work = Path.Combine(Path.GetTempPath(), "MvcHostTest-" + Guid.NewGuid().ToString("N"));
+        private readonly string sample;
 
-        public HostSession()
+        /// <param name="sample">The sample project of MvcData to copy (folder and project file name).</param>
+        /// <param name="visualStudioVersion">The version the Visual Studio stand-in reports.</param>
+        public HostSession(string sample = "MvcApp", string visualStudioVersion = "17.0")
         {
+            this.sample = sample;
             Environment.SetEnvironmentVariable(InstallFoldersVariable, OlderDistribution);
-            string source = Path.Combine(Data, "MvcApp");
+            string source = Path.Combine(Data, sample);
             foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
             {
                 string copy = Path.Combine(this.ProjectFolder, file.Substring(source.Length + 1));
@@ -31,8 +35,8 @@ namespace DeveloperTools.Tests.Mvc
                 File.Copy(file, copy);
             }
 
-            this.VisualStudio = new VisualStudio(Path.Combine(this.work, "MvcApp.sln"));
-            this.Project = this.VisualStudio.OpenProject(Path.Combine(this.ProjectFolder, "MvcApp.csproj"));
+            this.VisualStudio = new VisualStudio(Path.Combine(this.work, sample + ".sln"), visualStudioVersion);
+            this.Project = this.VisualStudio.OpenProject(Path.Combine(this.ProjectFolder, sample + ".csproj"));
             this.VisualStudio.Select(this.Project);
             this.Package = new VsPackage();
             ((IVsPackage)this.Package).SetSite(this.VisualStudio);
@@ -44,7 +48,7 @@ namespace DeveloperTools.Tests.Mvc
 
         public VsPackage Package { get; }
 
-        public string ProjectFolder => Path.Combine(this.work, "MvcApp");
+        public string ProjectFolder => Path.Combine(this.work, this.sample);
 
         public int Exec(CommandIds.CommandName command) => this.Exec((uint)command);
 

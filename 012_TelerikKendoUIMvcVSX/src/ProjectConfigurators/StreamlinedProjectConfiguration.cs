@@ -2,6 +2,7 @@ using System;
 
 using EnvDTE;
 using Telerik.KendoUI.Mvc.VSX.Helpers;
+using Telerik.VSX.Internal.ProjectManagement;
 using Telerik.VSX.ProjectConfiguration;
 using Telerik.VSX.Web.Helpers;
 using Telerik.VSX.WizardEngine.Helpers;
@@ -110,6 +111,11 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
 
             return webInstalled;
         }      
+
+        public override IProjectWrap GetSelectedProjectWrap()
+        {
+            return ProjectWrapFactory.Instance.GetForFirstSelectedProject(this.serviceProvider);
+        }
 
         /// <summary>
         /// Gets the type selector for the current project.

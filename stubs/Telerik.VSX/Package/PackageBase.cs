@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 using EnvDTE;
 using Microsoft.VisualStudio.OLE.Interop;
 using IServiceProvider = System.IServiceProvider;
@@ -28,10 +27,15 @@ namespace Telerik.VSX.CommandStateResolving
         void Execute(uint commandId);
     }
 
-    /// <summary>A Create… command is always enabled; the others need a selected web application project.</summary>
+    /// <summary>
+    /// A Create… command is always enabled. The others ask the product's configuration for its wrap of the selected project: it
+    /// must be one the product supports (the wrap's IsSupportedProject), and a command other than Convert… needs a project that
+    /// uses the product already (it references the product's main assembly).
+    /// </summary>
     public abstract class CommandStateControllerBase
     {
-        private const string WebApplicationProjectTypeGuid = "{349C5851-65DF-11DA-9384-00065B846F21}";
+        /// <summary>The product's configuration, handed on by the package (CreateStreamlinedProjectConfiguration).</summary>
+        public StreamlinedProjectConfiguration Configuration { get; internal set; }
 
         public virtual bool GetCommandEnabled(string commandName, IServiceProvider serviceProvider)
         {
@@ -40,20 +44,13 @@ namespace Telerik.VSX.CommandStateResolving
                 return true;
             }
 
-            var project = SelectedProjectHelper.GetFirstSelectedProject(serviceProvider);
-            return project != null && this.IsSupportedProject(project);
-        }
-
-        protected virtual bool IsSupportedProject(Project project)
-        {
-            string projectFile = PathHelper.Normalize(project.FullName);
-            if (string.IsNullOrEmpty(projectFile) || !File.Exists(projectFile))
+            var project = this.Configuration == null ? null : this.Configuration.GetSelectedProjectWrap();
+            if (project == null || !project.IsSupportedProject)
             {
                 return false;
             }
 
-            var typeGuids = XDocument.Load(projectFile).Descendants().FirstOrDefault(e => e.Name.LocalName == "ProjectTypeGuids");
-            return typeGuids != null && typeGuids.Value.IndexOf(WebApplicationProjectTypeGuid, StringComparison.OrdinalIgnoreCase) >= 0;
+            return commandName.StartsWith("Convert", StringComparison.Ordinal) || project.GetMainAssemblyReference() != null;
         }
     }
 }
@@ -222,6 +219,7 @@ namespace Telerik.VSX.VSPackage
         private const int E_NOTIMPL = unchecked((int)0x80004001);
         private const int UnknownGroup = unchecked((int)0x80040104);
         private const int NotSupported = unchecked((int)0x80040100);
+        private const int Disabled = unchecked((int)0x80040101);
         private readonly Dictionary<uint, string> commands = new Dictionary<uint, string>();
         private IServiceProvider site;
         private CommandStateControllerBase commandStateController;
@@ -334,9 +332,15 @@ namespace Telerik.VSX.VSPackage
                 return UnknownGroup;
             }
 
-            if (!this.commands.ContainsKey(nCmdID))
+            string name;
+            if (!this.commands.TryGetValue(nCmdID, out name))
             {
                 return NotSupported;
+            }
+
+            if (!this.commandStateController.GetCommandEnabled(name, this))
+            {
+                return Disabled;
             }
 
             this.commandExecutor.Execute(nCmdID);
@@ -361,6 +365,7 @@ namespace Telerik.VSX.VSPackage
             }
 
             this.commandStateController = this.CreateCommandStateController();
+            this.commandStateController.Configuration = this.CreateStreamlinedProjectConfiguration();
             this.commandExecutor = this.CreateCommandExecutor();
             this.UserSettingOptions = this.UserSettingsType.GetProperties()
                 .Select(p => p.GetCustomAttribute<UserSettingInfoAttribute>())

@@ -188,6 +188,9 @@ namespace Telerik.VSX.ProjectConfiguration
         }
 
         protected abstract bool CheckConfigurationWizardSupported(IAdvancedWizardContext context);
+
+        /// <summary>The product's wrap of the first project selected in the host, or null; the command state asks it.</summary>
+        public abstract IProjectWrap GetSelectedProjectWrap();
     }
 
     /// <summary>A wizard whose data is collected before the project exists (the new-project templates).</summary>
