@@ -42,7 +42,7 @@ namespace VisualStudioHost
 
         public EnvDTE.ProjectItems ProjectItems => new HostProjectItems(this, string.Empty);
 
-        public EnvDTE.Properties Properties => new HostProperties(new HostProperty("FullPath", this.FolderPath));
+        public EnvDTE.Properties Properties => new HostProperties(this.GetProperties());
 
         public object Object => this.vsProject;
 

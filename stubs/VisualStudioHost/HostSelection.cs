@@ -23,7 +23,7 @@ namespace VisualStudioHost
 
         public EnvDTE.Project Project { get; }
 
-        public EnvDTE.ProjectItem ProjectItem => null;
+        public EnvDTE.ProjectItem ProjectItem { get; }
     }
 
     public partial class HostSourceControl : EnvDTE.SourceControl

@@ -132,7 +132,6 @@ namespace VisualStudioHost
     public partial class HostSelectedItems
     {
         public EnvDTE.DTE DTE { get => throw new NotImplementedException(); }
-        public EnvDTE.SelectedItem Item(object index) => throw new NotImplementedException();
         public bool MultiSelect { get => throw new NotImplementedException(); }
         public EnvDTE.DTE Parent { get => throw new NotImplementedException(); }
         public EnvDTE.SelectionContainer SelectionContainer { get => throw new NotImplementedException(); }
@@ -226,7 +225,6 @@ namespace VisualStudioHost
         public EnvDTE.Debugger Debugger { get => throw new NotImplementedException(); }
         public EnvDTE.vsDisplay DisplayMode { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
         public EnvDTE.Documents Documents { get => throw new NotImplementedException(); }
-        public string Edition { get => throw new NotImplementedException(); }
         public EnvDTE.Events Events { get => throw new NotImplementedException(); }
         public string FileName { get => throw new NotImplementedException(); }
         public EnvDTE.Find Find { get => throw new NotImplementedException(); }
@@ -246,7 +244,6 @@ namespace VisualStudioHost
         public EnvDTE.Window OpenFile(string ViewKind, string FileName) => throw new NotImplementedException();
         public EnvDTE.Properties get_Properties(string Category, string Page) => throw new NotImplementedException();
         public void Quit() => throw new NotImplementedException();
-        public string RegistryRoot { get => throw new NotImplementedException(); }
         public string SatelliteDllPath(string Path, string Name) => throw new NotImplementedException();
         public EnvDTE.StatusBar StatusBar { get => throw new NotImplementedException(); }
         public bool SuppressUI { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }

@@ -59,6 +59,11 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             options.WizardContext.LogService.Reset();
         }
 
+        public override IProjectWrap GetSelectedProjectWrap()
+        {
+            return ProjectWrapFactory.Instance.GetForFirstSelectedProject(this.serviceProvider);
+        }
+
         protected override bool CheckConfigurationWizardSupported(IAdvancedWizardContext context)
         {
             var distributionRedirectionHelper = new DistributionRedirectionHelper(context.Project);

@@ -20,19 +20,28 @@ namespace Telerik.VSX.Internal
             get { return instance; }
         }
 
-        /// <summary>Adds the assembly once; adding it again does nothing.</summary>
+        /// <summary>Adds the assembly once; adding it again does nothing. Two products' wizards may use the resolver at once.</summary>
         public void SafeAddAssembly(Assembly assembly)
         {
-            if (!this.assemblies.Contains(assembly))
+            lock (this.assemblies)
             {
-                this.assemblies.Add(assembly);
+                if (!this.assemblies.Contains(assembly))
+                {
+                    this.assemblies.Add(assembly);
+                }
             }
         }
 
         /// <summary>Takes a full type name, or a short one when it is unique; throws when no added assembly holds it.</summary>
         public Type Resolve(string typeName)
         {
-            foreach (var assembly in this.assemblies)
+            Assembly[] assemblies;
+            lock (this.assemblies)
+            {
+                assemblies = this.assemblies.ToArray();
+            }
+
+            foreach (var assembly in assemblies)
             {
                 var type = assembly.GetType(typeName, false);
                 if (type != null)
@@ -41,7 +50,7 @@ namespace Telerik.VSX.Internal
                 }
             }
 
-            var byShortName = this.assemblies.SelectMany(a => a.GetTypes()).Where(t => t.Name == typeName).ToList();
+            var byShortName = assemblies.SelectMany(a => a.GetTypes()).Where(t => t.Name == typeName).ToList();
             if (byShortName.Count == 1)
             {
                 return byShortName[0];

@@ -128,10 +128,17 @@ namespace Telerik.VSX.Helpers
             var dte = (DTE)serviceProvider.GetService(typeof(DTE));
             dte.ExecuteCommand("File.NewProject", string.Format("/category:\"{0}\" /template:\"{1}\"", projectTypesCategory, projectTemplate));
         }
+
+        /// <summary>Opens the host's Add New Item dialog (for the selected project) on the named category and item template.</summary>
+        public static void SelectItemTemplate(IServiceProvider serviceProvider, string itemTypesCategory, string itemTemplate)
+        {
+            var dte = (DTE)serviceProvider.GetService(typeof(DTE));
+            dte.ExecuteCommand("Project.AddNewItem", string.Format("/category:\"{0}\" /template:\"{1}\"", itemTypesCategory, itemTemplate));
+        }
     }
 }
 
-namespace Telerik.VSX.ProjectManagement
+namespace Telerik.VSX.VSPackage
 {
     /// <summary>
     /// Watches the solution's projects for a reference older than the newest of the distributions it was given; the notice it
