@@ -126,8 +126,13 @@ namespace Telerik.VSX.Actions
             foreach (var reference in projectReferences.Cast<VSLangProj.Reference>().ToList())
             {
                 string path = PathHelper.Normalize(reference.Path);
-                string updated = string.IsNullOrEmpty(path) ? null : Path.Combine(folder, Path.GetFileName(path));
-                if (oldFolder == null || reference.Name == main.Name || !string.Equals(Path.GetDirectoryName(path), oldFolder, StringComparison.OrdinalIgnoreCase) || !File.Exists(updated))
+                if (oldFolder == null || string.IsNullOrEmpty(path) || reference.Name == main.Name || !string.Equals(Path.GetDirectoryName(path), oldFolder, StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+
+                string updated = Path.Combine(folder, Path.GetFileName(path));
+                if (!File.Exists(updated))
                 {
                     continue;
                 }

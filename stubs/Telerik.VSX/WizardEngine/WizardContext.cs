@@ -86,7 +86,7 @@ namespace Telerik.VSX
 {
     using Telerik.VSX.UserSettings;
 
-    /// <summary>The scenario folders, below ProjectManagement beside the product's assembly.</summary>
+    /// <summary>The scenario folders, below ProjectManagement in the product's data folder.</summary>
     public class ProjectManagementFolders
     {
         public ProjectManagementFolders(string baseFolder)
@@ -125,19 +125,26 @@ namespace Telerik.VSX
 
         public ProjectManagementFolders ProjectManagementFolders
         {
-            get { return new ProjectManagementFolders(Path.Combine(this.AssemblyFolder, "ProjectManagement")); }
+            get { return new ProjectManagementFolders(Path.Combine(this.DataFolder, "ProjectManagement")); }
         }
 
-        /// <summary>The item scenarios (pages, controls), ControlScenarios beside the product's assembly.</summary>
+        /// <summary>The item scenarios (pages, controls), in the product's data folder.</summary>
         public string ControlScenariosFolderPath
         {
-            get { return Path.Combine(this.AssemblyFolder, "ControlScenarios"); }
+            get { return Path.Combine(this.DataFolder, "ControlScenarios"); }
         }
 
-        private string AssemblyFolder
+        /// <summary>
+        /// The product's data: the folder named after its assembly, beside it (so that two products' data can share an output folder).
+        /// </summary>
+        private string DataFolder
         {
-            // The code base, not the location: a test runner may run a shadow copy of the assembly.
-            get { return Path.GetDirectoryName(new Uri(this.GetType().Assembly.CodeBase).LocalPath); }
+            get
+            {
+                // The code base, not the location: a test runner may run a shadow copy of the assembly.
+                var assembly = this.GetType().Assembly;
+                return Path.Combine(Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath), assembly.GetName().Name);
+            }
         }
 
         protected abstract GeneralUserSettings CreateUserSettings();
