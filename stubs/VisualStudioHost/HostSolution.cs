@@ -1,10 +1,11 @@
-// Stand-in for Visual Studio's open solution (EnvDTE.Solution) and its project list (EnvDTE.Projects): the projects the host opened.
+// Stand-in for Visual Studio's open solution (EnvDTE.Solution, EnvDTE80.Solution2) and its project list (EnvDTE.Projects): the projects the host
+// opened or created from a template (HostTemplates.cs).
 using System.Collections;
 using System.Collections.Generic;
 
 namespace VisualStudioHost
 {
-    public partial class HostSolution : EnvDTE.Solution
+    public partial class HostSolution : EnvDTE.Solution, EnvDTE80.Solution2
     {
         private readonly VisualStudio dte;
 

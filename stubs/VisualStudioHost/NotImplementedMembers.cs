@@ -155,7 +155,7 @@ namespace VisualStudioHost
     public partial class HostSolution
     {
         public EnvDTE.Project AddFromFile(string FileName, bool Exclusive) => throw new NotImplementedException();
-        public EnvDTE.Project AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive) => throw new NotImplementedException();
+        public EnvDTE.Project AddSolutionFolder(string Name) => throw new NotImplementedException();
         public EnvDTE.AddIns AddIns { get => throw new NotImplementedException(); }
         public void Close(bool SaveFirst) => throw new NotImplementedException();
         public int Count { get => throw new NotImplementedException(); }
@@ -167,6 +167,7 @@ namespace VisualStudioHost
         public string FileName { get => throw new NotImplementedException(); }
         public EnvDTE.ProjectItem FindProjectItem(string FileName) => throw new NotImplementedException();
         public System.Collections.IEnumerator GetEnumerator() => throw new NotImplementedException();
+        public string GetProjectItemTemplate(string TemplateName, string Language) => throw new NotImplementedException();
         public EnvDTE.Globals Globals { get => throw new NotImplementedException(); }
         public bool IsDirty { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
         public bool IsOpen { get => throw new NotImplementedException(); }

@@ -20,6 +20,7 @@ namespace VisualStudioHost
         public VisualStudio(string solutionFullName, string version = "17.0")
         {
             this.Version = version;
+            this.NewProjectDialog = new HostNewProjectDialog(this);
             this.solution = new HostSolution(this, System.IO.Path.GetFullPath(solutionFullName));
             this.Shell = new HostShell(this);
             this.SourceControl = new HostSourceControl();
@@ -40,7 +41,25 @@ namespace VisualStudioHost
 
         public HostShell Shell { get; }
 
-        public string Version { get; }
+        /// <summary>
+        /// The version Visual Studio reports (10.0 is 2010, 11.0 2012, 12.0 2013, 14.0 2015, 17.0 2022).
+        /// </summary>
+        public string Version { get; set; }
+
+        /// <summary>
+        /// Where the installed project templates are: each folder holding a .vstemplate file, at any depth below these folders.
+        /// </summary>
+        public List<string> ProjectTemplateFolders { get; } = new List<string>();
+
+        /// <summary>
+        /// The framework chosen in the New Project dialog, the template's $targetframeworkversion$.
+        /// </summary>
+        public string TargetFrameworkVersion { get; set; } = "4.5";
+
+        /// <summary>
+        /// The New Project dialog: what its user enters (project name and location) is set here by the caller.
+        /// </summary>
+        public HostNewProjectDialog NewProjectDialog { get; }
 
         public EnvDTE.Solution Solution => this.solution;
 
@@ -61,9 +80,16 @@ namespace VisualStudioHost
             ((HostSelectedItems)this.SelectedItems).Items = projects.Select(x => new HostSelectedItem(x)).ToList();
         }
 
+        /// <summary>
+        /// Records the command; File.NewProject opens the New Project dialog on the template its arguments name.
+        /// </summary>
         public void ExecuteCommand(string CommandName, string CommandArgs = "")
         {
             this.ExecutedCommands.Add(new KeyValuePair<string, string>(CommandName, CommandArgs));
+            if (CommandName == "File.NewProject")
+            {
+                this.NewProjectDialog.Show(CommandArgs);
+            }
         }
 
         private void AddService(Type serviceType, object service)
