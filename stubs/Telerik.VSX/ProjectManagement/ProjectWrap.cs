@@ -8,6 +8,7 @@ using System.Xml.Linq;
 using EnvDTE;
 using VSLangProj;
 using Telerik.VSX.Internal;
+using Telerik.VSX.ProjectManagement;
 
 namespace Telerik.VSX.Internal.ProjectManagement
 {
@@ -43,7 +44,7 @@ namespace Telerik.VSX.Internal.ProjectManagement
         Version DistributionTargetFramework { get; }
     }
 
-    public abstract class ProjectWrapUIComponentsBase : Telerik.VSX.ProjectManagement.ProjectWrapBase, IProjectWrapUIComponents
+    public abstract class ProjectWrapUIComponentsBase : ProjectWrapBase, IProjectWrapUIComponents
     {
         protected ProjectWrapUIComponentsBase(Project dteProject)
         {
@@ -205,29 +206,6 @@ namespace Telerik.VSX.Internal.ProjectManagement
         {
             var project = SelectedProjectHelper.GetFirstSelectedProject(serviceProvider);
             return project == null ? default(T) : this.GetForProject(project);
-        }
-    }
-
-    public static class SelectedProjectHelper
-    {
-        public static Project GetFirstSelectedProject(IServiceProvider serviceProvider)
-        {
-            var dte = (DTE)serviceProvider.GetService(typeof(DTE));
-            if (dte == null || dte.SelectedItems == null)
-            {
-                return null;
-            }
-
-            foreach (SelectedItem item in dte.SelectedItems)
-            {
-                var project = item.Project ?? (item.ProjectItem == null ? null : item.ProjectItem.ContainingProject);
-                if (project != null)
-                {
-                    return project;
-                }
-            }
-
-            return null;
         }
     }
 }
