@@ -24,6 +24,11 @@ namespace Telerik.KendoUI.Mvc.VSPackage
             return currentProject;
         }
 
+        public override void ProjectFinishedGenerating(Project project)
+        {
+            NuGetTemplateWizard.project = project;
+        }
+
         public override void RunFinished()
         {
         }

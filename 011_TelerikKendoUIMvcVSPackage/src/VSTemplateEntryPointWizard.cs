@@ -44,6 +44,30 @@ namespace Telerik.KendoUI.Mvc.VSPackage
         {
         }
 
+        /// <summary>
+        /// Unfolds the chosen inner template into the destination, for the template's framework; the inner template's wizard keeps
+        /// the generated project, which then gets the collected data. Solution-opened handling is turned back on in any case.
+        /// </summary>
+        public override void RunFinished()
+        {
+            try
+            {
+                var solution = (Solution2)this.dte.Solution;
+                string templatePath = solution.GetProjectTemplate(this.projectTemplateName, this.language.ToString());
+                solution.AddFromTemplate(string.Format("{0}||$targetframeworkversion$={1}", templatePath, this.targetFramework), this.destination, this.projectName, false);
+
+                Project project = this.GetProject();
+                if (project != null)
+                {
+                    this.projectConfigurator.ConfigureProject(project);
+                }
+            }
+            finally
+            {
+                SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+            }
+        }
+
         public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
             var prerequisitesHelper = new PrerequisitesHelper(false);

@@ -45,6 +45,31 @@ namespace Telerik.KendoUI.Mvc.VSPackage
         }
 
         /// <summary>
+        /// Unfolds the MVC 4 template chosen for the IDE version into the destination, for the template's framework; its NuGet
+        /// template wizard keeps the generated project, which then gets the collected data. Solution-opened handling is turned back
+        /// on in any case.
+        /// </summary>
+        public override void RunFinished()
+        {
+            try
+            {
+                var solution = (Solution2)this.dte.Solution;
+                string templatePath = solution.GetProjectTemplate(this.projectTemplateName, this.language.ToString());
+                solution.AddFromTemplate(string.Format("{0}||$targetframeworkversion$={1}", templatePath, this.targetFramework), this.destination, this.projectName, false);
+
+                Project project = NuGetTemplateWizard.GetProject();
+                if (project != null)
+                {
+                    this.projectConfigurator.ConfigureProject(project);
+                }
+            }
+            finally
+            {
+                SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+            }
+        }
+
+        /// <summary>
         /// Steps run in order, and any failed check throws WizardCancelledException so that nothing
         /// is generated.
         /// </summary>

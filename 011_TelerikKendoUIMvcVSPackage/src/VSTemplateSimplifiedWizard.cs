@@ -30,6 +30,24 @@ namespace Telerik.KendoUI.Mvc.VSPackage
             this.project = project;
         }
 
+        /// <summary>
+        /// The generated project gets the data collected in RunStarted, and solution-opened handling is turned back on.
+        /// </summary>
+        public override void RunFinished()
+        {
+            try
+            {
+                if (this.project != null)
+                {
+                    this.projectConfigurator.ConfigureProject(this.project);
+                }
+            }
+            finally
+            {
+                SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+            }
+        }
+
         public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
             // Turned off before generation so that opening the new solution does not trigger

@@ -9,7 +9,8 @@ namespace DeveloperTools.Tests.Mvc
 {
     /// <summary>
     /// A copy of the sample MVC project opened and selected in the Visual Studio stand-in, with the package loaded as Visual Studio
-    /// loads it, and the stand-in distributions of the build output found through the install folders variable.
+    /// loads it, the extension's project templates installed, and the stand-in distributions of the build output found through the
+    /// install folders variable.
     /// </summary>
     internal sealed class HostSession : IDisposable
     {
@@ -17,6 +18,7 @@ namespace DeveloperTools.Tests.Mvc
         internal static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MvcData");
         internal static readonly string OlderDistribution = Path.Combine(Data, "KendoUI", "2015.1.224.545");
         internal static readonly string NewerDistribution = Path.Combine(Data, "KendoUI", "2015.2.805.545");
+        internal static readonly string Mvc4Distribution = Path.Combine(Data, "KendoUI", "2014.3.1119.440");
 
         private readonly string work = Path.Combine(Path.GetTempPath(), "MvcHostTest-" + Guid.NewGuid().ToString("N"));
 
@@ -32,6 +34,7 @@ namespace DeveloperTools.Tests.Mvc
             }
 
             this.VisualStudio = new VisualStudio(Path.Combine(this.work, "MvcApp.sln"));
+            this.VisualStudio.ProjectTemplateFolders.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProjectTemplates"));
             this.Project = this.VisualStudio.OpenProject(Path.Combine(this.ProjectFolder, "MvcApp.csproj"));
             this.VisualStudio.Select(this.Project);
             this.Package = new VsPackage();
@@ -45,6 +48,11 @@ namespace DeveloperTools.Tests.Mvc
         public VsPackage Package { get; }
 
         public string ProjectFolder => Path.Combine(this.work, "MvcApp");
+
+        /// <summary>
+        /// The folder of the solution, where new projects go.
+        /// </summary>
+        public string Work => this.work;
 
         public int Exec(CommandIds.CommandName command) => this.Exec((uint)command);
 

@@ -120,6 +120,9 @@ namespace Telerik.VSX.WizardEngine.UI
     {
         public static readonly Dictionary<string, object> UserChoices = new Dictionary<string, object>();
 
+        /// <summary>The page on which the user presses Cancel (null: the user finishes the wizard); left to the caller to clear.</summary>
+        public static string CancelOnPage { get; set; }
+
         public string Title { get; private set; }
 
         public static WizardForm Create(string title, System.Drawing.Image icon, System.Drawing.Image background)

@@ -54,7 +54,7 @@ namespace Telerik.VSX.ProjectConfiguration
         /// <summary>
         /// Creates every control from the pre-wizard data (as the wizard does on start), then shows each page whose conditions hold
         /// in order: its controls are re-initialised with the values so far, take the user's choice and hand on their values.
-        /// False when a shown control is left invalid, so the wizard cannot finish.
+        /// False when a shown control is left invalid, so the wizard cannot finish, or when the user cancels on a shown page.
         /// </summary>
         public bool CollectData()
         {
@@ -82,6 +82,12 @@ namespace Telerik.VSX.ProjectConfiguration
                 if (!page.IsMet(values))
                 {
                     continue;
+                }
+
+                if (page.Name == WizardForm.CancelOnPage)
+                {
+                    this.CancelReason = string.Format("The user cancelled the wizard on the page {0}.", page.Name);
+                    return false;
                 }
 
                 foreach (var field in page.Fields)
@@ -113,7 +119,7 @@ namespace Telerik.VSX.ProjectConfiguration
             return true;
         }
 
-        /// <summary>Collects the data, then runs each action whose conditions hold; a failing action is logged and the next runs.</summary>
+        /// <summary>Collects the data, then runs the actions.</summary>
         public bool Run()
         {
             var context = this.configurationType.WizardContext;
@@ -121,6 +127,22 @@ namespace Telerik.VSX.ProjectConfiguration
             {
                 context.LogService.Warning(context.Project == null ? null : context.Project.ProjectName, this.configurationType.WizardForm.Title, this.CancelReason);
                 return false;
+            }
+
+            this.RunActions();
+            return true;
+        }
+
+        /// <summary>
+        /// Runs each action whose conditions hold with the collected values, on the given project when the wizard started before it
+        /// existed (the new-project templates); a failing action is logged and the next runs.
+        /// </summary>
+        public void RunActions(IProjectWrap project = null)
+        {
+            var context = this.configurationType.WizardContext;
+            if (project != null)
+            {
+                context.Project = project;
             }
 
             foreach (var action in this.configurationType.Scenario.Actions)
@@ -140,8 +162,6 @@ namespace Telerik.VSX.ProjectConfiguration
                     context.LogService.Error(context.Project == null ? null : context.Project.ProjectName, action.TypeName, ex.ToString());
                 }
             }
-
-            return true;
         }
 
         private static void HandOnValues(FieldInfo field, WizardControlBase control, IPropertyDataDictionary values)
@@ -204,6 +224,12 @@ namespace Telerik.VSX.ProjectConfiguration
         public PropertyData GetPropertyData(string propertyName)
         {
             return this.configurator.PropertyValues[propertyName];
+        }
+
+        /// <summary>Applies the collected data to the project the template generated: the scenario's actions run on it.</summary>
+        public void ConfigureProject(Project project)
+        {
+            this.configurator.RunActions(this.GetProjectWrap(project));
         }
 
         protected abstract IProjectWrap GetProjectWrap(Project project);

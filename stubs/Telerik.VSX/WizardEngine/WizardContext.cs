@@ -161,7 +161,7 @@ namespace Telerik.VSX.WizardEngine
             this.targetFramework = targetFramework;
         }
 
-        public IProjectWrap Project { get; private set; }
+        public IProjectWrap Project { get; internal set; }
 
         public IServiceProvider ServiceProvider { get; private set; }
 
