@@ -38,7 +38,8 @@ namespace VisualStudioHost
         /// the standard ones, the template's custom parameters, then the "$name$=value" pairs appended to the file name after "|"
         /// or "||"; the wizards get RunStarted, ShouldAddProjectItem and ProjectItemFinishedGenerating per file,
         /// ProjectFinishedGenerating, RunFinished. A template without a Project element only runs its wizards. A
-        /// WizardCancelledException leaves nothing behind and reaches the caller. Returns null, as Visual Studio does.
+        /// WizardCancelledException leaves nothing behind and reaches the caller. The project always joins the open solution
+        /// (Exclusive, which would close it first, is not served). Returns null, as Visual Studio does.
         /// </summary>
         public EnvDTE.Project AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive = false)
         {

@@ -28,6 +28,7 @@ namespace DeveloperTools.Tests.Mvc
 
             Assert.Equal(0, this.session.Exec(CommandIds.CommandName.CreateProject));
 
+            Assert.Equal(2, this.session.VisualStudio.Solution.Projects.Cast<Project>().Count()); // the outer template only runs its wizard
             Project project = this.NewProject("ShopSite");
             Assert.Equal("2015.1.224.545", Kendo(project).Version);
             Assert.Contains("Version=5.2.3.0", this.Read("ShopSite", "ShopSite.csproj"));
