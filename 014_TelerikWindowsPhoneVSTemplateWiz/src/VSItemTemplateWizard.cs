@@ -20,6 +20,22 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
         private string selectedFolderRelativePath;
 
         /// <summary>
+        /// Sets up what the other members read (the host, the template's parser, the items helper,
+        /// the selected project's wrap and its file manager), then fills the replacements. The
+        /// template's path is the first custom parameter, as the host passes it.
+        /// </summary>
+        public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, Microsoft.VisualStudio.TemplateWizard.WizardRunKind runKind, object[] customParams)
+        {
+            this.dte = (DTE)automationObject;
+            this.vsTemplateParser = new VSTemplateParser((string)customParams[0]);
+            this.projectItemsHelper = new ProjectItemsHelper();
+            var serviceProvider = new Microsoft.VisualStudio.Shell.ServiceProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)this.dte);
+            this.projectWrap = Telerik.WindowsPhone.VSX.Helpers.ProjectWrapFactory.Instance.GetForFirstSelectedProject(serviceProvider);
+            this.projectFileManager = new ProjectFileManager(this.projectWrap, new Telerik.VSX.WizardEngine.Helpers.LogService(this.dte));
+            this.PopulateReplacementsDictionary(replacementsDictionary, this.dte);
+        }
+
+        /// <summary>
         /// Skips filtered files and files that already exist at the destination, so existing items
         /// are never overwritten.
         /// </summary>

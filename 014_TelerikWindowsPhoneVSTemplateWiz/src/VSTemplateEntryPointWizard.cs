@@ -41,6 +41,36 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
         }
 
         /// <summary>
+        /// Unfolds the chosen inner template into the destination (its wizard gets the configurator
+        /// first), applies the collected data to the project it generated, then turns solution-opened
+        /// handling back on and releases the assembly resolver where RunStarted subscribed it.
+        /// </summary>
+        public override void RunFinished()
+        {
+            try
+            {
+                VSTemplateWizard.SetProjectConfigurator(this.newProjectConfigurator);
+                var solution = (EnvDTE80.Solution2)this.dte.Solution;
+                string templatePath = solution.GetProjectTemplate(this.projectTemplateName, this.Language);
+                solution.AddFromTemplate(templatePath, this.destination, this.projectName, false);
+
+                Project project = VSTemplateWizard.GetProject();
+                if (project != null)
+                {
+                    this.newProjectConfigurator.ConfigureProject(project);
+                }
+            }
+            finally
+            {
+                SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+                if (this.radControlsAssemblyResolver != null)
+                {
+                    this.radControlsAssemblyResolver.Unsubscribe();
+                }
+            }
+        }
+
+        /// <summary>
         /// Handling of the solution-opened event is off while the wizard runs. The catch turns it
         /// back on for any failure, including cancellation, and rethrows.
         /// </summary>

@@ -50,7 +50,6 @@ namespace VisualStudioHost
         public EnvDTE.ProjectItem AddFolder(string Name, string Kind) => throw new NotImplementedException();
         public EnvDTE.ProjectItem AddFromDirectory(string Directory) => throw new NotImplementedException();
         public EnvDTE.ProjectItem AddFromFileCopy(string FilePath) => throw new NotImplementedException();
-        public EnvDTE.ProjectItem AddFromTemplate(string FileName, string Name) => throw new NotImplementedException();
         public EnvDTE.Project ContainingProject { get => throw new NotImplementedException(); }
         public EnvDTE.DTE DTE { get => throw new NotImplementedException(); }
         public string Kind { get => throw new NotImplementedException(); }

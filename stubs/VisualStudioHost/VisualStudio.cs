@@ -81,11 +81,17 @@ namespace VisualStudioHost
         }
 
         /// <summary>
-        /// Records the command; File.NewProject opens the New Project dialog on the template its arguments name.
+        /// Records the command; File.NewProject opens the New Project dialog, Project.AddNewItem the Add New Item dialog, on the
+        /// template its arguments name.
         /// </summary>
         public void ExecuteCommand(string CommandName, string CommandArgs = "")
         {
             this.ExecutedCommands.Add(new KeyValuePair<string, string>(CommandName, CommandArgs));
+            if (CommandName == "Project.AddNewItem")
+            {
+                this.AddNewItemDialog.Show(CommandArgs);
+            }
+
             if (CommandName == "File.NewProject")
             {
                 this.NewProjectDialog.Show(CommandArgs);

@@ -11,7 +11,8 @@ namespace DeveloperTools.Tests.Phone
 {
     /// <summary>
     /// Copies of the sample phone projects opened in a solution of the Visual Studio stand-in (version 11.0, with the phone tools
-    /// registered), the first selected, with the phone package loaded as Visual Studio loads it.
+    /// registered and the build output's project and item templates installed), the first selected, with the phone package loaded as
+    /// Visual Studio loads it.
     /// </summary>
     internal sealed class PhoneSession : IDisposable
     {
@@ -20,11 +21,15 @@ namespace DeveloperTools.Tests.Phone
         internal const string Older80 = "2015.1.225.80";
         internal const string Newer80 = "2015.3.1020.80";
 
+        internal static readonly string ItemTemplates = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ItemTemplates");
+
         private readonly string work = Path.Combine(Path.GetTempPath(), "PhoneHostTest-" + Guid.NewGuid().ToString("N"));
 
         public PhoneSession(params string[] projectNames)
         {
             this.VisualStudio = new VisualStudio(Path.Combine(this.work, "Phone.sln"), "11.0");
+            this.VisualStudio.ProjectTemplateFolders.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProjectTemplates"));
+            this.VisualStudio.ItemTemplateFolders.Add(ItemTemplates);
             PhoneData.InstallPhoneTools(this.VisualStudio.RegistryRoot);
             PhoneData.Install(Older71, Older80);
             this.Projects = projectNames.Select(this.Open).ToArray();
@@ -40,6 +45,8 @@ namespace DeveloperTools.Tests.Phone
         public VsPackage Package { get; }
 
         public string SolutionFolder => this.work;
+
+        public string ReadFile(string relativePath) => File.ReadAllText(Path.Combine(this.work, relativePath));
 
         public int Exec(CommandIds.CommandName command)
         {

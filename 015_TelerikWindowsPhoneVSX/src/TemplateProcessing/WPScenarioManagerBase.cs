@@ -32,6 +32,17 @@ namespace Telerik.WindowsPhone.VSX.TemplateProcessing
             this.wizardContext = wizardContext;
         }
 
+        /// <summary>
+        /// Runs the chosen scenario on the wizard's project. The item name entered in the Add New
+        /// Item dialog goes to the scenario as ItemName.
+        /// </summary>
+        public void Launch(System.IServiceProvider serviceProvider, string currentDestinationFileName, string scenarioPath, string scenarioName)
+        {
+            var predefinedData = new PropertyDataDictionary();
+            predefinedData["ItemName"] = PropertyData.Create(currentDestinationFileName);
+            this.ExecuteActions(this.wizardContext, scenarioPath, scenarioName, predefinedData);
+        }
+
         protected abstract void ExecuteActions(WizardContextUIComponentsBase context, string scenarioPath, string scenarioName, PropertyDataDictionary predefinedData);
 
         protected override IScenarioWizardDataCollectorBase CreateControlTemplateWizardDataCollector()

@@ -404,9 +404,9 @@ namespace Telerik.VSX.VSPackage
         {
         }
 
-        public virtual bool ShouldAddProjectItem(string filePath)
+        bool IWizard.ShouldAddProjectItem(string filePath)
         {
-            return true;
+            return this.ShouldAddProjectItem(filePath);
         }
 
         public virtual void BeforeOpeningFile(ProjectItem projectItem)
@@ -416,12 +416,49 @@ namespace Telerik.VSX.VSPackage
         public virtual void RunFinished()
         {
         }
+
+        /// <summary>Whether the host adds the template's file (its path in the template); every file unless overridden.</summary>
+        protected virtual bool ShouldAddProjectItem(string filePath)
+        {
+            return true;
+        }
     }
 
     /// <summary>Base of a product's entry point template wizards.</summary>
     public abstract class TemplateWizardBase : WizardBase
     {
+        private static readonly List<string> TrackedTemplates = new List<string>();
+
+        /// <summary>The uses of the products' project templates TrackProjectTemplate recorded: "product code, language, host version".</summary>
+        public static IList<string> TrackedProjectTemplates
+        {
+            get
+            {
+                lock (TrackedTemplates)
+                {
+                    return TrackedTemplates.ToList();
+                }
+            }
+        }
+
         protected abstract string ProductCode { get; }
+
+        /// <summary>The version of the host the template runs in (e.g. 11.0).</summary>
+        protected string DteVersion { get; set; }
+
+        /// <summary>The template's language (its $Language$, e.g. CSharp).</summary>
+        protected string Language { get; set; }
+
+        /// <summary>
+        /// Records a use of the product's project template (the product's usage tracking; the stand-in keeps it in TrackedProjectTemplates).
+        /// </summary>
+        protected void TrackProjectTemplate()
+        {
+            lock (TrackedTemplates)
+            {
+                TrackedTemplates.Add(string.Join(", ", this.ProductCode, this.Language, this.DteVersion));
+            }
+        }
 
         /// <summary>The template's framework; a missing or malformed value throws.</summary>
         protected Version GetTargetFramework(Dictionary<string, string> replacementsDictionary)

@@ -98,6 +98,12 @@ namespace Telerik.VSX.Internal.ProjectManagement
             return this.locator.GetProjectItemForPath(projectRelativePath) != null;
         }
 
+        /// <summary>Whether the project's folder holds that file (a path relative to it) on disk.</summary>
+        public bool ProjectFileExists(string projectRelativePath)
+        {
+            return File.Exists(Path.Combine(this.project.ProjectFolderPath, PathHelper.Normalize(projectRelativePath)));
+        }
+
         public bool ProjectDirectoryExists(string projectRelativePath)
         {
             var item = this.locator.GetProjectItemForPath(projectRelativePath);

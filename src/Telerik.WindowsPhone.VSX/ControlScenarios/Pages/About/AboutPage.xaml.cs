@@ -1,0 +1,12 @@
+using Microsoft.Phone.Controls;
+
+namespace $selectedfoldernamespace$
+{
+    public partial class AboutPage : PhoneApplicationPage
+    {
+        public AboutPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
