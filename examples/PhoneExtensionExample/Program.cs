@@ -15,8 +15,9 @@ namespace PhoneExtensionExample
     /// Plays Visual Studio 2012 (11.0) with the phone tools registered: copies the sample phone projects (OS 7.1 and 8.0) into a
     /// temporary solution folder, opens them in the Visual Studio stand-in and loads the package as Visual Studio does. Then, through
     /// the package's command target: Convert on each project, Configure (the user keeps a copy of the distribution in the solution),
-    /// Configure again with that distribution uninstalled (refused), Upgrade of both projects to newer stand-in distributions, and
-    /// Create project / Add scenario (the host's dialogs). After each it prints what changed in the solution folder.
+    /// Configure again with that distribution uninstalled (refused), Upgrade of both projects to newer stand-in distributions, Create
+    /// project (the host's New Project dialog and the phone project template) and Add scenario (the Add New Item dialog and the About
+    /// item template). After each it prints what changed in the solution folder (and the new files of the last two).
     /// </summary>
     public static class Program
     {
@@ -58,12 +59,20 @@ namespace PhoneExtensionExample
             PhoneData.Install(Older71, Newer71, Older80, Newer80);
             Execute(commands, CommandIds.CommandName.UpgradeProject, work, "Upgrade the solution (" + Newer71 + ", " + Newer80 + " installed)");
 
-            Execute(commands, CommandIds.CommandName.CreateProject, work, "Create project");
-            Execute(commands, CommandIds.CommandName.AddRadControlsScenario, work, "Add scenario");
-            foreach (var command in visualStudio.ExecutedCommands)
-            {
-                Console.WriteLine("Host dialog requested: {0} {1}", command.Key, command.Value);
-            }
+            // The New Project dialog's user creates NewPhoneApp beside the others and picks phone OS 7.1 in the wizard.
+            string binaries = AppDomain.CurrentDomain.BaseDirectory;
+            visualStudio.ProjectTemplateFolders.Add(Path.Combine(binaries, "ProjectTemplates"));
+            visualStudio.ItemTemplateFolders.Add(Path.Combine(binaries, "ItemTemplates"));
+            visualStudio.NewProjectDialog.ProjectName = "NewPhoneApp";
+            visualStudio.NewProjectDialog.Location = work;
+            WizardForm.UserChoices["TargetWPVersion"] = "7.1";
+            Execute(commands, CommandIds.CommandName.CreateProject, work, "Create project (Telerik C# Windows Phone Application, OS 7.1)", true);
+            WizardForm.UserChoices.Clear();
+
+            // The Add New Item dialog's user adds AboutPage.xaml to the Pages folder of PhoneApp71 (the About scenario, previewed).
+            visualStudio.Select(projects[0].ProjectItems.Item("Pages"));
+            visualStudio.AddNewItemDialog.ItemName = "AboutPage.xaml";
+            Execute(commands, CommandIds.CommandName.AddRadControlsScenarioContext, work, "Add scenario (Pages/About into PhoneApp71/Pages)", true);
 
             Directory.Delete(work, true);
             return 0;
@@ -73,7 +82,7 @@ namespace PhoneExtensionExample
         /// Executes the command as Visual Studio does and prints the files added (+), removed (-) and changed (~, with the lines that
         /// changed) below the solution folder.
         /// </summary>
-        private static void Execute(IOleCommandTarget commands, CommandIds.CommandName command, string folder, string title)
+        private static void Execute(IOleCommandTarget commands, CommandIds.CommandName command, string folder, string title, bool showNewFiles = false)
         {
             Console.WriteLine();
             Console.WriteLine("== {0} ({1} {2}) ==", title, command, (uint)command);
@@ -91,6 +100,10 @@ namespace PhoneExtensionExample
                 if (old == null || now == null)
                 {
                     Console.WriteLine((old == null ? "+ " : "- ") + file);
+                    foreach (var line in showNewFiles && old == null && !file.EndsWith(".dll") ? now : new string[0])
+                    {
+                        Console.WriteLine("    | " + line);
+                    }
                 }
                 else if (!old.SequenceEqual(now))
                 {
