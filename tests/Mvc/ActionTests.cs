@@ -99,10 +99,11 @@ namespace DeveloperTools.Tests.Mvc
                     new UpdateViewsWebConfigAction().Execute(context, Args("TemplateFolder", templates));
                 }
 
-                Assert.Single(Regex.Matches(session.ReadFile("web.config"), "\"Kendo.Mvc.UI\"").Cast<Match>());
-                string views = session.ReadFile("Views/web.config");
+                Assert.Single(Regex.Matches(session.ReadFile("Web.config"), "\"Kendo.Mvc.UI\"").Cast<Match>());
+                string views = session.ReadFile("Views/Web.config");
                 Assert.Matches(new Regex("webPages.razor>.*<add namespace=\"Kendo.Mvc.UI\" />.*</system.web.webPages.razor>", RegexOptions.Singleline), views);
-                Assert.Equal(2, Regex.Matches(views, "\"Kendo.Mvc.UI\"").Count);
+                Assert.Single(Regex.Matches(views, "\"Kendo.Mvc.UI\"").Cast<Match>());
+                Assert.DoesNotContain("<system.web>", views); // a section the file lacks is not added
             }
         }
 
@@ -112,11 +113,11 @@ namespace DeveloperTools.Tests.Mvc
             using (var session = new HostSession())
             {
                 var context = Context(session);
-                File.Delete(Path.Combine(session.ProjectFolder, "Views/web.config"));
+                File.Delete(Path.Combine(session.ProjectFolder, "Views/Web.config"));
 
                 new UpdateViewsWebConfigAction().Execute(context, Args("TemplateFolder", context.Configuration.ProjectManagementFolders.CommonProjectTemplateFilesPath));
 
-                Assert.False(File.Exists(Path.Combine(session.ProjectFolder, "Views/web.config")));
+                Assert.False(File.Exists(Path.Combine(session.ProjectFolder, "Views/Web.config")));
             }
         }
 

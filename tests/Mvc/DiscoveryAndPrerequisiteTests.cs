@@ -27,13 +27,14 @@ namespace DeveloperTools.Tests.Mvc
                 var mvc5 = new KendoUIMvcDistributionSearcher(TargetMvcVersion.Mvc5).GetDistributions();
                 var mvc4 = new KendoUIMvcDistributionSearcher(TargetMvcVersion.Mvc4).GetDistributions();
 
-                Assert.Equal(new[] { "2015.2.805.545", "2015.1.224.545" }, all.Select(d => d.Version.ToString()));
+                // Without an MVC version a distribution gives its first binaries folder (Mvc4 before Mvc5).
+                Assert.Equal(new[] { "2015.2.805.440", "2015.1.224.545" }, all.Select(d => d.Version.ToString()));
                 Assert.Equal("UI for ASP.NET MVC, v.2015.2.805 [Installed]", all[0].Title);
                 Assert.Equal(2, mvc5.Count);
-                Assert.Empty(mvc4);
+                Assert.Equal("2015.2.805.440", Assert.Single(mvc4).Version.ToString());
 
-                new KendoUIMvcAssemblyFilterer(TargetMvcVersion.Mvc4).ApplyTo(all);
-                Assert.Empty(all);
+                new KendoUIMvcAssemblyFilterer(TargetMvcVersion.Mvc5).ApplyTo(all);
+                Assert.Equal("2015.1.224.545", Assert.Single(all).Version.ToString());
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Telerik.KendoUI.Mvc.VSPackage;
 using Telerik.VSX.WizardEngine.UI;
@@ -44,6 +45,98 @@ namespace DeveloperTools.Tests.Mvc
                 Assert.Equal(Disabled, session.Exec(CommandIds.CommandName.ConvertProject));
                 Assert.DoesNotContain("Kendo.Mvc", File.ReadAllText(projectFile));
             }
+        }
+        [Fact]
+        public void Convert_MergesIntoTheUsuallyNamedConfigFiles()
+        {
+            using (var session = new HostSession())
+            {
+                session.Exec(CommandIds.CommandName.ConvertProject);
+
+                Assert.Contains("\"Kendo.Mvc.UI\"", session.ReadFile("Web.config"));
+                Assert.Contains("\"Kendo.Mvc.UI\"", session.ReadFile("Views/Web.config"));
+                Assert.Equal(new[] { "Web.config" }, Directory.GetFiles(session.ProjectFolder, "*.config").Select(Path.GetFileName));
+                Assert.DoesNotContain("\"web.config\"", session.ReadFile("MvcApp.csproj"));
+            }
+        }
+
+        [Fact]
+        public void Convert_OfAnAspxProjectMergesOnlyTheSectionsItsConfigHolds()
+        {
+            using (var session = new HostSession("MvcAspx", "12.0"))
+            using (Mvc4Installed())
+            {
+                Environment.SetEnvironmentVariable(HostSession.InstallFoldersVariable, HostSession.NewerDistribution);
+                WizardForm.UserChoices["ShouldCreateMasterPage"] = true;
+                try
+                {
+                    session.Exec(CommandIds.CommandName.ConvertProject);
+                }
+                finally
+                {
+                    WizardForm.UserChoices.Clear();
+                }
+
+                Assert.Equal("2015.2.805.440", KendoReference(session).Version);
+                string views = session.ReadFile("Views/Web.config");
+                Assert.DoesNotContain("system.web.webPages.razor", views);
+                Assert.Matches(new Regex("<system.web>.*<add namespace=\"Kendo.Mvc.UI\" />.*</system.web>", RegexOptions.Singleline), views);
+            }
+        }
+
+        [Fact]
+        public void Convert_CreatesTheLayoutOfTheEngineTheUserChooses()
+        {
+            using (var razor = new HostSession())
+            using (var aspx = new HostSession("MvcAspx", "12.0"))
+            using (Mvc4Installed())
+            {
+                razor.Project.ProjectItems.Item("Views").ProjectItems.Item("Shared").ProjectItems.Item("_Layout.cshtml").Delete();
+                razor.Exec(CommandIds.CommandName.ConvertProject);
+                Assert.Null(KendoReference(razor)); // no layout and none chosen: the wizard is cancelled
+
+                WizardForm.UserChoices["ShouldCreateMasterPage"] = "Razor";
+                try
+                {
+                    razor.Exec(CommandIds.CommandName.ConvertProject);
+                    Environment.SetEnvironmentVariable(HostSession.InstallFoldersVariable, HostSession.NewerDistribution);
+                    WizardForm.UserChoices["ShouldCreateMasterPage"] = "Aspx";
+                    aspx.Exec(CommandIds.CommandName.ConvertProject);
+                }
+                finally
+                {
+                    WizardForm.UserChoices.Clear();
+                }
+
+                Assert.Contains("kendo.default.min.css", razor.ReadFile("Views/Shared/_Layout.cshtml"));
+                Assert.Contains(@"Views\Shared\_Layout.cshtml", razor.ReadFile("MvcApp.csproj"));
+                Assert.Contains("kendo.default.min.css", aspx.ReadFile("Views/Shared/Site.Master"));
+                Assert.Contains(@"Views\Shared\Site.Master", aspx.ReadFile("MvcAspx.csproj"));
+            }
+        }
+
+        /// <summary>The ASP.NET MVC 4 runtime and its tools for the Visual Studio 2013 stand-in, until disposed.</summary>
+        private static IDisposable Mvc4Installed()
+        {
+            var names = new[] { "TELERIK_VSX_REGISTRY_AspNetMVC4RuntimeFolder", "TELERIK_VSX_REGISTRY_AspNetMVC4Tools2013Folder" };
+            foreach (string name in names)
+            {
+                Environment.SetEnvironmentVariable(name, "/opt/mvc4");
+            }
+
+            return new Restore(() => Array.ForEach(names, name => Environment.SetEnvironmentVariable(name, null)));
+        }
+
+        private static VSLangProj.Reference KendoReference(HostSession session) =>
+            ((VSLangProj.VSProject)session.Project.Object).References.Find("Kendo.Mvc");
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action restore;
+
+            public Restore(Action restore) => this.restore = restore;
+
+            public void Dispose() => this.restore();
         }
     }
 }

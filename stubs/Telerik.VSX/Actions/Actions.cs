@@ -234,7 +234,10 @@ namespace Telerik.VSX.Web.WebConfigMerger
         }
     }
 
-    /// <summary>Merges a template configuration into an existing one, node by node, at the paths its mergers name.</summary>
+    /// <summary>
+    /// Merges a template configuration into an existing one, node by node, at the paths its mergers name. Only a section the target
+    /// holds (the path's element below the root) is merged into; below it, missing elements are added.
+    /// </summary>
     public class MergerManager
     {
         private readonly List<KeyValuePair<string, IMergerDefinition>> mergers = new List<KeyValuePair<string, IMergerDefinition>>();
@@ -259,7 +262,8 @@ namespace Telerik.VSX.Web.WebConfigMerger
             foreach (var merger in this.mergers)
             {
                 var sourceNode = Find(source.Root, merger.Key, false);
-                if (sourceNode != null)
+                string section = string.Join("/", merger.Key.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Take(2));
+                if (sourceNode != null && Find(target.Root, section, false) != null)
                 {
                     merger.Value.CreateMerger().Merge(Find(target.Root, merger.Key, true), sourceNode);
                 }
@@ -338,7 +342,9 @@ namespace Telerik.VSX.Web.Actions
             var actionData = new PropertyDataDictionary(arguments);
             this.Init(projectWrap, wizardContext, actionData);
             FileInfo template = this.GetWebConfigTemplateFileInfo(actionData);
-            string target = Path.Combine(projectWrap.ProjectFolderPath, PathHelper.Normalize(template.TargetPath));
+            // The project item is found without regard to case (web.config names Web.config), and so is its file.
+            var item = new ProjectFileLocator(projectWrap).GetProjectItemForPath(template.TargetPath);
+            string target = item != null ? (string)item.Properties.Item("FullPath").Value : Path.Combine(projectWrap.ProjectFolderPath, PathHelper.Normalize(template.TargetPath));
             bool exists = File.Exists(target);
             if (!exists && !this.CreateWebConfigFileIfNotExists)
             {
@@ -360,6 +366,28 @@ namespace Telerik.VSX.Web.Actions
             }
 
             wizardContext.LogService.Success(projectWrap.ProjectName, LogTitle, template.TargetPath + " updated.");
+        }
+    }
+
+    /// <summary>
+    /// Creates the layout page the user chose to create: the file of the "MasterPage" path's name in the "TemplateFolder" is copied to
+    /// that path of the project and added to it. An existing file is kept.
+    /// </summary>
+    public class CreateMasterPageAction : ProjectActionBase
+    {
+        public override void Execute(WizardContext wizardContext, IPropertyDataDictionary arguments, IProjectWrap projectWrap)
+        {
+            string masterPage = PathHelper.Normalize((string)arguments["MasterPage"].Value);
+            string target = Path.Combine(projectWrap.ProjectFolderPath, masterPage);
+            if (File.Exists(target))
+            {
+                return;
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(Path.Combine(PathHelper.Normalize((string)arguments["TemplateFolder"].Value), Path.GetFileName(masterPage)), target);
+            projectWrap.DteProject.ProjectItems.AddFromFile(target);
+            wizardContext.LogService.Success(projectWrap.ProjectName, "Layout", masterPage + " created.");
         }
     }
 

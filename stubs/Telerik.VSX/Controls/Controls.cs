@@ -60,10 +60,16 @@ namespace Telerik.VSX.WizardEngine.Controls
 
         public abstract object GetPropertyValue(string propertyName);
 
-        /// <summary>Takes the value a user picks for this field; the base control offers no choice.</summary>
+        /// <summary>Takes the value a user picks for this field: the base control hands it to a view that takes choices.</summary>
         public virtual void SetUserValue(object value)
         {
-            throw new InvalidOperationException("The field " + this.FieldInfo.Name + " offers no choice.");
+            var view = this.UIObject as Telerik.VSX.WizardEngine.UI.IUserChoiceView;
+            if (view == null)
+            {
+                throw new InvalidOperationException("The field " + this.FieldInfo.Name + " offers no choice.");
+            }
+
+            view.TakeUserChoice(value);
         }
 
         public static T SafeGetAttributeValue<T>(IDictionary<string, string> attributes, string attributeName, T defaultValue)

@@ -26,10 +26,12 @@ namespace Telerik.VSX.Web.Controls.UI
         void SetViewEngineChoiceEnabled(bool enabled);
     }
 
-    public class MasterPageEnsurerUI : IMasterPageEnsurerUI
+    /// <summary>The user's choice: a view engine (or its name) ticks "create a layout" for that engine; false leaves it unticked.</summary>
+    public class MasterPageEnsurerUI : IMasterPageEnsurerUI, Telerik.VSX.WizardEngine.UI.IUserChoiceView
     {
         private bool shouldCreateMasterPage;
         private ViewEngine selectedViewEngine;
+        private IList<ViewEngine> viewEngines = new ViewEngine[0];
 
         public event EventHandler ShouldCreateMasterPageChanged;
 
@@ -53,6 +55,25 @@ namespace Telerik.VSX.Web.Controls.UI
 
         public void SetViewEngines(IList<ViewEngine> viewEngines)
         {
+            this.viewEngines = viewEngines;
+        }
+
+        public void TakeUserChoice(object choice)
+        {
+            if (choice is bool)
+            {
+                this.ShouldCreateMasterPage = (bool)choice;
+                return;
+            }
+
+            var viewEngine = (ViewEngine)Enum.Parse(typeof(ViewEngine), choice.ToString(), true);
+            if (!this.viewEngines.Contains(viewEngine))
+            {
+                throw new InvalidOperationException("The view engine " + viewEngine + " is not offered.");
+            }
+
+            this.SelectedViewEngine = viewEngine;
+            this.ShouldCreateMasterPage = true;
         }
 
         public void SetShouldShowViewEngineChoice(bool show)
@@ -116,6 +137,12 @@ namespace Telerik.VSX.WizardEngine.UI
     /// The wizard form. Headless, its pages are walked by the project configurator; UserChoices holds what the user picks,
     /// by field name (a skin name, a check box's bool, a distribution version, project names), and is left to the caller to clear.
     /// </summary>
+    /// <summary>A view that takes the user's choice itself; its control follows the view's events.</summary>
+    public interface IUserChoiceView
+    {
+        void TakeUserChoice(object choice);
+    }
+
     public class WizardForm
     {
         public static readonly Dictionary<string, object> UserChoices = new Dictionary<string, object>();
