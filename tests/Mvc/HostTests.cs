@@ -55,7 +55,7 @@ namespace DeveloperTools.Tests.Mvc
                 var package = new VsPackage();
                 ((IVsPackage)package).SetSite(session.VisualStudio);
 
-                Assert.Contains("2015.2.805", package.UpgradeMonitor.Notification);
+                Assert.Contains("2015.2.805.545 ", package.UpgradeMonitor.Notification); // the build of the project's MVC version
                 package.UpgradeMonitor.RequestUpdate();
                 Assert.Equal("2015.2.805.545", KendoReference(session).Version);
             }

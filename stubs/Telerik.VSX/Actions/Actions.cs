@@ -108,8 +108,14 @@ namespace Telerik.VSX.Actions
                 return null;
             }
 
-            string chosen = PathHelper.Normalize(mainAssemblyLoadInformation);
-            string existingPath = PathHelper.Normalize(existingReference.Path);
+            return GetSameFlavourAssembly(mainAssemblyLoadInformation, existingReference.Path);
+        }
+
+        /// <summary>The chosen assembly's twin in the binaries folder named like the referenced file's folder, else the chosen one.</summary>
+        public static string GetSameFlavourAssembly(string chosenAssemblyPath, string referencedPath)
+        {
+            string chosen = PathHelper.Normalize(chosenAssemblyPath);
+            string existingPath = PathHelper.Normalize(referencedPath);
             if (!string.IsNullOrEmpty(existingPath))
             {
                 string flavour = Path.GetFileName(Path.GetDirectoryName(existingPath));

@@ -182,9 +182,17 @@ namespace Telerik.VSX.ProjectManagement
             {
                 var reference = ApplicationProjectAssemblyReference.Retrieve(project, assemblyName);
                 Version referenced;
-                if (reference != null && Version.TryParse(reference.Version, out referenced) && referenced < newest.Version)
+                if (reference == null || !Version.TryParse(reference.Version, out referenced))
                 {
-                    return string.Format("{0} {1} is available for {2} (it uses {3}). Upgrade?", this.productName, newest.Version, project.Name, referenced);
+                    continue;
+                }
+
+                // The build the upgrade would reference: the newest distribution's build of the referenced one's flavour (e.g. Mvc5).
+                string build = Telerik.VSX.Actions.AdvancedUpdateReferencesAction.GetSameFlavourAssembly(newest.MainAssemblyPath, reference.Path);
+                Version offered = AssemblyWrapFactory.Instance.GetAssembly(build).AssemblyName.Version;
+                if (referenced < offered)
+                {
+                    return string.Format("{0} {1} is available for {2} (it uses {3}). Upgrade?", this.productName, offered, project.Name, referenced);
                 }
             }
 
