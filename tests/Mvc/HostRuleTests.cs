@@ -3,8 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Microsoft.VisualStudio.Shell.Interop;
 using Telerik.KendoUI.Mvc.VSPackage;
+using Telerik.VSX.Helpers;
 using Telerik.VSX.WizardEngine.UI;
+using UpdateService;
 using Xunit;
 
 namespace DeveloperTools.Tests.Mvc
@@ -113,6 +116,56 @@ namespace DeveloperTools.Tests.Mvc
                 Assert.Contains("kendo.default.min.css", aspx.ReadFile("Views/Shared/Site.Master"));
                 Assert.Contains(@"Views\Shared\Site.Master", aspx.ReadFile("MvcAspx.csproj"));
             }
+        }
+
+        [Fact]
+        public void PackageLoad_TellsOfANewerPublishedReleaseWhenTheCheckIsAllowedAndDue()
+        {
+            const string LastUpdateCheck = "KENDOUIMVCLastOnlineUpdateCheck";
+            var settings = new Telerik.KendoUI.Mvc.VSX.UserSettings.UserSettings();
+            using (var server = new UpdateServer(DeveloperTools.Tests.Analytics.AnalyticsTestUtil.FreePort()))
+            using (var session = new HostSession())
+            using (new Restore(() => Environment.SetEnvironmentVariable(UpdateChecker.ServiceAddressSetting, null)))
+            {
+                server.Publish("KENDOUIMVC", new Version(2015, 2, 805));
+                server.Publish("KENDOUIMVC", new Version(2015, 1, 224));
+                Environment.SetEnvironmentVariable(UpdateChecker.ServiceAddressSetting, server.Uri.ToString());
+                settings.SetValue(LastUpdateCheck, DateTime.MinValue);
+                Assert.Contains("available: 2015.2.805 (installed: 2015.1.224.545)", MessagesOnPackageLoad(session));
+                Assert.DoesNotContain("newer version", MessagesOnPackageLoad(session)); // checked a moment ago: the interval has not passed
+
+                settings.SetValue(LastUpdateCheck, DateTime.MinValue);
+                settings.ShouldCheckForOnlineUpdates = false;
+                try
+                {
+                    Assert.DoesNotContain("newer version", MessagesOnPackageLoad(session));
+                }
+                finally
+                {
+                    settings.ShouldCheckForOnlineUpdates = true;
+                }
+
+                Environment.SetEnvironmentVariable(HostSession.InstallFoldersVariable, HostSession.NewerDistribution);
+                Assert.DoesNotContain("newer version", MessagesOnPackageLoad(session)); // the published release is installed
+            }
+        }
+
+        /// <summary>What the package tells the user (the message dialogs' text) while a new instance loads into the session's host.</summary>
+        private static string MessagesOnPackageLoad(HostSession session)
+        {
+            var standardError = Console.Error;
+            var messages = new StringWriter();
+            Console.SetError(messages);
+            try
+            {
+                ((IVsPackage)new VsPackage()).SetSite(session.VisualStudio);
+            }
+            finally
+            {
+                Console.SetError(standardError);
+            }
+
+            return messages.ToString();
         }
 
         /// <summary>The ASP.NET MVC 4 runtime and its tools for the Visual Studio 2013 stand-in, until disposed.</summary>

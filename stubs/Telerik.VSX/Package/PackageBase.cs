@@ -1,6 +1,6 @@
 // Stand-in for the extension framework's package base and its helpers (Telerik.VSX.VSPackage,
 // Telerik.VSX.CommandStateResolving, Telerik.VSX.Helpers): the package implements IVsPackage and IOleCommandTarget
-// itself, since the served Shell package base cannot run under Mono. Update checks and notices are plain stand-ins.
+// itself, since the served Shell package base cannot run under Mono. The update check asks the update service stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,21 +97,57 @@ namespace Telerik.VSX.Helpers
         }
     }
 
-    /// <summary>Plain stand-in for the online update service, which is not reachable here: it only records that a check ran.</summary>
+    /// <summary>
+    /// Asks the online update service for the latest published version of the product and tells the user when it is a newer release
+    /// than the latest installed one. The service's address is the setting TELERIK_VSX_UPDATE_SERVICE (read like the registry
+    /// stand-in, e.g. http://127.0.0.1:5100/, the update service stand-in of stubs/UpdateService); without it only the time is kept.
+    /// </summary>
     public class UpdateChecker
     {
+        public const string ServiceAddressSetting = "TELERIK_VSX_UPDATE_SERVICE";
         private readonly IProductVersionInfo productInfo;
+        private readonly Version latestInstalled;
         private readonly GeneralUserSettings settings;
 
         public UpdateChecker(IServiceProvider serviceProvider, IProductVersionInfo productInfo, Version latestInstalled, GeneralUserSettings settings)
         {
             this.productInfo = productInfo;
+            this.latestInstalled = latestInstalled;
             this.settings = settings;
         }
 
         public void CheckForUpdate()
         {
             this.settings.SetValue(LastCheckSettingId(this.productInfo.ProductCode), DateTime.UtcNow);
+            string address = Telerik.VSX.IO.InstallationRegistrySearcher.RegistryValue(ServiceAddressSetting);
+            if (string.IsNullOrEmpty(address))
+            {
+                return;
+            }
+
+            Version published;
+            try
+            {
+                using (var client = new System.Net.WebClient())
+                {
+                    published = Version.Parse(client.DownloadString(new Uri(new Uri(address), "latest?product=" + Uri.EscapeDataString(this.productInfo.ProductCode))).Trim());
+                }
+            }
+            catch (System.Net.WebException)
+            {
+                return; // the service is not reachable or knows no release of the product: nothing to tell
+            }
+
+            if (Release(published) > Release(this.latestInstalled))
+            {
+                MessageDialog.Show(string.Format("A newer version of {0} is available: {1} (installed: {2}).", this.productInfo.ProductCode, published, this.latestInstalled));
+            }
+        }
+
+        /// <summary>A release is named by its first three parts; the fourth tells a build of it (e.g. for an MVC version).</summary>
+        private static Version Release(Version version)
+        {
+            return new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
         }
 
         internal static string LastCheckSettingId(string productCode)
