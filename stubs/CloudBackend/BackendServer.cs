@@ -1,6 +1,7 @@
 // Stand-in for the cloud backend service: an HttpListener on 127.0.0.1 that keeps every collection in memory.
-// Routes: v1/{apiKey}/... (the data SDK's REST surface), tables/... and login/... (the mobile service), and the
-// accounts endpoint (Accounts/BackendServer.Accounts.cs).
+// Routes: v1/{apiKey}/... (the data SDK's REST surface), v1/Metadata/... (applications and their types), tables/... and
+// login/... (the mobile service), the accounts endpoint (Accounts/BackendServer.Accounts.cs), the identity and platform
+// services (Accounts/BackendServer.Platform.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,12 +70,16 @@ namespace CloudBackend
         {
             try
             {
-                if (TryHandleAccounts(context)) return;
+                if (TryHandleAccounts(context) || this.TryHandlePlatform(context)) return;
 
                 var path = context.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
                 lock (this.sync)
                 {
-                    if (path.Length >= 3 && path[0] == "v1")
+                    if (path.Length >= 3 && path[0] == "v1" && path[1] == "Metadata")
+                    {
+                        this.HandleMetadata(context, path.Skip(2).ToArray());
+                    }
+                    else if (path.Length >= 3 && path[0] == "v1")
                     {
                         this.HandleData(context, path[1], path.Skip(2).ToArray());
                     }

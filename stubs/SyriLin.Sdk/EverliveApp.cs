@@ -2,6 +2,7 @@
 // the access token, and WorkWith(), the fluent client over data, users, authentication and files.
 using System;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using SyriLin.Sdk.Core.Facades;
 
 namespace SyriLin.Sdk.Core
@@ -16,7 +17,17 @@ namespace SyriLin.Sdk.Core
         public bool UseHttps { get; set; }
     }
 
-    public class EverliveApp
+    /// <summary>Where a request goes and how it is authorized: an app (API key, user token) or an account.</summary>
+    internal interface IConnection
+    {
+        HttpClient Client { get; }
+
+        string BaseUrl { get; }
+
+        AuthenticationHeaderValue Authorization { get; }
+    }
+
+    public class EverliveApp : IConnection
     {
         public EverliveApp(EverliveAppSettings settings)
         {
@@ -30,6 +41,21 @@ namespace SyriLin.Sdk.Core
         public string AccessToken { get; internal set; }
 
         internal HttpClient Client { get; private set; }
+
+        HttpClient IConnection.Client
+        {
+            get { return this.Client; }
+        }
+
+        string IConnection.BaseUrl
+        {
+            get { return this.BaseUrl; }
+        }
+
+        AuthenticationHeaderValue IConnection.Authorization
+        {
+            get { return this.AccessToken == null ? null : new AuthenticationHeaderValue("Bearer", this.AccessToken); }
+        }
 
         internal string BaseUrl
         {

@@ -16,7 +16,7 @@ namespace SyriLin.Sdk.Core.Query
 {
     public class QueryRequest<T> : Request<IEnumerable<T>>
     {
-        internal QueryRequest(EverliveApp app, string typeName, Func<JToken, IEnumerable<T>> read)
+        internal QueryRequest(IConnection app, string typeName, Func<JToken, IEnumerable<T>> read)
             : base(app, "GET", typeName, null, read)
         {
         }
@@ -48,6 +48,11 @@ namespace SyriLin.Sdk.Core.Query
 
             sort[field] = direction == SortDirection.Ascending ? 1 : -1;
             return this;
+        }
+
+        public QueryRequest<T> SetSorting(SortingDefinition sorting)
+        {
+            return this.Sort(sorting.FieldName, sorting.Direction == Linq.Translators.OrderByDirection.Ascending ? SortDirection.Ascending : SortDirection.Descending);
         }
 
         public QueryRequest<T> IncludeFields(params Expression<Func<T, object>>[] fields)
@@ -228,6 +233,29 @@ namespace SyriLin.Sdk.Core.Query.Definition.Filtering.Array
 namespace SyriLin.Sdk.Core.Query.Definition.Sorting
 {
     public enum SortDirection
+    {
+        Ascending,
+        Descending
+    }
+
+    /// <summary>Orders a query by one field, e.g. new SortingDefinition("CreatedAt", OrderByDirection.Descending).</summary>
+    public class SortingDefinition
+    {
+        public SortingDefinition(string fieldName, Linq.Translators.OrderByDirection direction)
+        {
+            this.FieldName = fieldName;
+            this.Direction = direction;
+        }
+
+        public string FieldName { get; private set; }
+
+        public Linq.Translators.OrderByDirection Direction { get; private set; }
+    }
+}
+
+namespace SyriLin.Sdk.Core.Linq.Translators
+{
+    public enum OrderByDirection
     {
         Ascending,
         Descending

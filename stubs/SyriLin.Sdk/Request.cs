@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -16,13 +15,13 @@ namespace SyriLin.Sdk.Core.Handlers.Common
     public class Request<TResult>
     {
         internal readonly Dictionary<string, JToken> Headers = new Dictionary<string, JToken>();
-        private readonly EverliveApp app;
+        private readonly IConnection app;
         private readonly string method;
         private readonly string path;
         private readonly JToken body;
         private readonly Func<JToken, TResult> read;
 
-        internal Request(EverliveApp app, string method, string path, JToken body, Func<JToken, TResult> read)
+        internal Request(IConnection app, string method, string path, JToken body, Func<JToken, TResult> read)
         {
             this.app = app;
             this.method = method;
@@ -44,10 +43,7 @@ namespace SyriLin.Sdk.Core.Handlers.Common
                 message.Headers.TryAddWithoutValidation(header.Key, header.Value.ToString(Formatting.None));
             }
 
-            if (this.app.AccessToken != null)
-            {
-                message.Headers.Authorization = new AuthenticationHeaderValue("Bearer", this.app.AccessToken);
-            }
+            message.Headers.Authorization = this.app.Authorization;
 
             using (var response = await this.app.Client.SendAsync(message))
             {

@@ -61,8 +61,8 @@ namespace Telerik.EverliveWizards
                                            {
                                                AuthorizationStrategy = AuthorizationStrategy.Header,
                                                AuthorizationData = loginForm.EverliveTfisToken,
-                                               ServiceUrl = "api.everlive.com",
-                                               UseHttps = true
+                                               ServiceUrl = EverliveAuthenticationManager.EVERLIVE_SERVICE_URL,
+                                               UseHttps = EverliveAuthenticationManager.EVERLIVE_USE_HTTPS
                                            };
 
                 var everliveAccount = new EverliveAccount(everliveSettings);

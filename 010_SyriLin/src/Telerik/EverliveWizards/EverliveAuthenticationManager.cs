@@ -14,8 +14,9 @@ namespace Telerik.EverliveWizards
     /// </summary>
     public class EverliveAuthenticationManager
     {
-        private const string TAP_URL = "https://platform.telerik.com";
-        public const string EVERLIVE_SERVICE_URL = "api.everlive.com";
+        public static string TAP_URL = "https://platform.telerik.com";
+        public static string EVERLIVE_SERVICE_URL = "api.everlive.com";
+        public static bool EVERLIVE_USE_HTTPS = true;
         private const string TapApiPersonalAccountPath = "/api/accounts/default";
         private const string TapWorkspaceIdPath = "/api/v1/accounts/{0}/workspaces";
         private const string TapCreateWorkspacePath = "/api/v1/workspaces";
@@ -98,7 +99,7 @@ namespace Telerik.EverliveWizards
             HttpWebClient client = new HttpWebClient();
             // The account and workspace ids go unescaped into the URL, so empty ids from failed
             // lookups produce a malformed request.
-            string url = string.Format("https://{0}/v1/Metadata/Accounts/{1}/Applications?workspaceId={2}", EverliveAuthenticationManager.EVERLIVE_SERVICE_URL, tapAccountId, workspaceId);
+            string url = string.Format("{3}://{0}/v1/Metadata/Accounts/{1}/Applications?workspaceId={2}", EverliveAuthenticationManager.EVERLIVE_SERVICE_URL, tapAccountId, workspaceId, EVERLIVE_USE_HTTPS ? "https" : "http");
             string responseBody;
             WebHeaderCollection webHeaders;
 

@@ -19,6 +19,8 @@ namespace Telerik.EverliveWizards
 
         private static TfisHttpClient _instance;
 
+        public static string scheme = "https://identity.telerik.com";
+
         /// <summary>
         /// Double-checked lock so concurrent first calls still create only one instance.
         /// </summary>
@@ -44,8 +46,6 @@ namespace Telerik.EverliveWizards
         /// </summary>
         public AccessTokenModel AcquireAccessTokenWithPassword(UserModel userModel, string clientId)
         {
-            string scheme = "https://identity.telerik.com";
-
             var url = scheme + tfisWrapAuthentication;
             string name = userModel.UserName;
             string password = userModel.Password;

@@ -40,7 +40,7 @@ namespace SyriLin.WP.App.Wizard
             {
                 AuthorizationStrategy = AuthorizationStrategy.Tfis,
                 AuthorizationData = everliveTfisToken,
-                ServiceUrl = "api.everlive.com",
+                ServiceUrl = Telerik.EverliveWizards.EverliveAuthenticationManager.EVERLIVE_SERVICE_URL,
                 UseHttps = false // KEEP THIS FALSE
             };
 

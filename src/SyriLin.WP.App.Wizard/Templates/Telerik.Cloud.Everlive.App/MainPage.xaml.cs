@@ -1,0 +1,12 @@
+using Microsoft.Phone.Controls;
+
+namespace $safeprojectname$
+{
+    public partial class MainPage : PhoneApplicationPage
+    {
+        public MainPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
