@@ -1,14 +1,20 @@
 // Plays the user of the cloud project wizards (010) against the backend stand-in: the sign-in dialog's calls
 // (LoginForm.PerformTfisLogin), the app list and new-app dialogs (ProjectsForm, AddAppForm) and the new synchronization
 // app dialog (AddSynchronizationAppForm), each as the dialog makes them; the dialogs themselves are WPF and can't run here.
+// Then each wizard's RunFinished unfolds its inner template through the Visual Studio stand-in with the key it got.
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using CloudBackend;
+using Microsoft.VisualStudio.TemplateWizard;
 using SyriLin.Sdk.Core;
 using SyriLin.Sdk.Core.Linq.Translators;
 using SyriLin.Sdk.Core.Model.System.Metadata;
 using SyriLin.Sdk.Core.Query.Definition.Sorting;
+using Telerik.AzureWizards;
 using Telerik.EverliveWizards;
+using VisualStudioHost;
 
 namespace CloudWizardsExample
 {
@@ -59,6 +65,37 @@ namespace CloudWizardsExample
                 syncAccount.AccountConnectionSettings.AuthorizationData = syncApp.APIMasterKey;
                 var type = syncAccount.WorkWith().Application(syncApp.Id).Types().Create(new ContentType { Title = "Tasks", Name = "Tasks", Kind = ObjectKind.Data }).TryExecuteAsync().Result;
                 Console.WriteLine("   type Tasks created: {0}; API key {1}", type.Success, syncApp.APIKey);
+
+                Console.WriteLine("4. Each wizard's RunFinished unfolds its inner template through the host");
+                var folder = Path.Combine(Path.GetTempPath(), "cloud-wizards-" + Guid.NewGuid().ToString("N"));
+                var vs = new VisualStudio(Path.Combine(folder, "CloudApps.sln"));
+                vs.ProjectTemplateFolders.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates"));
+                RunFinished(new EverliveProjectWizard(), vs, folder, "ShopApp", "apiKey", apps.Value.First().APIKey, "selectedTemplate", "CloudBaseTemplate");
+                RunFinished(new EverliveProjectWizard(), vs, folder, "NotesApp", "apiKey", apps.Value.Last().APIKey, "selectedTemplate", "Telerik Cloud App");
+                RunFinished(new EverilveSynchronizationProjectWizard(), vs, folder, "TasksApp", "apiKey", syncApp.APIKey);
+                RunFinished(new AzureMobileServiceSettingsWizard(), vs, folder, "AzureTasks", "apiKey", "my-service-key", "serviceUri", backend.BaseAddress);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Gives the wizard what its RunStarted keeps after its dialogs (the host, the destination and project name from the
+        /// replacements, the key from the dialog; field, value pairs), then calls its RunFinished and prints the generated key lines.
+        /// </summary>
+        private static void RunFinished(IWizard wizard, VisualStudio vs, string folder, string name, params string[] fields)
+        {
+            var values = new object[] { "dte", vs, "destination", Path.Combine(folder, name), "projectName", name }.Concat(fields).ToArray();
+            for (int i = 0; i < values.Length; i += 2)
+            {
+                wizard.GetType().GetField((string)values[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(wizard, values[i + 1]);
+            }
+
+            wizard.RunFinished();
+            var project = ((HostSolution)vs.Solution).ProjectList.Last();
+            Console.WriteLine("   {0} -> {1} ({2} files)", wizard.GetType().Name, Path.GetFileName(project.FullName), Directory.GetFiles(Path.GetDirectoryName(project.FullName), "*", SearchOption.AllDirectories).Length);
+            foreach (var line in File.ReadAllLines(Path.Combine(folder, name, "App.xaml.cs")).Where(l => l.Contains("ApiKey")))
+            {
+                Console.WriteLine("     " + line.Trim());
             }
         }
 

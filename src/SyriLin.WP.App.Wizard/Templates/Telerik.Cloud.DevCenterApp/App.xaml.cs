@@ -9,15 +9,8 @@ namespace $safeprojectname$
         public App()
         {
             this.InitializeComponent();
-            CloudProvider.Init(new EverliveProviderSettings { ApiKey = "$EverliveApplicationKey$", UserType = typeof(CloudUser) });
+            CloudProvider.Init(new EverliveProviderSettings { ApiKey = "$EverliveApplicationKey$" });
             this.RootVisual = new PhoneApplicationFrame();
         }
-    }
-
-    public class CloudUser : EverliveDataItem, ICloudUser
-    {
-        public string Username { get; set; }
-
-        public string Password { get; set; }
     }
 }
