@@ -4,7 +4,6 @@
 // content types in one application.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using SyriLin.Sdk.Core.Handlers.Common;
