@@ -66,6 +66,8 @@ namespace DALRORO.Analytics.Monitor
                 {
                     _StatisticsMonitor = new StatisticsMonitor(_MessageFactory, _MessagingSubSystem, _StorageFactory, _AccessInfo, _InstallationId, _Log, s_AutoSaveInterval, _InternalSettings);
                     _MessagingSubSystem.ReceptionHandler = _StatisticsMonitor;
+                    _StatisticsMonitor.VersionAvailable += (sender, args) => _Log.LogMessage(string.Format("New version available: {0} at {1} (current version {2} deprecated: {3})",
+                        args.OfficialVersion, args.DownloadUri, args.CurrentVersion, args.CurrentVersionDeprecated));
                 }
                 _IsStarted = true;
                 _StartTime = Timing.Uptime;

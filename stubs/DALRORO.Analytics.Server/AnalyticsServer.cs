@@ -108,12 +108,13 @@ namespace DALRORO.Analytics.Server
 
         /// <summary>
         /// What the server holds for a product, from every message received so far: each session
-        /// counts with its latest state; exceptions count once however often they came.
+        /// counts with its latest state; an exception counts once per session and time tracked, however often it came.
         /// </summary>
         public ProductRecord GetRecord(string productId)
         {
             ProductRecord record = new ProductRecord();
             Dictionary<string, XElement> sessions = new Dictionary<string, XElement>();
+            HashSet<string> seen = new HashSet<string>();
             lock (_Lock)
             {
                 foreach (XElement message in _Messages.Where(m => (string)m.Attribute("product") == productId))
@@ -134,7 +135,7 @@ namespace DALRORO.Analytics.Server
                         foreach (XElement e in session.Elements("Exception"))
                         {
                             ExceptionRecord exception = new ExceptionRecord { Type = (string)e.Attribute("type"), Message = (string)e.Attribute("message"), StackTrace = (string)e.Attribute("stackTrace"), Context = (string)e.Attribute("context") };
-                            if (!record.Exceptions.Any(x => x.Type == exception.Type && x.Message == exception.Message && x.Context == exception.Context))
+                            if (seen.Add(id + e.ToString(SaveOptions.DisableFormatting)))
                             {
                                 record.Exceptions.Add(exception);
                             }

@@ -79,6 +79,7 @@ namespace DeveloperTools.Tests.Analytics
             _Monitor.TrackFeatureStart("Print");
             _Monitor.TrackFeatureCancel("Print");
             _Monitor.TrackExceptionRawMessage("System.IO.IOException", "Disk full", "at Save()", "saving");
+            _Monitor.TrackExceptionRawMessage("System.IO.IOException", "Disk full", "at Save()", "saving");
             _Monitor.Stop();
 
             ProductRecord record = _Server.GetRecord(_Product);
@@ -89,10 +90,25 @@ namespace DeveloperTools.Tests.Analytics
             Assert.Equal(12, record.Features["Size"].ValueSum);
             Assert.Equal(1, record.Features["Print"].Cancels);
             Assert.Equal(TimeSpan.Zero, record.Features["Print"].ActiveTime);
-            ExceptionRecord exception = Assert.Single(record.Exceptions);
+            Assert.Equal(2, record.Exceptions.Count);
+            ExceptionRecord exception = record.Exceptions[1];
             Assert.Equal("System.IO.IOException", exception.Type);
             Assert.Equal("Disk full", exception.Message);
             Assert.Equal("saving", exception.Context);
+        }
+
+        [Fact]
+        public void A_newer_version_reaches_the_listeners_log()
+        {
+            _Server.NewVersion = new Version(3, 1);
+            _Server.DownloadUri = "http://127.0.0.1/download";
+            _Server.CurrentVersionDeprecated = true;
+            AnalyticsMonitorSettingsCOM settings = Settings();
+            settings.SetCurrentVersion("2.5.1.0");
+            _Monitor.AddEventListener(_Listener);
+            Assert.True(_Monitor.InitializeMonitorWithSettingsObj(settings));
+            _Monitor.Start();
+            Assert.True(WaitUntil(() => _Listener.CountMessages("New version available: 3.1 at http://127.0.0.1/download (current version 2.5.1.0 deprecated: True)") == 1));
         }
 
         [Fact]

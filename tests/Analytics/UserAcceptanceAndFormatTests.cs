@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Threading;
 using DALRORO.Analytics.Monitor;
+using DALRORO.Analytics.Monitor.Model;
 using Xunit;
 
 namespace DeveloperTools.Tests.Analytics
@@ -23,6 +24,20 @@ namespace DeveloperTools.Tests.Analytics
             UserAcceptanceInfo loaded = new UserAcceptanceInfo();
             Assert.Equal(state, loaded.AcceptState);
             Assert.Equal(counter, loaded.PostponeCounter);
+        }
+
+        [Fact]
+        public void Statistics_of_a_product_named_like_the_assembly_leave_the_saved_choice_alone()
+        {
+            UserAcceptanceInfo info = new UserAcceptanceInfo { AcceptState = UserAcceptState.Accepted, PostponeCounter = 7 };
+            info.Save();
+            RecordingLog log = new RecordingLog();
+            StatisticsMonitor monitor = AnalyticsTestUtil.CreateMonitor(GetType().Assembly.GetName().Name, new Uri("http://127.0.0.1:" + AnalyticsTestUtil.FreePort() + "/"), new AccessInfo(), log);
+            monitor.StartSession();
+            monitor.EndSession(0);
+            UserAcceptanceInfo loaded = new UserAcceptanceInfo();
+            Assert.Equal(UserAcceptState.Accepted, loaded.AcceptState);
+            Assert.Equal(7, loaded.PostponeCounter);
         }
 
         [Fact]

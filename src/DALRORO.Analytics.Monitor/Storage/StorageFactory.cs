@@ -8,6 +8,7 @@ namespace DALRORO.Analytics.Monitor.Storage
     /// <summary>
     /// Stores the statistics with the cookie, alternative address and last send time as one XML
     /// document per product in an IStorage. The blocking window is not kept: it is on the uptime clock.
+    /// The key starts with a space, which no assembly name does, so it never meets UserAcceptanceInfo's.
     /// </summary>
     internal class StorageFactory : IStorageFactory
     {
@@ -26,7 +27,7 @@ namespace DALRORO.Analytics.Monitor.Storage
 
         public Statistics LoadStatistics(AccessInfo accessInfo)
         {
-            byte[] data = _Storage.Load(_ProductId);
+            byte[] data = _Storage.Load(" statistics " + _ProductId);
             if (data == null)
             {
                 return null;
@@ -53,7 +54,7 @@ namespace DALRORO.Analytics.Monitor.Storage
                 _Log.LogError(string.Format("Statistics of {0} bytes exceed the storage limit of {1} KB; not saved", data.Length, _MaxStorageSizeInKB));
                 return;
             }
-            _Storage.Save(_ProductId, data);
+            _Storage.Save(" statistics " + _ProductId, data);
         }
     }
 }
