@@ -440,8 +440,8 @@ namespace Telerik.Windows.Cloud
 
         /// <summary>
         /// Items never added to this context report Unknown. Otherwise the state is read from the
-        /// stored copy: no stored copy gives Deleted, an empty server id gives ScheduledForUpload,
-        /// and otherwise the deleted and modified flags decide.
+        /// stored copy: one flagged deleted gives ScheduledForDeletion, none gives Deleted, an empty
+        /// server id gives ScheduledForUpload, and otherwise the deleted and modified flags decide.
         /// </summary>
         public async Task<SynchronizationState> GetSynchronizationStateAsync(ISynchronizableCloudItem item)
         {
@@ -457,7 +457,8 @@ namespace Telerik.Windows.Cloud
 
             if (localItem == null)
             {
-                state = SynchronizationState.Deleted;
+                // The lookup skips rows flagged deleted; such a row waits for the next synchronization.
+                state = (await this.localStorage.GetAllDeletedItemsAsync()).Any(i => i.GetId() == item.GetId()) ? SynchronizationState.ScheduledForDeletion : SynchronizationState.Deleted;
             }
             else if (localItem.GetId() == Guid.Empty)
             {

@@ -80,6 +80,11 @@ namespace Telerik.Windows.Cloud
             ReflectionHelper.SyncObjectProperyValues(item, this.dictionaryView[item.LocalStorageId], info => SynchronizationContextView<T>.ShouldIgnoreProperty(info));
 
             localUpdatedItem.ResumePropertyChangeTracking();
+            // The setters marked the item modified; one not modified locally must not count as modified.
+            if (!localUpdatedItem.IsObjectModifiedLocally)
+            {
+                localUpdatedItem.MarkObjectAsNotModified();
+            }
         }
 
         internal void InsertItem(int index, T item)

@@ -40,7 +40,7 @@ namespace Telerik.Storage.Extensions
         public void Insert<T>(T item)
         {
             var columns = Columns(typeof(T));
-            this.Queue(typeof(T), "INSERT INTO " + typeof(T).Name + " (" + string.Join(", ", columns.Select(c => c.Name)) + ") VALUES ("
+            this.Queue(typeof(T), "INSERT INTO " + typeof(T).Name + " (" + string.Join(", ", columns.Select(c => Quote(c.Name))) + ") VALUES ("
                 + string.Join(", ", columns.Select(c => "@" + c.Name)) + ");", item, columns);
         }
 
@@ -48,14 +48,14 @@ namespace Telerik.Storage.Extensions
         {
             var columns = Columns(typeof(T));
             var key = Key(typeof(T));
-            this.Queue(typeof(T), "UPDATE " + typeof(T).Name + " SET " + string.Join(", ", columns.Where(c => c != key).Select(c => c.Name + " = @" + c.Name))
-                + " WHERE " + key.Name + " = @" + key.Name + ";", item, columns);
+            this.Queue(typeof(T), "UPDATE " + typeof(T).Name + " SET " + string.Join(", ", columns.Where(c => c != key).Select(c => Quote(c.Name) + " = @" + c.Name))
+                + " WHERE " + Quote(key.Name) + " = @" + key.Name + ";", item, columns);
         }
 
         public void Delete<T>(T item)
         {
             var key = Key(typeof(T));
-            this.Queue(typeof(T), "DELETE FROM " + typeof(T).Name + " WHERE " + key.Name + " = @" + key.Name + ";", item, new[] { key });
+            this.Queue(typeof(T), "DELETE FROM " + typeof(T).Name + " WHERE " + Quote(key.Name) + " = @" + key.Name + ";", item, new[] { key });
         }
 
         public Task SaveChangesAsync()
@@ -152,7 +152,7 @@ namespace Telerik.Storage.Extensions
             }
 
             var key = Key(type);
-            var columns = Columns(type).Select(c => c.Name + " " + SqlType(c.PropertyType) + (c == key ? " PRIMARY KEY" : string.Empty));
+            var columns = Columns(type).Select(c => Quote(c.Name) + " " + SqlType(c.PropertyType) + (c == key ? " PRIMARY KEY" : string.Empty));
             using (var command = newCommand("CREATE TABLE IF NOT EXISTS " + type.Name + " (" + string.Join(", ", columns) + ");"))
             {
                 command.ExecuteNonQuery();
@@ -173,6 +173,12 @@ namespace Telerik.Storage.Extensions
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && SqlType(p.PropertyType) != null)
                 .ToList();
+        }
+
+        /// <summary>Column names are quoted, so a property may be named like an SQL keyword (From, Order, To).</summary>
+        private static string Quote(string name)
+        {
+            return "\"" + name + "\"";
         }
 
         private static PropertyInfo Key(Type type)

@@ -154,6 +154,13 @@ namespace Tests.Cloud
         }
     }
 
+    public class SyncTrip : Telerik.Windows.Cloud.SynchronizableDataItem
+    {
+        public string From { get; set; }
+        public string To { get; set; }
+        public int Order { get; set; }
+    }
+
     public class SyncTag : Telerik.Windows.Cloud.SynchronizableDataItem
     {
         private string title;

@@ -66,6 +66,17 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public async Task EverliveLoginWithoutASettingsTypeSucceedsWithNoSettings()
+        {
+            Backend.InitEverlive();
+            CloudProvider.Init(new EverliveProviderSettings { ApiKey = "test-app", UserType = typeof(TestUser) });
+            var provider = (ICloudProvider)CloudProvider.Current;
+            await provider.CreateNewUserAsync(new TestUser { Username = "lee", Password = "pw" });
+            Assert.Equal(LoginResult.Success, await provider.LoginAsync("lee", "pw"));
+            Assert.Null(provider.CurrentSettings);
+        }
+
+        [Fact]
         public async Task AzureAccountsSignInThroughTheServiceAndLeaveTheRestUnimplemented()
         {
             var provider = Backend.InitAzure();

@@ -46,7 +46,9 @@ namespace Tests.Cloud
             Assert.Equal("edited here", (await ServerCopy<SyncNote>(provider, note.Id)).Title);
 
             await context.DeleteAsync(note);
+            Assert.Equal(SynchronizationState.ScheduledForDeletion, await context.GetSynchronizationStateAsync(note));
             await context.SynchronizeAsync();
+            Assert.Equal(SynchronizationState.Deleted, await context.GetSynchronizationStateAsync(note));
             Assert.Null(await ServerCopy<SyncNote>(provider, note.Id));
             await provider.DeleteDataItemAsync(other);
             await context.SynchronizeAsync();
@@ -113,6 +115,13 @@ namespace Tests.Cloud
                 Assert.Equal(winner, a.Title);
             }
 
+            // A download copied into the view leaves an item nobody edited here unmodified, so PreferLocal keeps the newer server value.
+            await RetitleOnServer(provider, b.Id, "7");
+            await context.SynchronizeAsync();
+            await RetitleOnServer(provider, b.Id, "9");
+            await b.SynchronizeAsync();
+            Assert.Equal("9", (await ServerCopy<SyncTask>(provider, b.Id)).Title);
+            Assert.Equal("9", b.Title);
             context.ResolutionMode = CollisionResolutionMode.PreferServer;
         }
 
@@ -176,10 +185,39 @@ namespace Tests.Cloud
             await context.SynchronizeAsync();
             Assert.Equal("edited here", (await table.LookupAsync(note.GetId())).Text);
 
+            // A download takes the server's modification time, so a later edit synced on its own is no collision.
+            remote = await table.LookupAsync(note.GetId());
+            remote.Text = "15";
+            remote.SynchronizationId = Guid.NewGuid();
+            await table.UpdateAsync(remote);
+            await context.SynchronizeAsync();
+            Assert.Equal("15", note.Text);
+            note.Text = "16";
+            await note.SynchronizeAsync();
+            Assert.Equal("16", (await table.LookupAsync(note.GetId())).Text);
+
             await context.DeleteAsync(note);
             await context.SynchronizeAsync();
             Assert.Equal(new[] { "added elsewhere" }, (await table.ToListAsync()).Select(n => n.Text));
             Assert.Equal(new[] { "added elsewhere" }, context.View.Select(n => n.Text));
+        }
+
+        [Fact]
+        public async Task PropertiesNamedLikeSqlKeywordsAreStoredLocally()
+        {
+            Backend.InitEverlive();
+            var context = new EverliveSynchronizationContextFactory().GetSynchronizationContext<SyncTrip>(new EverliveSynchronizationSettings { LocalDatabaseName = Backend.NewDatabase() });
+            await context.AddAsync(new SyncTrip { From = "Oslo", To = "Rome", Order = 2 });
+            var stored = context.LocalDatabase.Single();
+            Assert.Equal(new object[] { "Oslo", "Rome", 2 }, new object[] { stored.From, stored.To, stored.Order });
+        }
+
+        private static async Task RetitleOnServer(ICloudProvider provider, Guid id, string title)
+        {
+            var remote = await ServerCopy<SyncTask>(provider, id);
+            remote.Title = title;
+            remote.SynchronizationId = Guid.NewGuid();
+            await provider.UpdateDataItemAsync(remote);
         }
 
         private static async Task<T> ServerCopy<T>(ICloudProvider provider, Guid id) where T : ICloudDataItem

@@ -229,6 +229,7 @@ namespace Telerik.Windows.Cloud.Azure
         public void SynchWithObject(ISynchronizableCloudItem source)
         {
             ReflectionHelper.SyncObjectProperyValues(source as AzureSynchronizableCloudItem, this, ShouldIgnoreProperty);
+            this.ModifiedAt = source.ModifiedAt;
             this.IsObjectModifiedLocally = false;
             this.MarkObjectAsNotModified();
         }

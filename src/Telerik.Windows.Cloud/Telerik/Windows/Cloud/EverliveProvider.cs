@@ -180,7 +180,7 @@ namespace Telerik.Windows.Cloud
 
         public async Task LoadCurrentSettingsAsync()
         {
-            if (this.CurrentUser != null)
+            if (this.CurrentUser != null && this.SettingsType != null)
             {
                 // The backend stamps CreatedBy with the user who saved the settings.
                 var items = await this.app.WorkWith().Data(this.SettingsType).GetAll().Where(Equal("CreatedBy", this.CurrentUser.GetId())).ExecuteAsync();
