@@ -1,5 +1,6 @@
 // Stand-in for the maker's image editor (phone control library): shows the source image and has no editing tools,
-// so the modified image is the loaded image as a writeable bitmap; its context menu's "save" raises ImageSaving.
+// so the modified image is the loaded image as a writeable bitmap, taken when it is asked for (at save: an image at
+// an http address is most likely still downloading when Source is set); its context menu's "save" raises ImageSaving.
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -36,7 +37,10 @@ namespace Telerik.Windows.Controls
         /// <summary>The active tool; this editor has none.</summary>
         public object CurrentTool { get; private set; }
 
-        public ImageSource ModifiedImage { get; private set; }
+        public ImageSource ModifiedImage
+        {
+            get { var source = this.Source as BitmapSource; return source == null ? null : new WriteableBitmap(source); }
+        }
 
         public void Save()
         {
@@ -50,10 +54,7 @@ namespace Telerik.Windows.Controls
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var editor = (RadImageEditor)d;
-            var source = e.NewValue as BitmapSource;
-            editor.ModifiedImage = source == null ? null : new WriteableBitmap(source);
-            editor.Content = new Image { Source = editor.ModifiedImage };
+            ((RadImageEditor)d).Content = new Image { Source = (ImageSource)e.NewValue };
         }
     }
 }
