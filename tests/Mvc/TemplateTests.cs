@@ -25,15 +25,16 @@ namespace DeveloperTools.Tests.Mvc
             this.session.VisualStudio.NewProjectDialog.ProjectName = "ShopSite";
             this.session.VisualStudio.NewProjectDialog.Location = this.session.Work;
             WizardForm.UserChoices["SkinName"] = "silver";
+            Environment.SetEnvironmentVariable(HostSession.InstallFoldersVariable, HostSession.NewerDistribution); // holds MVC 4 and 5 builds
 
             Assert.Equal(0, this.session.Exec(CommandIds.CommandName.CreateProject));
 
             Assert.Equal(2, this.session.VisualStudio.Solution.Projects.Cast<Project>().Count()); // the outer template only runs its wizard
             Project project = this.NewProject("ShopSite");
-            Assert.Equal("2015.1.224.545", Kendo(project).Version);
+            Assert.Equal("2015.2.805.545", Kendo(project).Version); // the build of the chosen MVC version
             Assert.Contains("Version=5.2.3.0", this.Read("ShopSite", "ShopSite.csproj"));
             Assert.Contains("namespace ShopSite.Controllers", this.Read("ShopSite", "Controllers", "HomeController.cs"));
-            Assert.True(File.Exists(Path.Combine(this.session.Work, "ShopSite", "Scripts", "kendo", "2015.1.224", "kendo.all.min.js")));
+            Assert.True(File.Exists(Path.Combine(this.session.Work, "ShopSite", "Scripts", "kendo", "2015.2.805", "kendo.all.min.js")));
             Assert.True(File.Exists(Path.Combine(this.session.Work, "ShopSite", "Views", "Shared", "EditorTemplates", "Date.cshtml")));
             Assert.Contains("kendo.silver.min.css", this.Read("ShopSite", "Views", "Shared", "_Layout.cshtml"));
             Assert.True(SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent);

@@ -2,6 +2,7 @@
 // that walks a scenario's pages (the controls' values) and then runs its actions.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using EnvDTE;
 using Telerik.VSX.Internal;
 using Telerik.VSX.Internal.ProjectManagement;
@@ -61,6 +62,7 @@ namespace Telerik.VSX.ProjectConfiguration
             var values = new PropertyDataDictionary(this.configurationType.PreWizardData ?? new PropertyDataDictionary());
             var context = this.configurationType.WizardContext;
             var controls = new Dictionary<FieldInfo, WizardControlBase>();
+            var shown = new List<FieldInfo>();
             foreach (var page in this.configurationType.Scenario.Pages)
             {
                 foreach (var field in page.Fields)
@@ -112,6 +114,16 @@ namespace Telerik.VSX.ProjectConfiguration
                     }
 
                     HandOnValues(field, control, values);
+
+                    // A control shown before that takes a value this one gives (an Arg from it) is re-initialised with it, as the
+                    // wizard re-initialises a control when a value it reads changes.
+                    foreach (var earlier in shown.Where(f => f.Arguments.Any(a => a.From != null && field.Provides.Contains(a.From))))
+                    {
+                        controls[earlier].ReInit(earlier.GetArguments(values), context);
+                        HandOnValues(earlier, controls[earlier], values);
+                    }
+
+                    shown.Add(field);
                 }
             }
 
