@@ -27,6 +27,7 @@ namespace DeveloperTools.Tests.Phone
                 foreach (var run in new[] { new[] { "Phone71", PhoneSession.Newer71, "WindowsPhone71" }, new[] { "Phone80", PhoneSession.Older80, "WindowsPhone8" } })
                 {
                     PhoneData.Install(run[1]);
+                    session.VisualStudio.Edition = run[0] == "Phone80" ? "PD Express" : "Professional"; // an edition whose wizards resolve assemblies
                     session.VisualStudio.NewProjectDialog.ProjectName = run[0];
                     Assert.Equal(0, session.Exec(CommandIds.CommandName.CreateProject));
 
@@ -44,6 +45,7 @@ namespace DeveloperTools.Tests.Phone
                 Assert.DoesNotContain("ID_CAP_ISV_CAMERA", session.ReadFile("Phone80/Properties/WMAppManifest.xml"));
                 Assert.Contains("RCWP8, CSharp, 11.0", TemplateWizardBase.TrackedProjectTemplates);
                 Assert.True(SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent);
+                Assert.True(Telerik.VSX.Shell.Helpers.PromptHelper.IsPromptShown);
             }
         }
 
