@@ -72,7 +72,7 @@ namespace PhoneExtensionExample
             // The Add New Item dialog's user adds AboutPage.xaml to the Pages folder of PhoneApp71 (the About scenario, previewed).
             visualStudio.Select(projects[0].ProjectItems.Item("Pages"));
             visualStudio.AddNewItemDialog.ItemName = "AboutPage.xaml";
-            Execute(commands, CommandIds.CommandName.AddRadControlsScenarioContext, work, "Add scenario (Pages/About into PhoneApp71/Pages)", true);
+            Execute(commands, CommandIds.CommandName.AddRadControlsScenario, work, "Add scenario (Pages/About into PhoneApp71/Pages)", true);
 
             Directory.Delete(work, true);
             return 0;
