@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Xml.Linq;
 using Microsoft.VisualStudio.TemplateWizard;
 
 namespace VisualStudioHost
@@ -28,8 +27,6 @@ namespace VisualStudioHost
 
     public partial class HostProjectItems
     {
-        private static readonly XNamespace Ns = "http://schemas.microsoft.com/developer/vstemplate/2005";
-
         /// <summary>
         /// Adds the item template's files to this folder, as Visual Studio does: the replacements are the standard ones ($rootname$ is
         /// Name; $fileinputname$, $itemname$, $safeitemname$, $safeitemrootname$ are Name without its extension; $rootnamespace$ is the
@@ -49,11 +46,7 @@ namespace VisualStudioHost
             replacements["$fileinputname$"] = replacements["$itemname$"] = input;
             replacements["$safeitemname$"] = replacements["$safeitemrootname$"] = Regex.Replace(input, @"[^\p{L}\p{Nd}_]", "_");
             replacements["$rootnamespace$"] = string.Join(".", new[] { this.DefaultNamespace() }.Concat(this.folder.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries)));
-            foreach (string pair in parts.Skip(1))
-            {
-                int separator = pair.IndexOf('=');
-                replacements[pair.Substring(0, separator)] = pair.Substring(separator + 1);
-            }
+            VsTemplate.AddAppendedPairs(parts.Skip(1), replacements);
 
             var wizards = template.CreateWizards();
             var written = new List<string>();
@@ -62,7 +55,7 @@ namespace VisualStudioHost
             {
                 wizards.ForEach(x => x.RunStarted(this.project.DTE, replacements, WizardRunKind.AsNewItem, new object[] { template.FullName }));
                 var items = new List<(string Source, string Target, bool Replace)>();
-                template.AddItems(XDocument.Load(template.FullName).Root.Element(Ns + "TemplateContent"), string.Empty, string.Empty, replacements, items);
+                template.AddItems(template.Content, string.Empty, string.Empty, replacements, items);
                 foreach (var item in items.Where(x => wizards.All(w => w.ShouldAddProjectItem(x.Source))))
                 {
                     string relative = this.folder.Length == 0 ? item.Target : this.folder + "\\" + item.Target;

@@ -46,11 +46,7 @@ namespace VisualStudioHost
             string[] parts = FileName.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             var template = new VsTemplate(parts[0]);
             var replacements = template.Replacements(Destination, ProjectName, this.dte.TargetFrameworkVersion);
-            foreach (string pair in parts.Skip(1))
-            {
-                int separator = pair.IndexOf('=');
-                replacements[pair.Substring(0, separator)] = pair.Substring(separator + 1);
-            }
+            VsTemplate.AddAppendedPairs(parts.Skip(1), replacements);
 
             var wizards = template.CreateWizards();
             bool existed = Directory.Exists(Destination);
@@ -149,7 +145,9 @@ namespace VisualStudioHost
         /// </summary>
         public string Category => Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(this.FullName)));
 
-        public XElement Project => this.root.Element(Ns + "TemplateContent")?.Element(Ns + "Project");
+        public XElement Content => this.root.Element(Ns + "TemplateContent");
+
+        public XElement Project => this.Content?.Element(Ns + "Project");
 
         public static IEnumerable<VsTemplate> Installed(IEnumerable<string> folders) =>
             folders.Where(Directory.Exists).SelectMany(x => Directory.GetFiles(x, "*.vstemplate", SearchOption.AllDirectories))
@@ -176,12 +174,24 @@ namespace VisualStudioHost
                 replacements["$guid" + i + "$"] = Guid.NewGuid().ToString();
             }
 
-            foreach (var parameter in this.root.Element(Ns + "TemplateContent")?.Element(Ns + "CustomParameters")?.Elements(Ns + "CustomParameter") ?? new XElement[0])
+            foreach (var parameter in this.Content?.Element(Ns + "CustomParameters")?.Elements(Ns + "CustomParameter") ?? new XElement[0])
             {
                 replacements[(string)parameter.Attribute("Name")] = (string)parameter.Attribute("Value");
             }
 
             return replacements;
+        }
+
+        /// <summary>
+        /// Adds the "$name$=value" pairs appended to a template's file name (the parts after its path), each split at its first "=".
+        /// </summary>
+        public static void AddAppendedPairs(IEnumerable<string> pairs, Dictionary<string, string> replacements)
+        {
+            foreach (string pair in pairs)
+            {
+                int separator = pair.IndexOf('=');
+                replacements[pair.Substring(0, separator)] = pair.Substring(separator + 1);
+            }
         }
 
         /// <summary>

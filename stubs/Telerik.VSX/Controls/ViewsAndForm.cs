@@ -133,16 +133,16 @@ namespace Telerik.VSX.Web.Controls.UI
 
 namespace Telerik.VSX.WizardEngine.UI
 {
-    /// <summary>
-    /// The wizard form. Headless, its pages are walked by the project configurator; UserChoices holds what the user picks,
-    /// by field name (a skin name, a check box's bool, a distribution version, project names), and is left to the caller to clear.
-    /// </summary>
     /// <summary>A view that takes the user's choice itself; its control follows the view's events.</summary>
     public interface IUserChoiceView
     {
         void TakeUserChoice(object choice);
     }
 
+    /// <summary>
+    /// The wizard form. Headless, its pages are walked by the project configurator; UserChoices holds what the user picks,
+    /// by field name (a skin name, a check box's bool, a distribution version, project names), and is left to the caller to clear.
+    /// </summary>
     public class WizardForm : Telerik.WizardFramework.UI.IWizardUI
     {
         public static readonly Dictionary<string, object> UserChoices = new Dictionary<string, object>();
