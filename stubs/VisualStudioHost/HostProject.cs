@@ -12,7 +12,7 @@ namespace VisualStudioHost
     {
         internal const string FileKind = "{6BB5F8EE-4483-11D3-8BCF-00C04F8EC28C}";
         internal const string FolderKind = "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}";
-        private static readonly string[] ItemTypes = { "Compile", "Content", "None", "Folder", "EmbeddedResource" };
+        private static readonly string[] ItemTypes = { "Compile", "Content", "Page", "None", "Folder", "EmbeddedResource" };
 
         private readonly VisualStudio dte;
         private XDocument document;
@@ -136,7 +136,8 @@ namespace VisualStudioHost
         {
             if (!this.Items.Any(x => string.Equals(PathOf(x), relative, StringComparison.OrdinalIgnoreCase)))
             {
-                string type = Path.GetExtension(relative).Equals(".cs", StringComparison.OrdinalIgnoreCase) ? "Compile" : "Content";
+                string extension = Path.GetExtension(relative);
+                string type = extension.Equals(".cs", StringComparison.OrdinalIgnoreCase) ? "Compile" : extension.Equals(".xaml", StringComparison.OrdinalIgnoreCase) ? "Page" : "Content";
                 this.AddElement(new XElement(this.Ns + type, new XAttribute("Include", relative)));
             }
         }

@@ -30,7 +30,7 @@ namespace VisualStudioHost
         }
 
         public VSLangProj.Reference Item(object index) =>
-            index is int ? this.All().ElementAt((int)index - 1) : this.Find((string)index) ?? throw new ArgumentException("No reference " + index);
+            index is int ? this.All().ElementAt((int)index - 1) : this.Find((string)index);
 
         public IEnumerator GetEnumerator() => this.All().GetEnumerator();
 

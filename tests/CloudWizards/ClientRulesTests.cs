@@ -76,6 +76,7 @@ namespace DeveloperTools.Tests.CloudWizards
             Assert.Equal(HttpStatusCode.InternalServerError, new HttpWebClient().Request(null, "http://127.0.0.1:" + port + "/", out body, out headers));
             Assert.Equal(string.Empty, body);
             Assert.Null(headers);
+            Assert.Equal(HttpStatusCode.InternalServerError, new HttpWebClient().Request(null, "http://127.0.0.1:" + port + "/", out body, out headers, new byte[] { 1 }, "POST"));
         }
 
         /// <summary>Answers "PATH COOKIES"; /set?name=value also sets that cookie.</summary>

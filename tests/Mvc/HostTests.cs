@@ -51,6 +51,11 @@ namespace DeveloperTools.Tests.Mvc
             using (var session = new HostSession())
             {
                 session.Exec(CommandIds.CommandName.ConvertProject);
+                string nuget = Path.Combine(session.ProjectFolder, "packages", "Kendo.Mvc.2015.1.224", "lib", "net45", "Kendo.Mvc.dll"); // from a NuGet folder
+                Directory.CreateDirectory(Path.GetDirectoryName(nuget));
+                File.Copy(KendoReference(session).Path, nuget);
+                KendoReference(session).Remove();
+                ((VSLangProj.VSProject)session.Project.Object).References.Add(nuget);
                 Environment.SetEnvironmentVariable(HostSession.InstallFoldersVariable, HostSession.OlderDistribution + Path.PathSeparator + HostSession.NewerDistribution);
                 var package = new VsPackage();
                 ((IVsPackage)package).SetSite(session.VisualStudio);

@@ -26,11 +26,16 @@ namespace DeveloperTools.Tests.Phone
                 Assert.Null(session.Package.UpgradeMonitor.Notification);
 
                 session.Exec(CommandIds.CommandName.ConvertProject);
-                PhoneData.Install(PhoneSession.Older71, PhoneSession.Newer71);
+                PhoneData.Install(PhoneSession.Older71, PhoneSession.Newer80);
                 var package = new VsPackage();
                 ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(session.VisualStudio);
+                Assert.Null(package.UpgradeMonitor.Notification); // a newer build of another phone version only
 
-                Assert.Contains("PhoneApp71", package.UpgradeMonitor.Notification);
+                PhoneData.Install(PhoneSession.Older71, PhoneSession.Newer71, PhoneSession.Newer80);
+                package = new VsPackage();
+                ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(session.VisualStudio);
+
+                Assert.Contains(PhoneSession.Newer71 + " is available for PhoneApp71", package.UpgradeMonitor.Notification);
                 package.UpgradeMonitor.RequestUpdate();
                 Assert.Equal(PhoneSession.Newer71, PhoneSession.Reference(session.Projects[0]).Version);
             }

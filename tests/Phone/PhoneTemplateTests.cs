@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using Microsoft.VisualStudio.TemplateWizard;
 using Telerik.VSX.VSPackage;
+using Telerik.VSX.WizardEngine.ScenarioManagement;
+using Telerik.VSX.WizardEngine.UI;
 using Telerik.WindowsPhone.VSPackage;
 using Telerik.WindowsPhone.VSTemplateWizards;
 using Telerik.WindowsPhone.VSX.ProjectConfigurators;
@@ -98,7 +100,7 @@ namespace DeveloperTools.Tests.Phone
         [Fact]
         public void AddScenario_TheAddNewItemDialogUnfoldsTheScenarioIntoTheSelectedFolderWithItsNamespace()
         {
-            using (var session = new PhoneSession("PhoneApp71"))
+            using (var session = new PhoneSession("PhoneApp71", "PhoneApp80"))
             {
                 var project = session.Projects[0];
                 session.Exec(CommandIds.CommandName.ConvertProject);
@@ -111,13 +113,31 @@ namespace DeveloperTools.Tests.Phone
                 string page = session.ReadFile("PhoneApp71/Pages/AboutPage.xaml");
                 Assert.Contains("x:Class=\"PhoneApp71.Pages.AboutPage\"", page);
                 Assert.Contains("Microsoft.Phone.Controls 7.0.0.0", page);
-                Assert.Contains("Pages\\AboutPage.xaml.cs", session.ReadFile("PhoneApp71/PhoneApp71.csproj"));
+                Assert.Contains("<Compile Include=\"Pages\\AboutPage.xaml.cs\" />", session.ReadFile("PhoneApp71/PhoneApp71.csproj"));
+                Assert.Contains("<Page Include=\"Pages\\AboutPage.xaml\" />", session.ReadFile("PhoneApp71/PhoneApp71.csproj"));
                 Assert.False(File.Exists(Path.Combine(session.SolutionFolder, "PhoneApp71", "Pages", "ReadMe.txt"))); // not for host 11.0
 
                 session.VisualStudio.Select(project);
                 var about = Path.Combine(PhoneSession.ItemTemplates, "CSharp", "Pages", "About", "About.vstemplate");
                 project.ProjectItems.AddFromTemplate(about + "||$SelectedListViewItem$=Settings", "SettingsPage.xaml");
                 Assert.Contains("namespace PhoneApp71\n", session.ReadFile("PhoneApp71/SettingsPage.xaml.cs").Replace("\r", string.Empty));
+
+                // An 8.0 project as the 8.0 SDK writes it, with no Microsoft.Phone.Controls reference; the user picks Settings in the preview.
+                session.VisualStudio.Select(session.Projects[1]);
+                session.Exec(CommandIds.CommandName.ConvertProject);
+                session.VisualStudio.Select(session.Projects[1].ProjectItems.Item("Pages"));
+                WizardForm.UserChoices[PreviewScenarioWizardDataCollector.SelectedScenarioKey] = "Settings";
+                try
+                {
+                    Assert.Equal(0, session.Exec(CommandIds.CommandName.AddRadControlsScenario));
+                }
+                finally
+                {
+                    WizardForm.UserChoices.Clear();
+                }
+
+                Assert.Contains("namespace PhoneApp80.Pages", session.ReadFile("PhoneApp80/Pages/SettingsPage.xaml.cs"));
+                Assert.Contains("<Page Include=\"Pages\\SettingsPage.xaml\" />", session.ReadFile("PhoneApp80/PhoneApp80.csproj"));
             }
         }
 

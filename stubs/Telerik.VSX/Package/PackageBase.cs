@@ -177,8 +177,8 @@ namespace Telerik.VSX.Helpers
 namespace Telerik.VSX.VSPackage
 {
     /// <summary>
-    /// Watches the solution's projects for a reference older than the newest of the distributions it was given; the notice it
-    /// then shows (Notification) offers the upgrade, and taking it (RequestUpdate) raises UpdateRequested.
+    /// Watches the solution's projects for a reference older than the newest build of its version in the distributions it was given;
+    /// the notice it then shows (Notification) offers the upgrade, and taking it (RequestUpdate) raises UpdateRequested.
     /// </summary>
     public class UpgradeAvailabilityMonitor
     {
@@ -213,14 +213,13 @@ namespace Telerik.VSX.VSPackage
 
         private string CheckForUpgrade()
         {
-            var newest = this.distributions.OrderByDescending(d => d.Version).FirstOrDefault();
             var dte = (DTE)this.serviceProvider.GetService(typeof(DTE));
-            if (newest == null || dte == null)
+            if (this.distributions.Count == 0 || dte == null)
             {
                 return null;
             }
 
-            string assemblyName = Path.GetFileNameWithoutExtension(newest.MainAssemblyPath);
+            string assemblyName = Path.GetFileNameWithoutExtension(this.distributions[0].MainAssemblyPath);
             foreach (Project project in dte.Solution.Projects)
             {
                 var reference = ApplicationProjectAssemblyReference.Retrieve(project, assemblyName);
@@ -230,16 +229,26 @@ namespace Telerik.VSX.VSPackage
                     continue;
                 }
 
-                // The build the upgrade would reference: the newest distribution's build of the referenced one's flavour (e.g. Mvc5).
-                string build = Telerik.VSX.Actions.AdvancedUpdateReferencesAction.GetSameFlavourAssembly(newest.MainAssemblyPath, reference.Path);
-                Version offered = AssemblyWrapFactory.Instance.GetAssembly(build).AssemblyName.Version;
-                if (referenced < offered)
+                // The build the upgrade would reference: the newest build of the project's version (phone OS, MVC), which a build's
+                // revision names (71, 80; 440, 545), found in every binaries folder of the distributions.
+                Version offered = this.distributions.SelectMany(d => Builds(d.MainAssemblyPath)).Where(v => v.Revision == referenced.Revision).Max();
+                if (offered != null && referenced < offered)
                 {
                     return string.Format("{0} {1} is available for {2} (it uses {3}). Upgrade?", this.productName, offered, project.Name, referenced);
                 }
             }
 
             return null;
+        }
+
+        /// <summary>The versions of the main assembly's file in each folder beside its own (e.g. Binaries\Mvc4, Binaries\Mvc5).</summary>
+        private static IEnumerable<Version> Builds(string mainAssemblyPath)
+        {
+            string path = PathHelper.Normalize(mainAssemblyPath);
+            return Directory.GetDirectories(Path.GetDirectoryName(Path.GetDirectoryName(path)))
+                .Select(folder => Path.Combine(folder, Path.GetFileName(path)))
+                .Where(File.Exists)
+                .Select(file => AssemblyWrapFactory.Instance.GetAssembly(file).AssemblyName.Version);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the extension framework's item scenario management (Telerik.VSX.WizardEngine.ScenarioManagement): the control
 // scenarios folder holds one folder per scenario (<folder>\<scenario path>\<scenario name>\Scenario.xml and its template files);
-// a scenario's pages collect the data and its actions add the files. Headless, the scenario the item names is the one picked.
+// a scenario's pages collect the data and its actions add the files. Headless, the user's pick of the previewed folder's scenarios is
+// played by WizardForm.UserChoices; without one the scenario the item names is the one picked.
 using System.IO;
 using Telerik.VSX.Internal;
 using Telerik.VSX.ProjectConfiguration;
@@ -50,9 +51,13 @@ namespace Telerik.VSX.WizardEngine.ScenarioManagement
         ProjectConfigurationType GetConfigurationType(SelectedScenario scenario, IPropertyDataDictionary predefinedData);
     }
 
-    /// <summary>The wizard that previews the scenarios of a folder; the user's pick is the selected scenario.</summary>
+    /// <summary>
+    /// The wizard that previews the scenarios of a folder; the user's pick is the selected scenario. Headless, the user picks by the
+    /// scenario's name in WizardForm.UserChoices["SelectedScenario"]; without a pick the scenario the item names stays selected.
+    /// </summary>
     public class PreviewScenarioWizardDataCollector : IScenarioWizardDataCollectorBase
     {
+        public const string SelectedScenarioKey = "SelectedScenario";
         private readonly WizardContextUIComponentsBase context;
         private readonly IScenarioFolder folder;
         private readonly IWizardUI wizard;
@@ -71,8 +76,10 @@ namespace Telerik.VSX.WizardEngine.ScenarioManagement
 
         public ProjectConfigurationType GetConfigurationType(SelectedScenario scenario, IPropertyDataDictionary predefinedData)
         {
+            object pick;
+            string name = WizardForm.UserChoices.TryGetValue(SelectedScenarioKey, out pick) ? (string)pick : scenario.ScenarioName;
             return ScenarioDefinitionExecutor.CreateConfigurationType(
-                new ScenarioFolderNavigator(this.folder).GetScenario(scenario.ScenarioPath, scenario.ScenarioName), this.context, this.wizard, predefinedData);
+                new ScenarioFolderNavigator(this.folder).GetScenario(scenario.ScenarioPath, name), this.context, this.wizard, predefinedData);
         }
     }
 

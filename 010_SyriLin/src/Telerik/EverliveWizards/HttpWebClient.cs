@@ -93,20 +93,20 @@ namespace Telerik.EverliveWizards
                 }
             }
 
-            if (data != null)
-            {
-                request.ContentLength = data.Length;
-
-                using (Stream stream = request.GetRequestStream())
-                {
-                    stream.Write(data, 0, data.Length);
-                }
-            }
-
             HttpStatusCode statusCode;
             HttpWebResponse response = null;
             try
             {
+                if (data != null)
+                {
+                    request.ContentLength = data.Length;
+
+                    using (Stream stream = request.GetRequestStream())
+                    {
+                        stream.Write(data, 0, data.Length);
+                    }
+                }
+
                 response = (HttpWebResponse)request.GetResponse();
             }
             catch (WebException wexc)
