@@ -220,6 +220,7 @@ namespace Telerik.VSX.VSPackage
             }
 
             string assemblyName = Path.GetFileNameWithoutExtension(this.distributions[0].MainAssemblyPath);
+            var builds = this.distributions.SelectMany(d => Builds(d.MainAssemblyPath)).ToList();
             foreach (Project project in dte.Solution.Projects)
             {
                 var reference = ApplicationProjectAssemblyReference.Retrieve(project, assemblyName);
@@ -231,7 +232,7 @@ namespace Telerik.VSX.VSPackage
 
                 // The build the upgrade would reference: the newest build of the project's version (phone OS, MVC), which a build's
                 // revision names (71, 80; 440, 545), found in every binaries folder of the distributions.
-                Version offered = this.distributions.SelectMany(d => Builds(d.MainAssemblyPath)).Where(v => v.Revision == referenced.Revision).Max();
+                Version offered = builds.Where(v => v.Revision == referenced.Revision).Max();
                 if (offered != null && referenced < offered)
                 {
                     return string.Format("{0} {1} is available for {2} (it uses {3}). Upgrade?", this.productName, offered, project.Name, referenced);
