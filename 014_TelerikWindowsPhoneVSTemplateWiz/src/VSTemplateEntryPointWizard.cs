@@ -72,7 +72,7 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
 
         /// <summary>
         /// Handling of the solution-opened event is off while the wizard runs. The catch turns it
-        /// back on for any failure, including cancellation, and rethrows.
+        /// back on and releases the assembly resolver for any failure, including cancellation, and rethrows.
         /// </summary>
         public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
@@ -121,6 +121,10 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
             catch
             {
                 SolutionEventsSynchtonizer.Instance.ShouldHandleSoulutionOpenedEvent = true;
+                if (this.radControlsAssemblyResolver != null)
+                {
+                    this.radControlsAssemblyResolver.Unsubscribe();
+                }
 
                 throw;
             }

@@ -54,7 +54,7 @@ namespace CloudWizardsExample
                 }
 
                 EverliveAuthenticationManager.CreateEverliveApplication(new Application { Name = "Ben's app", Description = "not ana's" }, ben.EverliveToken, ben.AccountId, ben.WorkspaceId);
-                var account = new EverliveAccount(new EverliveAccountSettings { AuthorizationStrategy = AuthorizationStrategy.Tfis, AuthorizationData = ana.EverliveToken, ServiceUrl = EverliveAuthenticationManager.EVERLIVE_SERVICE_URL, UseHttps = false });
+                var account = new EverliveAccount(new EverliveAccountSettings { AuthorizationStrategy = AuthorizationStrategy.Tfis, AuthorizationData = ana.EverliveToken, ServiceUrl = EverliveAuthenticationManager.EVERLIVE_SERVICE_URL, UseHttps = EverliveAuthenticationManager.EVERLIVE_USE_HTTPS });
                 var apps = account.WorkWith().Applications().GetAll().SetSorting(new SortingDefinition("CreatedAt", OrderByDirection.Descending)).TryExecuteAsync().Result;
                 Console.WriteLine("   ana's list, newest first: " + string.Join(", ", apps.Value.Select(a => a.Name)));
                 Console.WriteLine("   chosen (first) {0}, key {1}", apps.Value.First().Name, apps.Value.First().APIKey);

@@ -87,6 +87,20 @@ namespace DeveloperTools.Tests.Mvc
         }
 
         [Fact]
+        public void CopyResources_InUpdateModeCopiesTheCulturesWhenGlobalizationIsChecked()
+        {
+            using (var session = new HostSession())
+            {
+                var context = Context(session);
+                new UpdateReferencesAction().Execute(context, Args("MainAssemblyLoadInformation", OlderAssembly));
+
+                new CopyResourcesAction().Execute(context, Args("MainAssemblyLoadInformation", OlderAssembly, "CopyGlobalResources", true, "OnlyUpdateGlobalResources", true));
+
+                Assert.True(File.Exists(Path.Combine(session.ProjectFolder, "Scripts/kendo/2015.1.224/cultures/kendo.culture.de-DE.min.js")));
+            }
+        }
+
+        [Fact]
         public void WebConfigActions_MergeTheNamespacesOnceFromTheTemplates()
         {
             using (var session = new HostSession())

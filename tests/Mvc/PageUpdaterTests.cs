@@ -61,6 +61,14 @@ namespace DeveloperTools.Tests.Mvc
         }
 
         [Fact]
+        public void DroppingRtl_KeepsTheBodyAttributesBeforeTheClass()
+        {
+            string page = Update(RazorPage.Replace("<body>", "<body id=\"main\" class=\"k-rtl\">"), ViewEngine.Razor, "2015.1.224", new PageSettingsUpgradeInfo { Skin = Silver });
+
+            Assert.Contains("<body id=\"main\">", page);
+        }
+
+        [Fact]
         public void UpdateOnly_ChangesExistingScriptsButAddsNoMissingOnes()
         {
             string page = RazorPage.Replace("</head>", "\t<script src=\"@Url.Content(\"~/Scripts/kendo/2014.1.318/kendo.all.min.js\")\"></script>\n</head>");

@@ -113,8 +113,8 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
             }
 
             // In update mode, cultures are copied again only when the project already has them
-            // under the referenced version's folder. This overrides the value computed above.
-            if (onlyUpdateGlobalResources)
+            // under the referenced version's folder, unless Globalization is checked.
+            if (onlyUpdateGlobalResources && !ShouldCopyGlobalResources)
             {
                 string globalResourcesRelativePath = GetGlobalResourcesRelativePath();
 

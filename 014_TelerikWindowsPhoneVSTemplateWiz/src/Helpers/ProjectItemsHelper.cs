@@ -110,8 +110,8 @@ namespace Telerik.WindowsPhone.VSTemplateWizards.Helpers
 
         private SelectedItem GetSelectedItem(DTE dte)
         {
-            // DTE collections are 1-based, so this is the first selected item.
-            return dte.SelectedItems.Item(1);
+            // DTE collections are 1-based, so this is the first selected item; none when nothing is selected.
+            return dte.SelectedItems.Count > 0 ? dte.SelectedItems.Item(1) : null;
         }
     }
 }

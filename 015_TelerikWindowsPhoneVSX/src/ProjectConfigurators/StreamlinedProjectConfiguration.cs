@@ -112,7 +112,9 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             var supportedTargetFrameworksFilter = SupportedTargetFrameworksFilterFactory.Create(dteVersion, dteRegistryRoot);
             if (!supportedTargetFrameworksFilter.IsTargetFrameworkSupported(project.TargetFramework))
             {
-                MessageBox.Show(supportedTargetFrameworksFilter.GetNotSupportedTargetFrameworkMessage(project.TargetFramework));
+                // A version with no checker for this host gives an empty message, so the version is named instead.
+                string message = supportedTargetFrameworksFilter.GetNotSupportedTargetFrameworkMessage(project.TargetFramework);
+                MessageBox.Show(message.Length > 0 ? message : string.Format("{0}: target framework {1} is not supported in this version of the IDE.", project.ProjectName, project.TargetFramework));
                 return false;
             }
 

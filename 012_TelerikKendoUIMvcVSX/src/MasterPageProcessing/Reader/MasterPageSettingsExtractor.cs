@@ -34,7 +34,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Reader
             styleSheetEntryDetectorRegex = new Regex("<link[^<>]*href=\"(<%=)?[^<>]*/kendo\\.(?<style>[^<>]*)\\.min\\.css\"", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
             // Matches only when k-rtl is a whole word in a body class attribute; quotes are
             // optional but must match at both ends through backreference 1.
-            rtlClassExtractor = new Regex("<body\\s*?class\\s*?=\\s*?((\\'|\\\")?)([^'\"]*?)\\bk-rtl\\b([^'\">]*?)\\1([^>]*?)?>", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            rtlClassExtractor = new Regex("<body\\s[^<>]*?class\\s*?=\\s*?((\\'|\\\")?)([^'\"]*?)\\bk-rtl\\b([^'\">]*?)\\1([^>]*?)?>", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
             this.content = content;
         }
 

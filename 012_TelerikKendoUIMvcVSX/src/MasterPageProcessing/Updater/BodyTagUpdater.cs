@@ -81,7 +81,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
             string replaceResult = cleanRule.Replace(content, "${Start}${End}");
 
             Regex rtlTagOnly = new Regex(
-@"(?<Start><body)\s.*?class\s*?=\s*?(\'|\"")\s*?\1(?<End>([^>]*?)>)");
+@"(?<Start><body(?:\s.*?)?)\sclass\s*?=\s*?(\'|\"")\s*?\1(?<End>([^>]*?)>)");
             replaceResult = rtlTagOnly.Replace(replaceResult, "${Start}${End}");
 
             return replaceResult;

@@ -45,6 +45,8 @@ namespace SyriLin.WP.App.Wizard
                 return;
             }
 
+            this.btnFinish.IsEnabled = false;
+
             // Creation is skipped on retries; newApp then still holds the application returned by
             // the first success.
             if (!appCreated)
@@ -53,7 +55,6 @@ namespace SyriLin.WP.App.Wizard
                 this.newApp.Name = this.txtAppName.Text;
                 this.newApp.Description = this.txtAppDescription.Text;
                 this.newApp.IsSample = false;
-                this.btnFinish.IsEnabled = false;
                 this.newApp = EverliveAuthenticationManager.CreateEverliveApplication(newApp, this.everliveTfisToken, tapAccountId, workspaceId);
 
                 // An empty Id means the backend call failed and returned the unsaved input.

@@ -41,7 +41,7 @@ namespace SyriLin.WP.App.Wizard
                 AuthorizationStrategy = AuthorizationStrategy.Tfis,
                 AuthorizationData = everliveTfisToken,
                 ServiceUrl = Telerik.EverliveWizards.EverliveAuthenticationManager.EVERLIVE_SERVICE_URL,
-                UseHttps = false // KEEP THIS FALSE
+                UseHttps = Telerik.EverliveWizards.EverliveAuthenticationManager.EVERLIVE_USE_HTTPS
             };
 
             this.account = new EverliveAccount(settings);
