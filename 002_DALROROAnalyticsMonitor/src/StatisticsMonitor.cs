@@ -50,7 +50,10 @@ namespace DALRORO.Analytics.Monitor
 
         internal Statistics GetStatisticsCopy()
         {
-            return _Stats.Copy();
+            lock (m_Lock)
+            {
+                return _Stats.Copy();
+            }
         }
 
         #region IStatisticsMonitor implementation

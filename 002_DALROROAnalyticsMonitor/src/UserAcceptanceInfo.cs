@@ -47,7 +47,7 @@ namespace DALRORO.Analytics.Monitor
 			}
 		}
 
-		private static string _uniqueId;
+		private string _uniqueId;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="UserAcceptanceInfo"/> class.
@@ -55,8 +55,7 @@ namespace DALRORO.Analytics.Monitor
 		public UserAcceptanceInfo()
 		{
 			// Assembly.GetCallingAssembly depends on the immediate caller, so constructing this
-			// from another assembly changes the storage key; the field is static, so the latest
-			// instance sets it for all.
+			// from another assembly changes the storage key of this instance only.
 			_uniqueId = Assembly.GetCallingAssembly().GetName().Name;
 			using (Stream stream = GetType().Assembly.GetManifestResourceStream("DALRORO.Analytics.Monitor.ApplicationImprovement.txt"))
 			{

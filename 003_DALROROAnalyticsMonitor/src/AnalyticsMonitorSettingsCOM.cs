@@ -19,7 +19,7 @@ namespace DALRORO.Analytics.Monitor
     internal string InstallationId { get; set; }
     internal bool TestMode { get; set; }
     /// <summary>
-    /// Stored but not passed to the monitor by InitializeMonitorWithSettingsObj.
+    /// Passed to the monitor as its proxy by InitializeMonitorWithSettingsObj when it names a proxy address.
     /// </summary>
     internal ProxyConfigurationCOM ProxyConfig { get; set; }
     internal int DailyNetworkUtilizationInKB { get; set; }

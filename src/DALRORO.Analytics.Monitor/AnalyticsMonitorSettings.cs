@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using DALRORO.Analytics.Monitor.Storage;
 
 namespace DALRORO.Analytics.Monitor
@@ -27,6 +28,10 @@ namespace DALRORO.Analytics.Monitor
         public int MaxStorageSizeInKB { get; set; }
         public bool SynchronizeAutomatically { get; set; }
         public bool UseSSL { get; set; }
+        /// <summary>
+        /// Null sends through the system's default proxy.
+        /// </summary>
+        public IWebProxy Proxy { get; set; }
 
         /// <summary>
         /// The per-user isolated store that the statistics and the user's acceptance are kept in.

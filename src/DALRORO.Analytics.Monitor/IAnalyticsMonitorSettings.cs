@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 
 namespace DALRORO.Analytics.Monitor
 {
@@ -16,5 +17,6 @@ namespace DALRORO.Analytics.Monitor
         int MaxStorageSizeInKB { get; set; }
         bool SynchronizeAutomatically { get; set; }
         bool UseSSL { get; set; }
+        IWebProxy Proxy { get; set; }
     }
 }

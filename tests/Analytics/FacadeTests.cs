@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Net;
 using System.Threading;
 using DALRORO.Analytics.Monitor;
 using DALRORO.Analytics.Monitor.Interop;
@@ -124,6 +126,37 @@ namespace DeveloperTools.Tests.Analytics
             Assert.Equal(0, _Server.MessageCount);
             _Monitor.ForceSync();
             Assert.True(WaitUntil(() => _Server.GetRecord(_Product).Features.ContainsKey("Save")));
+        }
+
+        [Fact]
+        public void Statistics_go_through_the_proxy_of_the_settings()
+        {
+            int port = FreePort();
+            using (HttpListener proxy = new HttpListener())
+            {
+                // The proxy takes the request for any host and passes its body on to the stand-in server.
+                proxy.Prefixes.Add("http://+:" + port + "/");
+                proxy.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        HttpListenerContext context = proxy.GetContext();
+                        byte[] reply = new WebClient().UploadData(_Server.Uri, new BinaryReader(context.Request.InputStream).ReadBytes((int)context.Request.ContentLength64));
+                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                        context.Response.Close();
+                    }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+                ProxyConfigurationCOM proxyConfig = new ProxyConfigurationCOM();
+                proxyConfig.SetProxyConnectionStr("127.0.0.1:" + port);
+                AnalyticsMonitorSettingsCOM settings = Settings();
+                settings.SetServerUri("http://analytics.invalid/");
+                settings.SetProxyConfig(proxyConfig);
+                Assert.True(_Monitor.InitializeMonitorWithSettingsObj(settings));
+                _Monitor.Start();
+                Assert.True(WaitUntil(() => _Server.MessageCount > 0));
+            }
         }
 
         [Fact]

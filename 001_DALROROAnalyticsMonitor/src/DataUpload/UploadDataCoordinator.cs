@@ -149,8 +149,8 @@ namespace DALRORO.Analytics.Monitor.DataUpload
             {
                 return true;
             }
-            // A dead thread still counts as alive until Stop clears the field, so no second worker
-            // starts while Stop is running.
+            // A dead thread still counts as alive until Stop or the worker's own exit clears the
+            // field, so no second worker starts while Stop is running.
             if (m_uploadWorkerThread != null) // Not yet cleared in the finally block of Stop()
             {
                 return true;
@@ -263,13 +263,14 @@ namespace DALRORO.Analytics.Monitor.DataUpload
         {
             try
             {
-                while (m_isStarted)
+                // A worker that Stop let go leaves once another worker holds the field.
+                while (m_isStarted && m_uploadWorkerThread == Thread.CurrentThread)
                 {
                         int waitMilliseconds = (int)TimeSpan.FromSeconds(30).TotalMilliseconds;
                         // Also wakes every 30 seconds, so queued items are retried even without a
                         // new signal.
                         PlatformUtil.Wait(m_dataSignal, waitMilliseconds);
-                        if (!m_isStarted)
+                        if (!m_isStarted || m_uploadWorkerThread != Thread.CurrentThread)
                         {
                             return;
                         }
@@ -304,6 +305,18 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                 if (m_isStarted)
                 {
                     m_log.LogMessage("Unable to complete upload process correctly: " + e.Message);
+                }
+            }
+            finally
+            {
+                // A worker that leaves on an exception frees the field, so the next AddData starts
+                // a new one.
+                lock (m_lock)
+                {
+                    if (m_uploadWorkerThread == Thread.CurrentThread)
+                    {
+                        m_uploadWorkerThread = null;
+                    }
                 }
             }
         }

@@ -422,13 +422,14 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                         {
                             string urlString = xr.GetAttribute("url");
 
-                            // A missing or empty url means uploads are refused, though the
-                            // permission is still cached.
+                            // A missing or empty url, or one no upload method can be made from,
+                            // means uploads are refused, though the permission is still cached.
                             res.IsLargeFilesAllowed = !String.IsNullOrEmpty(urlString);
 
                             if (res.IsLargeFilesAllowed)
                             {
                                 res.Uploader = ParseUploadMethod(xr, urlString, log);
+                                res.IsLargeFilesAllowed = res.Uploader != null;
                             }
                             return res;
                         }

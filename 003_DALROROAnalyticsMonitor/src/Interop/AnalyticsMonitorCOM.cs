@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Collections.Generic;
+using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using DALRORO.Analytics.Monitor;
@@ -37,32 +38,35 @@ namespace DALRORO.Analytics.Monitor.Interop
     [ComVisible(true)]
     public bool InitializeMonitorWithSettingsObj(AnalyticsMonitorSettingsCOM settingsCom)
     {
-      // The log and error handlers are attached on every call, before the already-initialized
-      // check, so each repeated call adds another pair and listeners then receive each message
-      // once per call made.
-      _logger.NewLogMessage += (logMessage) =>
+      // The log and error handlers are attached on the first call only, so listeners receive each
+      // message once however often initialization is called.
+      if (!_handlersAttached)
       {
-        // Listeners are invoked while the list lock is held, so a listener that calls
-        // AddEventListener from another thread would block until delivery finishes.
-        lock (_EventListeners)
+        _handlersAttached = true;
+        _logger.NewLogMessage += (logMessage) =>
         {
-          foreach (var listener in _EventListeners)
+          // Listeners are invoked while the list lock is held, so a listener that calls
+          // AddEventListener from another thread would block until delivery finishes.
+          lock (_EventListeners)
           {
-            listener.NewLogMessage(logMessage);
+            foreach (var listener in _EventListeners)
+            {
+              listener.NewLogMessage(logMessage);
+            }
           }
-        }
-      };
+        };
 
-      _logger.NewErrorMessage += (errorMessage) =>
-      {
-        lock (_EventListeners)
+        _logger.NewErrorMessage += (errorMessage) =>
         {
-          foreach (var listener in _EventListeners)
+          lock (_EventListeners)
           {
-            listener.NewErrorMessage(errorMessage);
+            foreach (var listener in _EventListeners)
+            {
+              listener.NewErrorMessage(errorMessage);
+            }
           }
-        }
-      };
+        };
+      }
 
       // Only the first successful initialization takes effect; later calls return false and keep
       // the existing monitor.
@@ -97,6 +101,14 @@ namespace DALRORO.Analytics.Monitor.Interop
         settings.MaxStorageSizeInKB = settingsCom.MaxStorageSizeInKB;
         settings.SynchronizeAutomatically = settingsCom.SynchronizeAutomatically;
         settings.UseSSL = settingsCom.UseSSL;
+        ProxyConfigurationCOM proxyConfig = settingsCom.ProxyConfig;
+        if (proxyConfig != null && !String.IsNullOrEmpty(proxyConfig.ProxyConnectionStr))
+        {
+          settings.Proxy = new WebProxy(proxyConfig.ProxyConnectionStr)
+            {
+              Credentials = String.IsNullOrEmpty(proxyConfig.ProxyUserName) ? null : new NetworkCredential(proxyConfig.ProxyUserName, proxyConfig.ProxyPass)
+            };
+        }
 
         // The as cast yields null when the factory returns some other ILogAnalyticsMonitor
         // implementation, which is reported as failure.
@@ -286,6 +298,8 @@ namespace DALRORO.Analytics.Monitor.Interop
     /// messages to the registered listeners.
     /// </summary>
     readonly ComLogger _logger = new ComLogger();
+
+    bool _handlersAttached;
 
     [ComVisible(true)]
     public void AddEventListener(IMonitorEventListener newListener)

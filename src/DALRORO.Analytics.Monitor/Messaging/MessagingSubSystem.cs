@@ -141,6 +141,10 @@ namespace DALRORO.Analytics.Monitor.Messaging
             using (WebClient client = new WebClient())
             {
                 client.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
+                if (_Settings.Proxy != null)
+                {
+                    client.Proxy = _Settings.Proxy;
+                }
                 replyData = client.UploadData(uri, "POST", payload.Data);
             }
             lock (m_Lock)
