@@ -39,7 +39,7 @@ namespace Telerik.Windows.Cloud
         {
             // Deleting the file and clearing the cached value together makes the next
             // GetSynchronizationId mint and persist a new id.
-            IsolatedStorageFile isolatedFileProvider = IsolatedStorageFile.GetUserStoreForAssembly();
+            using IsolatedStorageFile isolatedFileProvider = IsolatedStorageFile.GetUserStoreForAssembly();
             if (isolatedFileProvider.FileExists(SID_PATH))
             {
                 isolatedFileProvider.DeleteFile(SID_PATH);
@@ -50,7 +50,7 @@ namespace Telerik.Windows.Cloud
 
         private void RetrieveSynchronizationId()
         {
-            IsolatedStorageFile isolatedFileProvider = IsolatedStorageFile.GetUserStoreForAssembly();
+            using IsolatedStorageFile isolatedFileProvider = IsolatedStorageFile.GetUserStoreForAssembly();
             if (isolatedFileProvider.FileExists(SID_PATH))
             {
                 using (IsolatedStorageFileStream isfs = isolatedFileProvider.OpenFile(SID_PATH, FileMode.Open))

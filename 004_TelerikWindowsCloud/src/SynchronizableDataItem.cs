@@ -169,9 +169,9 @@ namespace Telerik.Windows.Cloud
                 throw new InvalidOperationException("The PrimaryRelationKey property: " + attr.PrimaryKeyProperty + " on the RelationAttribute does not exist on the relation type: " + attr.RelatedType.FullName);
             }
 
-            // Compares the relation property on each item with this record's key property. A null
-            // value on an item throws here.
-            return context.View.Where(item => targetInfo.GetValue(item).Equals(primaryRelationKey.GetValue(this))).ToList();
+            // Compares the relation property on each item with this record's key property. An item
+            // whose relation property is null is not related.
+            return context.View.Where(item => object.Equals(targetInfo.GetValue(item), primaryRelationKey.GetValue(this))).ToList();
         }
 
         public async Task<SynchronizationProgress> SynchronizeAsync()
@@ -243,6 +243,7 @@ namespace Telerik.Windows.Cloud
             this.ModifiedAt = ((IDataItem)item).ModifiedAt;
             this.OnPropertyChanged(() => this.ModifiedAt);
             this.isObjectModifiedLocally = false;
+            this.DirtyProperties = string.Empty;
             base.MarkObjectAsNotModified();
         }
 

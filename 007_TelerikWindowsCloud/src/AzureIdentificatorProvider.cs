@@ -34,7 +34,7 @@ namespace Telerik.Windows.Cloud
         /// </summary>
         public void ResetSynchronizationId()
         {
-            IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForAssembly();
+            using IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForAssembly();
             if (file.FileExists(SID_PATH))
             {
                 file.DeleteFile(SID_PATH);
@@ -50,7 +50,7 @@ namespace Telerik.Windows.Cloud
         /// </summary>
         private void RetrieveSynchronizationId()
         {
-            IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForAssembly();
+            using IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForAssembly();
 
             if (file.FileExists(SID_PATH))
             {

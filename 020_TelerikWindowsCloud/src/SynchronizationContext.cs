@@ -434,6 +434,8 @@ namespace Telerik.Windows.Cloud
             }
             catch (Exception e)
             {
+                // The mark is rolled back on failure, so the delete can be called again.
+                item.IsDeleted = false;
                 throw new SynchronizationException(progress, e);
             }
         }

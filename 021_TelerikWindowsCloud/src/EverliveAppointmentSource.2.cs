@@ -120,10 +120,12 @@ namespace Telerik.Windows.Cloud
             {
                 throw new ArgumentException("The appointment must be of type that inherits from EverliveAppointment.");
             }
-            // Removed locally before the backend call, so a failed delete still drops the item
-            // from the view.
-            this.AllAppointments.Remove( deletedAppointment );
-			await CloudProvider.CurrentProvider.DeleteDataItemAsync(deletedAppointment);
+            // Removed locally only when the backend delete succeeds, so a failed delete keeps the
+            // item in the view.
+			if (await CloudProvider.CurrentProvider.DeleteDataItemAsync(deletedAppointment))
+            {
+                this.AllAppointments.Remove( deletedAppointment );
+            }
 
             this.OnDataLoaded();
         }

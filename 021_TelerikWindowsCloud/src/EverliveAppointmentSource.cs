@@ -125,10 +125,12 @@ namespace Telerik.Windows.Cloud
             {
                 throw new ArgumentException("The appointment must be of type that inherits from EverliveAppointment.");
             }
-            // The local removal happens before the backend call; if the delete fails, the
-            // appointment stays removed locally but remains in the backend.
-            this.AllAppointments.Remove(deletedAppointment);
-			await CloudProvider.CurrentProvider.DeleteDataItemAsync(deletedAppointment);
+            // The local removal happens only when the backend delete succeeds; if it fails, the
+            // appointment stays in the local list as it stays in the backend.
+			if (await CloudProvider.CurrentProvider.DeleteDataItemAsync(deletedAppointment))
+            {
+                this.AllAppointments.Remove(deletedAppointment);
+            }
 
             this.OnDataLoaded();
         }

@@ -129,6 +129,13 @@ namespace Tests.Cloud
         }
     }
 
+    /// <summary>A record whose relation is optional: unset, it is null.</summary>
+    public class SyncComment : SynchronizableDataItem
+    {
+        [Relation(typeof(SyncFolder), "Id")]
+        public Guid? FolderId { get; set; }
+    }
+
     public class AzureNote : AzureSynchronizableCloudItem
     {
         private string text;

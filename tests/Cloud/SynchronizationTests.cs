@@ -69,6 +69,18 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public async Task RelatedItemsLeaveOutItemsWhoseRelationIsUnset()
+        {
+            Backend.InitEverlive();
+            var comments = new EverliveSynchronizationContextFactory().GetSynchronizationContext<SyncComment>(new EverliveSynchronizationSettings { LocalDatabaseName = Backend.NewDatabase() });
+            var folder = new SyncFolder { Id = Guid.NewGuid() };
+            var filed = new SyncComment { FolderId = folder.Id };
+            await comments.AddAsync(filed);
+            await comments.AddAsync(new SyncComment());
+            Assert.Equal(new[] { filed }, folder.GetRelatedItems<SyncComment>());
+        }
+
+        [Fact]
         public async Task ItemAndFullSyncResolveCollisionsByMode()
         {
             var provider = Backend.InitEverlive();
@@ -200,6 +212,12 @@ namespace Tests.Cloud
             await context.SynchronizeAsync();
             Assert.Equal(new[] { "added elsewhere" }, (await table.ToListAsync()).Select(n => n.Text));
             Assert.Equal(new[] { "added elsewhere" }, context.View.Select(n => n.Text));
+        }
+
+        [Fact]
+        public void AzureItemWithoutAContextIsNotSynchronizing()
+        {
+            Assert.False(new AzureNote().IsSynchronizing);
         }
 
         [Fact]

@@ -127,8 +127,13 @@ namespace Telerik.Windows.Cloud.Azure
         {
             get
             {
-                // This throws NullReferenceException when no context is set, either before
-                // InitSynchronizationContext or after ResetSynchronizationContext.
+                // No context is set before InitSynchronizationContext or after
+                // ResetSynchronizationContext, so nothing is synchronizing.
+                if (this.context == null)
+                {
+                    return false;
+                }
+
                 return this.context.IsSynchronizing;
             }          
         }

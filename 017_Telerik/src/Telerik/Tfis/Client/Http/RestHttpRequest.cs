@@ -96,11 +96,12 @@ namespace Telerik.Tfis.Client.Http
                 // are not read.
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
-                    response = (HttpWebResponse)ex.Response;
-
-                    responseModel.HttpStatusCode = response.StatusCode;
-                    responseModel.StatusDescription = response.StatusDescription;
-                    responseModel.ResponseHeaders = response.Headers;
+                    using (response = (HttpWebResponse)ex.Response)
+                    {
+                        responseModel.HttpStatusCode = response.StatusCode;
+                        responseModel.StatusDescription = response.StatusDescription;
+                        responseModel.ResponseHeaders = response.Headers;
+                    }
                 }
             }
             finally
