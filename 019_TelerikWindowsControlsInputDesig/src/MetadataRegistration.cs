@@ -481,10 +481,10 @@ namespace Telerik.Windows.Controls.Input.Design
                                               Categories.BehaviorAttribute);
 
                         c.AddCustomAttributes("FilterKeyProvider",
-                            ToolboxBrowsableAttribute.No);
+                            BrowsableAttribute.No);
 
                         c.AddCustomAttributes("FilteredSuggestions",
-                            ToolboxBrowsableAttribute.No);
+                            BrowsableAttribute.No);
 
                         c.AddCustomAttributes("SuggestionsSource",
                             Categories.CommonAttribute);

@@ -18,6 +18,7 @@ namespace Telerik.Windows.Controls.Cloud.Design
             typeof(RadCloudPictureGallery),
             typeof(RadCloudPictureUpload),
             typeof(RadCloudSettingsControl),
+            typeof(RadCloudCalendar),
         };
 
         /// <summary>

@@ -30,8 +30,6 @@ namespace Telerik.Windows.Controls.Cloud.Design
             this.RegisterCloudPictureGalleryMetadata(builder);
             this.RegisterCloudPictureUploadMetadata(builder);
             this.RegisterCloudSettingsControlMetadata(builder);
-            // RadCloudCalendar gets attributes here but is absent from CoreTypes.ControlTypes, so
-            // it receives no toolbox category from CategorizeControls.
             this.RegisterCloudCalendarMetadata(builder);
 
             this.HideControlsFromToolbox(builder);

@@ -34,13 +34,14 @@ namespace Telerik.Windows.Controls.Design.Common
             // TargetAssembly and the Get*Types methods. An override must not depend on subclass
             // fields that are set after the base constructor runs.
             ShouldAddDescriptions = shouldAddDescriptions;
-            AssemblyName assemblyName = TargetAssembly.GetName();
+            // Without a target assembly both names stay null, so no descriptions are added.
+            AssemblyName assemblyName = TargetAssembly?.GetName();
             // The leading comma lets this be appended directly to a type name, making an
             // assembly-qualified name for Type.GetType.
-            this.AssemblyFullName = ", " + assemblyName.FullName;
+            this.AssemblyFullName = assemblyName == null ? null : ", " + assemblyName.FullName;
             // The resource name comes from the target assembly's simple name. Renaming that
             // assembly changes which embedded XML is looked up.
-            this.XmlResourceName = "Telerik.Windows.Controls.Design." + assemblyName.Name + ".xml";
+            this.XmlResourceName = assemblyName == null ? null : "Telerik.Windows.Controls.Design." + assemblyName.Name + ".xml";
 
             // The lists are captured once here. Later changes to the sources returned by the
             // overrides are not reflected in these properties.
@@ -192,6 +193,7 @@ namespace Telerik.Windows.Controls.Design.Common
             }
 
             var descriptions = XDocument.Load(new StreamReader(xmlResource));
+            xmlResource.Dispose();
             if (descriptions == null)
             {
                 return;
