@@ -278,7 +278,7 @@ namespace Telerik.Windows.Controls.Cloud
                         writter.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
                         // The redirect address sent here must match the one used in the
                         // authorization request, or Google rejects the code.
-                        writter.Write("redirect_uri=" + Uri.EscapeDataString("urn:ietf:wg:oauth:2.0:oob") + "&");
+                        writter.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
                         writter.Write("grant_type=authorization_code");
 
                         await writter.FlushAsync();
@@ -289,12 +289,12 @@ namespace Telerik.Windows.Controls.Cloud
                         var stream = response.GetResponseStream();
                         string jsonString = await new StreamReader(stream).ReadToEndAsync();
                         // With an error response the JSON has no access token, so the tokens stay
-                        // null yet true is still returned.
+                        // null and false is returned.
                         GoogleLoginInfo loginInfo = JsonConvert.DeserializeObject<GoogleLoginInfo>(jsonString);
                         this.accessToken = loginInfo.AccessToken;
                         this.refreshToken = loginInfo.RefreshToken;
 
-                        return true;
+                        return this.accessToken != null;
                     }
                 }
             }

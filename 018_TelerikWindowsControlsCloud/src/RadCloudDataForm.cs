@@ -72,7 +72,15 @@ namespace Telerik.Windows.Controls.Cloud
             }
             else
             {
-                success = await this.CreateOrUpdateCurrentItem();
+                try
+                {
+                    success = await this.CreateOrUpdateCurrentItem();
+                }
+                catch
+                {
+                    this.EndBusyMode();
+                    success = false;
+                }
             }
 
             if (success)
@@ -162,19 +170,18 @@ namespace Telerik.Windows.Controls.Cloud
                 result = await CloudProvider.CurrentProvider.UpdateDataItemAsync(item);
             }
 
-            // Busy mode ends only when the provider call returns a result, so if the call throws,
-            // the form stays disabled with the indicator running.
+            // If the provider call throws, OnCommitted ends busy mode and reports the failure.
             this.EndBusyMode();
             return result;
         }
         
         /// <summary>
         /// The busy indicator part is looked up only when the flag is on at template time, so
-        /// changing the flag afterwards decides whether this branch runs against a looked-up part.
+        /// turning the flag on afterwards leaves busyIndicator null and no indicator runs.
         /// </summary>
         private void StartBusyMode()
         {
-            if (this.IsBusyIndicatorEnabled)
+            if (this.IsBusyIndicatorEnabled && this.busyIndicator != null)
             {
                 this.busyIndicator.IsRunning = true;
                 this.IsEnabled = false;
@@ -183,7 +190,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         private void EndBusyMode()
         {
-            if (this.IsBusyIndicatorEnabled)
+            if (this.IsBusyIndicatorEnabled && this.busyIndicator != null)
             {
                 this.busyIndicator.IsRunning = false;
                 this.IsEnabled = true;

@@ -359,7 +359,7 @@ namespace Telerik.Windows.Controls.Cloud
                 await CloudProvider.CurrentProvider.GetFeedbackItemsAsync(this.ItemsType, this.GetOnlyNewItems);
             // Returns false when the provider yields null, so callers of RefreshFeedbackItemsAsync
             // can tell a failed load from one that only returned an empty list.
-            return this.conversationView.ItemsSource != null;
+            return conversationView.ItemsSource != null;
         }
     }
 }

@@ -56,8 +56,14 @@ namespace Telerik.Windows.Controls.Cloud
             }
 
             // Each template application starts a fresh load, so re-templating fetches the items
-            // again.
-            await this.LoadCloudItemsAsync();
+            // again. A failed load (e.g. a network error) leaves the list as it was.
+            try
+            {
+                await this.LoadCloudItemsAsync();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
@@ -133,12 +139,17 @@ namespace Telerik.Windows.Controls.Cloud
             {
                 this.StartBusyMode();
 
-                var items = await this.CloudDataService.GetItemsAsync();
-                IEnumerable cloudItems = items;
-
-                // Busy mode ends before ItemsSource is set, so the list is enabled again when the
-                // items arrive.
-                this.EndBusyMode();
+                IEnumerable cloudItems;
+                try
+                {
+                    cloudItems = await this.CloudDataService.GetItemsAsync();
+                }
+                finally
+                {
+                    // Busy mode ends before ItemsSource is set, so the list is enabled again when
+                    // the items arrive, and also when the load fails.
+                    this.EndBusyMode();
+                }
 
                 this.ItemsSource = cloudItems;
 

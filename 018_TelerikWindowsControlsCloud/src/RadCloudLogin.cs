@@ -432,8 +432,8 @@ namespace Telerik.Windows.Controls.Cloud
                 return;
             }
 
-            // Unlike the username overload, this does not check IsTemplateApplied, so
-            // busyIndicator must already be set when IsBusyIndicatorEnabled is true.
+            // Unlike the username overload, this does not check IsTemplateApplied; busy mode
+            // skips the indicator while busyIndicator is not set.
             this.StartBusyMode();
 
             // Providers not listed below leave the result at WithError, and that is reported
@@ -666,6 +666,8 @@ namespace Telerik.Windows.Controls.Cloud
                 {
                     Application.Current.Terminate();
                 }
+
+                return;
             }
 
             // UserType must be set before the control loads, because it is instantiated for the
@@ -845,7 +847,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         private void StartBusyMode()
         {
-            if (this.IsBusyIndicatorEnabled)
+            if (this.IsBusyIndicatorEnabled && this.busyIndicator != null)
             {
                 this.busyIndicator.IsRunning = true;
                 this.IsEnabled = false;
@@ -854,7 +856,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         private void EndBusyMode()
         {
-            if (this.IsBusyIndicatorEnabled)
+            if (this.IsBusyIndicatorEnabled && this.busyIndicator != null)
             {
                 this.busyIndicator.IsRunning = false;
                 this.IsEnabled = true;

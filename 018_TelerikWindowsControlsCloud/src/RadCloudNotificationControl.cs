@@ -181,7 +181,7 @@ namespace Telerik.Windows.Controls.Cloud
                     break;
                 case TaskToExecute.WebBrowserTask:
                     var browserTask = new WebBrowserTask();
-                    if (!args.Contains("http"))
+                    if (!args.Contains("://"))
                     {
                         args = string.Format("http://{0}/", args);
                     }

@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -35,8 +36,14 @@ namespace Telerik.Windows.Controls.Cloud
         private EventHandler<NewPictureItemCreatingEventArgs> newPictureItemCreating;
         private EventHandler<EventArgs> newPictureItemCreated;
 
+        /// <summary>
+        /// Gallery instances not yet finalized; the shared context is cleared only when none is left.
+        /// </summary>
+        private static int instanceCount;
+
         public RadCloudPictureGallery()
         {
+            Interlocked.Increment(ref instanceCount);
             this.DefaultStyleKey = typeof(RadCloudPictureGallery);
 
             GalleryContext = new GalleryViewModel();
@@ -46,11 +53,11 @@ namespace Telerik.Windows.Controls.Cloud
 
         ~RadCloudPictureGallery()
         {
-            if (GalleryContext != null)
+            if (Interlocked.Decrement(ref instanceCount) == 0 && GalleryContext != null)
             {
-                // The view model is static and shared by every gallery instance. When one instance
-                // is finalized, the context is cleared for all of them, and SetGalleryContext
-                // recreates it on the next load.
+                // The view model is static and shared by every gallery instance, so it is cleared
+                // only when the last instance is finalized, and SetGalleryContext recreates it on
+                // the next load.
                 GalleryContext.Items = null;
                 GalleryContext.SelectedItem = null;
                 GalleryContext = null;
@@ -226,12 +233,18 @@ namespace Telerik.Windows.Controls.Cloud
             var state = PhoneApplicationService.Current.State;
 
             // Another page can set the "ReloadGallery" state key to ask for a refresh. The key is
-            // removed only after the reload finishes, so an exception during the reload keeps the
-            // request for the next load.
+            // removed only after the reload finishes, so a failed reload (e.g. a network error)
+            // keeps the request for the next load.
             if (state.ContainsKey("ReloadGallery"))
             {
-                await this.ReloadCloudItemsAsync();
-                state.Remove("ReloadGallery");
+                try
+                {
+                    await this.ReloadCloudItemsAsync();
+                    state.Remove("ReloadGallery");
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -281,16 +294,32 @@ namespace Telerik.Windows.Controls.Cloud
                 return;
             }
 
-            bool isPictureCreated = await CloudProvider.CurrentProvider.CreateDataItemAsync(picture);
+            bool isPictureCreated;
+            try
+            {
+                isPictureCreated = await CloudProvider.CurrentProvider.CreateDataItemAsync(picture);
+            }
+            catch (Exception)
+            {
+                isPictureCreated = false;
+            }
+
             if (isPictureCreated)
             {
                 this.OnNewPictureItemCreated(EventArgs.Empty);
             }
 
             // Busy mode ends and the list reloads whether creation succeeded or not.
-            // NewPictureItemCreated is raised only on success.
+            // NewPictureItemCreated is raised only on success; a failed reload leaves the list as
+            // it was.
             this.EndBusyMode();
-            await this.ReloadCloudItemsAsync();
+            try
+            {
+                await this.ReloadCloudItemsAsync();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void OnPictureUploadControl_PictureUploadFailed(object sender, EventArgs e)
@@ -365,6 +394,7 @@ namespace Telerik.Windows.Controls.Cloud
                     bitmap.CreateOptions = BitmapCreateOptions.None;
                     StreamResourceInfo imageAsStream = new StreamResourceInfo(e.Result, null);
                     bitmap.SetSource(imageAsStream.Stream);
+                    imageAsStream.Stream.Dispose();
                     WriteableBitmap image = new WriteableBitmap(bitmap);
                     // The picture is re-encoded at full size with JPEG quality 85, whatever its
                     // original format.
@@ -454,7 +484,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         private void UpdateSelectedItem()
         {
-            GalleryContext.SelectedItem = this.SelectedItem;
+            this.SetGalleryContext();
         }
 
         private static void UpdateSelectedItem(ICloudPictureItem item)

@@ -127,11 +127,10 @@ namespace Telerik.Windows.Controls.Cloud
                     {
                         var stream = response.GetResponseStream();
                         string jsonString = await new StreamReader(stream).ReadToEndAsync();
-                        // On an error reply the access token stays null even though true is
-                        // returned.
+                        // An error reply carries no access token, so false is returned.
                         LiveIdLoginInfo loginInfo = JsonConvert.DeserializeObject<LiveIdLoginInfo>(jsonString);
                         this.accessToken = loginInfo.AccessToken;
-                        return true;
+                        return this.accessToken != null;
                     }
                 }
                 else

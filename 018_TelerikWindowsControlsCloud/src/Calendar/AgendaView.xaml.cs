@@ -78,9 +78,12 @@ namespace Telerik.Windows.Controls.Cloud.Calendar
 					}
 
 					// After the loop innerDate is the end day, so this last entry runs from that
-					// midnight to the real end time.
-					var endDateApp = new PartialAppointment( cloudApp, innerDate, app.EndDate );
-					extendedAppointments.Add( endDateApp );
+					// midnight to the real end time; an end at midnight adds none.
+					if( innerDate < app.EndDate )
+					{
+						var endDateApp = new PartialAppointment( cloudApp, innerDate, app.EndDate );
+						extendedAppointments.Add( endDateApp );
+					}
 				}
 			}
 
@@ -128,8 +131,8 @@ namespace Telerik.Windows.Controls.Cloud.Calendar
 																				else
 																					return "Ending";
 																			} );
-			// Descending keeps string keys in reverse order within each day.
-			groupDescriptor.SortMode = ListSortMode.Descending;
+			// Ascending lists the time keys of each day from morning to afternoon.
+			groupDescriptor.SortMode = ListSortMode.Ascending;
 			this.AgendaList.GroupDescriptors.Add( groupDescriptor );
 		}
 

@@ -92,21 +92,32 @@ namespace Telerik.Windows.Controls.Cloud.PictureGallery
             // is uploaded.
             stream.Position = 0;
 
-            var pictureid = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync(fileName, stream);
-            var thumbnailId = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync("thumb_" + fileName, thumbnailStream);
+            // This is async void, so a network or server failure ends the save here; the old
+            // files are then kept.
+            try
+            {
+                var pictureid = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync(fileName, stream);
+                var thumbnailId = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync("thumb_" + fileName, thumbnailStream);
 
-            // Update the older picture item.
-            existingItem.PictureId = pictureid;
-            existingItem.PictureThumbnailId = thumbnailId;
+                // Update the older picture item.
+                existingItem.PictureId = pictureid;
+                existingItem.PictureThumbnailId = thumbnailId;
 
-            // The item is updated to point at the new files before the old ones are deleted, so
-            // the stored item never points at files already removed.
-            var result = await CloudProvider.CurrentProvider.UpdateDataItemAsync(existingItem);
+                // The item is updated to point at the new files before the old ones are deleted, so
+                // the stored item never points at files already removed.
+                var result = await CloudProvider.CurrentProvider.UpdateDataItemAsync(existingItem);
+                if (!result)
+                {
+                    return;
+                }
 
-            // Remove the old images from the Cloud too.
-            await CloudProvider.CurrentProvider.DeleteFileAsync(existingImageId);
-            // This is async void, so an exception from any await here is not seen by the caller.
-            await CloudProvider.CurrentProvider.DeleteFileAsync(existingImageThumbnailId);
+                // Remove the old images from the Cloud too.
+                await CloudProvider.CurrentProvider.DeleteFileAsync(existingImageId);
+                await CloudProvider.CurrentProvider.DeleteFileAsync(existingImageThumbnailId);
+            }
+            catch (Exception)
+            {
+            }
         }       
     }
 }

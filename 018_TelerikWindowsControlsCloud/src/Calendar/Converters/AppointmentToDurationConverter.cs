@@ -19,12 +19,12 @@ namespace Telerik.Windows.Controls.Cloud.Calendar.Converters
                 if (partialAppointment.EndDate == partialAppointment.OriginalAppointment.EndDate)
                 {
                     var result = this.GetEndingDurationString(partialAppointment.OriginalAppointment);
-                    // With no location, this branch falls through and the full original duration
-                    // is shown instead.
                     if (!string.IsNullOrEmpty(appointment.Location))
                     {
                         return string.Format("{0} ({1})", result, appointment.Location);
                     }
+
+                    return result;
                 }
 
                 // All other slices report the length of the whole original appointment, not the
