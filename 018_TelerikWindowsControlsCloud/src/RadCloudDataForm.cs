@@ -78,7 +78,6 @@ namespace Telerik.Windows.Controls.Cloud
                 }
                 catch
                 {
-                    this.EndBusyMode();
                     success = false;
                 }
             }
@@ -159,19 +158,25 @@ namespace Telerik.Windows.Controls.Cloud
             var item = this.CurrentItem as ICloudDataItem;
             this.StartBusyMode();
             bool result;
-            // An empty Guid id marks an item that has never been stored, so it is created; any
-            // other id is updated.
-            if (item.GetId() == Guid.Empty)
+            try
             {
-                result = await CloudProvider.CurrentProvider.CreateDataItemAsync(item);
+                // An empty Guid id marks an item that has never been stored, so it is created; any
+                // other id is updated.
+                if (item.GetId() == Guid.Empty)
+                {
+                    result = await CloudProvider.CurrentProvider.CreateDataItemAsync(item);
+                }
+                else
+                {
+                    result = await CloudProvider.CurrentProvider.UpdateDataItemAsync(item);
+                }
             }
-            else
+            finally
             {
-                result = await CloudProvider.CurrentProvider.UpdateDataItemAsync(item);
+                // Also when the provider call throws; OnCommitted then reports the failure.
+                this.EndBusyMode();
             }
 
-            // If the provider call throws, OnCommitted ends busy mode and reports the failure.
-            this.EndBusyMode();
             return result;
         }
         
