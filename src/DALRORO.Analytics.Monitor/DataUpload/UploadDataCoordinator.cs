@@ -61,7 +61,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                 return;
             }
 
-            List<UploadDataItem> applieable = new List<UploadDataItem>();
+            List<UploadDataItem> applicable = new List<UploadDataItem>();
             lock (m_lock)
             {
                 foreach (UploadDataItem item in items)
@@ -70,7 +70,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                     // queue.
                     if (m_pendingDataList.Remove(item) || forceEvent)
                     {
-                        applieable.Add(item);
+                        applicable.Add(item);
                         // The payload is dropped once the result is known, to free memory while
                         // the item object may still be held by event handlers.
                         item.ClearData();
@@ -78,7 +78,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                 }
             }
 
-            if (applieable.Count == 0)
+            if (applicable.Count == 0)
             {
                 return;
             }
@@ -88,10 +88,10 @@ namespace DALRORO.Analytics.Monitor.DataUpload
             EventHandler<UploadDataEventArgs> temp = DataHandled;
             if (temp != null)
             {
-                temp(this, new UploadDataEventArgs(applieable.ToArray()));
+                temp(this, new UploadDataEventArgs(applicable.ToArray()));
             }
 
-            m_log.LogMessage(String.Format("Upload process completed for {0} item{1}. Result{1}: {2}", applieable.Count, applieable.Count == 1 ? "" : "s", GetItemsDescription(applieable)));
+            m_log.LogMessage(String.Format("Upload process completed for {0} item{1}. Result{1}: {2}", applicable.Count, applicable.Count == 1 ? "" : "s", GetItemsDescription(applicable)));
         }
 
         public bool IsUploading
@@ -232,16 +232,16 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                 m_isStarted = false;
 
 
-                UploadDataItem[] df;
+                UploadDataItem[] pendingItems;
 
                 lock (m_lock)
                 {
-                    df = m_pendingDataList.ToArray();
+                    pendingItems = m_pendingDataList.ToArray();
                 }
 
                 m_transmitter.Cancel();
                 // Forced, so queued items that were never sent are still reported and cleared.
-                OnDataHandled(df, true);
+                OnDataHandled(pendingItems, true);
 
                 // Wakes the worker from its wait so it sees the cleared flag and returns.
                 m_dataSignal.Set();

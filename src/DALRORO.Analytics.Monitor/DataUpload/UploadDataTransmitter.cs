@@ -210,21 +210,20 @@ namespace DALRORO.Analytics.Monitor.DataUpload
 
 
 
-        private bool UploadDataFile(UploadDataItem df, IUploadMethod uploader)
+        private bool UploadDataFile(UploadDataItem dataItem, IUploadMethod uploader)
         {
             try
             {
-                WebRequest req = uploader.CreateRequest(df);
+                WebRequest req = uploader.CreateRequest(dataItem);
 
-                long outMessageLength = uploader.CalculateLength(df);
+                long outMessageLength = uploader.CalculateLength(dataItem);
 
                 if (!MessageSendingHelper.CanSendWithinDailyBandwidth(m_policy, outMessageLength))
                 {
-                    string logMessage = String.Format("Bandwidth quota is reached ({0} KB)", m_policy.Info.BandwidthUtilization / 1024d);
-                    m_log.LogMessage(logMessage);
+                    m_log.LogMessage(String.Format("Bandwidth quota is reached ({0} KB)", m_policy.Info.BandwidthUtilization / 1024d));
                     // Marked Success so AssignToAll will not overwrite it and the item is not
                     // retried.
-                    df.ResultCode = UploadDataResultCode.Success; // Just fake it.
+                    dataItem.ResultCode = UploadDataResultCode.Success; // Just fake it.
                     return false;
                 }
 
@@ -245,7 +244,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
 
                 using (Stream stream = req.GetRequestStream())
                 {
-                    uploader.OutputToStream(df, stream);
+                    uploader.OutputToStream(dataItem, stream);
 
                     stream.Flush();
                     stream.Close();
@@ -258,7 +257,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                         return false;
                     }
 
-                    df.ResultCode = uploader.IsSuccess(response) ? UploadDataResultCode.Success : UploadDataResultCode.CouldNotAccessDataServer;
+                    dataItem.ResultCode = uploader.IsSuccess(response) ? UploadDataResultCode.Success : UploadDataResultCode.CouldNotAccessDataServer;
                     response.Close();
                 }
 
@@ -276,7 +275,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
             catch (Exception e)
             {
                 m_log.LogMessage("Failed to upload large data file. " + e.Message);
-                df.ResultCode = m_isCancelled ? UploadDataResultCode.UploadCancelled : UploadDataResultCode.CouldNotAccessDataServer;
+                dataItem.ResultCode = m_isCancelled ? UploadDataResultCode.UploadCancelled : UploadDataResultCode.CouldNotAccessDataServer;
                 return false;
             }
             finally
@@ -317,8 +316,7 @@ namespace DALRORO.Analytics.Monitor.DataUpload
                 // opens a connection.
                 if (!MessageSendingHelper.CanSendWithinDailyBandwidth(m_policy, payload.Data.Length))
                 {
-                    string logMessage = String.Format("Bandwidth quota is reached ({0} KB)", m_policy.Info.BandwidthUtilization / 1024d);
-                    m_log.LogMessage(logMessage);
+                    m_log.LogMessage(String.Format("Bandwidth quota is reached ({0} KB)", m_policy.Info.BandwidthUtilization / 1024d));
                     return null;
                 }
 
