@@ -3,8 +3,8 @@ using DALRORO.Analytics.Monitor.Model;
 namespace DALRORO.Analytics.Monitor
 {
     /// <summary>
-    /// Joins the facade's newer calls (feature values, cancel, forced sync) to this monitor's
-    /// session under the same lock.
+    /// The facade's calls for feature values, cancel and forced sync, on this monitor's session
+    /// under the same lock.
     /// </summary>
     internal partial class StatisticsMonitor
     {
