@@ -194,13 +194,13 @@ namespace DALRORO.Analytics.Monitor
 			{
 				// A null result throws at Length and is silently caught, leaving the defaults.
 				Byte[] savedArray = _storage.Load(_uniqueId);
-				string savedStream = Encoding.UTF8.GetString(savedArray, 0, savedArray.Length);
-				if( string.IsNullOrEmpty( savedStream ) == true )
+				string savedText = Encoding.UTF8.GetString(savedArray, 0, savedArray.Length);
+				if( string.IsNullOrEmpty( savedText ) == true )
 				{
 					return;
 				}
 
-				using( XmlReader reader = XmlReader.Create( new StringReader( savedStream ) ) )
+				using( XmlReader reader = XmlReader.Create( new StringReader( savedText ) ) )
 				{ 
 					// Depth 1 must be the Analytics root; depth 2 holds the known fields, and
 					// other names are ignored.
@@ -220,8 +220,7 @@ namespace DALRORO.Analytics.Monitor
 									}
 									break;
 								case 2:
-									string localName = reader.Name;
-									switch( localName )
+									switch( reader.Name )
 									{
 										case "AcceptState":
 											// Case-sensitive parse; an unknown name throws and

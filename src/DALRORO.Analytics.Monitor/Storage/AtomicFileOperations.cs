@@ -57,7 +57,7 @@ namespace DALRORO.Analytics.Monitor.Storage
                 try
                 {
                     stream = _FileOperations.OpenStreamForReading(filePath);
-                    return ReadAllBytesFromStrem(stream);
+                    return ReadAllBytesFromStream(stream);
                 }
                 finally
                 {
@@ -72,7 +72,7 @@ namespace DALRORO.Analytics.Monitor.Storage
             return null;
         }
 
-        private static byte[] ReadAllBytesFromStrem(Stream stream)
+        private static byte[] ReadAllBytesFromStream(Stream stream)
         {
             if (stream != null)
             {
@@ -151,7 +151,7 @@ namespace DALRORO.Analytics.Monitor.Storage
                 try
                 {
                     stream = _FileOperations.OpenStreamForReading(filePath);
-                    return ReadAllBytesFromStrem(stream);
+                    return ReadAllBytesFromStream(stream);
                 }
                 finally
                 {
