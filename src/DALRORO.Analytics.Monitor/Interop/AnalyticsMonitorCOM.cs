@@ -255,10 +255,8 @@ namespace DALRORO.Analytics.Monitor.Interop
         _logger.LogMessage("Initialize not called");
         return null;
       }
-      
-      AnalyticsMonitorStatusCOM statusCom = new AnalyticsMonitorStatusCOM(_wrappedInstance.Status);
-      
-      return statusCom;
+
+      return new AnalyticsMonitorStatusCOM(_wrappedInstance.Status);
     }
 
     [ComVisible(true)]
