@@ -28,7 +28,7 @@ namespace CloudWizardsExample
                 backend.Start();
 
                 // The settings that point the wizards at this machine.
-                TfisHttpClient.scheme = EverliveAuthenticationManager.TAP_URL = "http://127.0.0.1:" + port;
+                TfisHttpClient.identityUrl = EverliveAuthenticationManager.TAP_URL = "http://127.0.0.1:" + port;
                 EverliveAuthenticationManager.EVERLIVE_SERVICE_URL = "127.0.0.1:" + port;
                 EverliveAuthenticationManager.EVERLIVE_USE_HTTPS = false;
 

@@ -159,7 +159,7 @@ namespace DeveloperTools.Tests.CloudWizards
                 listener.Stop();
                 this.server = new BackendServer(port);
                 this.server.Start();
-                TfisHttpClient.scheme = EverliveAuthenticationManager.TAP_URL = "http://127.0.0.1:" + port;
+                TfisHttpClient.identityUrl = EverliveAuthenticationManager.TAP_URL = "http://127.0.0.1:" + port;
                 EverliveAuthenticationManager.EVERLIVE_SERVICE_URL = "127.0.0.1:" + port;
                 EverliveAuthenticationManager.EVERLIVE_USE_HTTPS = false;
             }

@@ -44,11 +44,11 @@ namespace Telerik.AzureWizards
 
         public void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
-            var loginForm = new AzureMobileServiceSettingsForm();
-            var loginResult = loginForm.ShowDialog();
+            var settingsForm = new AzureMobileServiceSettingsForm();
+            var settingsResult = settingsForm.ShowDialog();
 
             // A closed or cancelled dialog aborts the whole wizard before any state is stored.
-            if (loginResult == null || loginResult == false)
+            if (settingsResult == null || settingsResult == false)
             {
                 throw new WizardCancelledException();
             }
@@ -56,8 +56,8 @@ namespace Telerik.AzureWizards
             this.dte = (DTE)automationObject;
             this.destination = replacementsDictionary["$destinationdirectory$"];
             this.projectName = replacementsDictionary["$safeprojectname$"];
-            this.apiKey = loginForm.ServiceKey;
-            this.serviceUri = loginForm.ServiceUri;
+            this.apiKey = settingsForm.ServiceKey;
+            this.serviceUri = settingsForm.ServiceUri;
         }
 
         public bool ShouldAddProjectItem(string filePath)

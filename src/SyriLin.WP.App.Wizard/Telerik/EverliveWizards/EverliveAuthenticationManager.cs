@@ -62,8 +62,8 @@ namespace Telerik.EverliveWizards
             {
                 // The name match keeps the first workspace found when several share the default
                 // name.
-                IEnumerable<Workspace> workpsaces = JsonConvert.DeserializeObject<IEnumerable<Workspace>>(responseBody);
-                foreach (Workspace workspace in workpsaces)
+                IEnumerable<Workspace> workspaces = JsonConvert.DeserializeObject<IEnumerable<Workspace>>(responseBody);
+                foreach (Workspace workspace in workspaces)
                 {
                     if (workspace.name == EverliveAuthenticationManager.DefaultWorkspaceName)
                     {

@@ -19,7 +19,7 @@ namespace Telerik.EverliveWizards
 
         private static TfisHttpClient _instance;
 
-        public static string scheme = "https://identity.telerik.com";
+        public static string identityUrl = "https://identity.telerik.com";
 
         /// <summary>
         /// Double-checked lock so concurrent first calls still create only one instance.
@@ -46,7 +46,7 @@ namespace Telerik.EverliveWizards
         /// </summary>
         public AccessTokenModel AcquireAccessTokenWithPassword(UserModel userModel, string clientId)
         {
-            var url = scheme + tfisWrapAuthentication;
+            var url = identityUrl + tfisWrapAuthentication;
             string name = userModel.UserName;
             string password = userModel.Password;
 

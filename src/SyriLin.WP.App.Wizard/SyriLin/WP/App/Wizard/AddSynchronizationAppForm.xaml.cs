@@ -24,13 +24,13 @@ namespace SyriLin.WP.App.Wizard
             this.InitializeComponent();
         }
 
-        public AddSynchronizationAppForm(EverliveAccount account, string everliveTfisToken, string tapAccountToken, string workspaceToken)
+        public AddSynchronizationAppForm(EverliveAccount account, string everliveTfisToken, string tapAccountId, string workspaceId)
             : this()
         {
             this.account = account;
             this.everliveTfisToken = everliveTfisToken;
-            this.tapAccountId = tapAccountToken;
-            this.workspaceId = workspaceToken;
+            this.tapAccountId = tapAccountId;
+            this.workspaceId = workspaceId;
         }
 
         public string ApiKey { get; private set; }

@@ -86,24 +86,24 @@ namespace SyriLin.WP.App.Wizard
             {
                 // Two tokens are requested with the same credentials and different client ids: one
                 // for account lookups and one for the backend.
-                var result = TfisHttpClient.GetInstance().AcquireAccessTokenWithPassword(new UserModel(this.txtTelerikId.Text, this.txtPassword.Password), "uri:windows-phone-extension");
+                var tfisToken = TfisHttpClient.GetInstance().AcquireAccessTokenWithPassword(new UserModel(this.txtTelerikId.Text, this.txtPassword.Password), "uri:windows-phone-extension");
 
-                var result2 = TfisHttpClient.GetInstance().AcquireAccessTokenWithPassword(new UserModel(this.txtTelerikId.Text, this.txtPassword.Password), "http://www.everlive.com");
+                var everliveTfisToken = TfisHttpClient.GetInstance().AcquireAccessTokenWithPassword(new UserModel(this.txtTelerikId.Text, this.txtPassword.Password), "http://www.everlive.com");
 
-                if (!string.IsNullOrEmpty(result.AccessToken) && !string.IsNullOrEmpty(result2.AccessToken))
+                if (!string.IsNullOrEmpty(tfisToken.AccessToken) && !string.IsNullOrEmpty(everliveTfisToken.AccessToken))
                 {
-                    this.EverliveTfisToken = result2.AccessToken;
-                    this.TfisToken = result.AccessToken;
+                    this.EverliveTfisToken = everliveTfisToken.AccessToken;
+                    this.TfisToken = tfisToken.AccessToken;
 
                     // The account and workspace ids are looked up with the first token, not the
                     // backend one.
-                    var tapAccountId = EverliveAuthenticationManager.GetTapAccountId(result.AccessToken);
+                    var tapAccountId = EverliveAuthenticationManager.GetTapAccountId(tfisToken.AccessToken);
 
                     if (!string.IsNullOrEmpty(tapAccountId))
                     {
                         this.TapAccountId = tapAccountId;
 
-                        var workspaceId = EverliveAuthenticationManager.GetWorkspaceId(result.AccessToken, tapAccountId);
+                        var workspaceId = EverliveAuthenticationManager.GetWorkspaceId(tfisToken.AccessToken, tapAccountId);
 
                         if (!string.IsNullOrEmpty(workspaceId))
                         {
