@@ -112,8 +112,7 @@ namespace Telerik.EverliveWizards
             // Only 201 counts as success; even a 200 returns the input with an empty Id.
             if (statusCode == HttpStatusCode.Created)
             {
-                ResultHolder<SyriLin.Sdk.Core.Model.System.Metadata.Application> appHolder = JsonConvert.DeserializeObject<ResultHolder<SyriLin.Sdk.Core.Model.System.Metadata.Application>>(responseBody);
-                return appHolder.Result;
+                return JsonConvert.DeserializeObject<ResultHolder<SyriLin.Sdk.Core.Model.System.Metadata.Application>>(responseBody).Result;
             }
 
             // Returns the caller's own object, which still has an empty Id, as the failure value.
