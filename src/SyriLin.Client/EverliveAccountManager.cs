@@ -50,14 +50,13 @@ namespace SyriLin.Client
             if (response.HttpStatusCode == HttpStatusCode.Unauthorized)
             {
                 //try to authenticate
-                response = await this.ExecuteAuthenticatedReqest(request, response, user, password);
+                response = await this.ExecuteAuthenticatedRequest(request, response, user, password);
             }
 
             if (response.HttpStatusCode == HttpStatusCode.OK)
             {
                 var serializer = new JavaScriptSerializer();
-                var accountInformation = serializer.Deserialize<AccountInformation>(response.Body);
-                return accountInformation;
+                return serializer.Deserialize<AccountInformation>(response.Body);
             }
 
             // The status code and description are kept as the inner exception so callers can see
@@ -93,7 +92,7 @@ namespace SyriLin.Client
         /// Reuses the original request object, so the retry carries the same URL, method and
         /// user-agent header plus the added cookies and authorization headers.
         /// </summary>
-        private async Task<RestHttpResponse> ExecuteAuthenticatedReqest(RestHttpRequest request, RestHttpResponse unauthorizedResponse, string user, string password)
+        private async Task<RestHttpResponse> ExecuteAuthenticatedRequest(RestHttpRequest request, RestHttpResponse unauthorizedResponse, string user, string password)
         {
             var wwwAuthHeader = unauthorizedResponse.ResponseHeaders["WWW-Authenticate"];
             // Throws a null reference when the refusal carries no WWW-Authenticate header.
@@ -107,10 +106,10 @@ namespace SyriLin.Client
             foreach (var token in tokens)
             {
                 var wrapParam = token.Trim();
-                var parts = wrapParam.Split('=')[1].Replace("\"", "");
+                var paramValue = wrapParam.Split('=')[1].Replace("\"", "");
                 if (!wrapParam.StartsWith("realm") && wrapParam.StartsWith("issuer"))
                 {
-                    issuer = parts;
+                    issuer = paramValue;
                 }
             }
 
