@@ -86,13 +86,11 @@ namespace Telerik.Tfis.Client
         {
             var queryStringToken = HttpUtility.ParseQueryString(rawToken);
 
-            var token = new Token()
+            return new Token()
             {
                 AccessToken = queryStringToken["wrap_access_token"],
                 AccessTokenExpiresIn = int.Parse(queryStringToken["wrap_access_token_expires_in"])
             };
-
-            return token;
         }
 
         private async Task<RestHttpResponse> GetRawAccessToken(string username, string password)
@@ -107,8 +105,7 @@ namespace Telerik.Tfis.Client
             var data = Encoding.UTF8.GetBytes(ToQueryString(parameters, omitEmpty: false));
             var request = new RestHttpRequest(this.baseUrl, data, "POST", this.Cookies, "application/x-www-form-urlencoded");
             
-            var response = await request.ExecuteAsync();
-            return response;
+            return await request.ExecuteAsync();
         }
 
         private static string ToQueryString(NameValueCollection parameters, bool omitEmpty)
