@@ -251,16 +251,14 @@ namespace Telerik.Windows.Controls.Cloud
         {
             // Reads the page title through script, which requires script to be enabled in the
             // browser control; the call runs on every navigation.
-            var variable = browser.InvokeScript("eval", new string[] { "document.title.toString()" });
-            string value = (string)variable;
+            string title = (string)browser.InvokeScript("eval", new string[] { "document.title.toString()" });
             // The title looks like "Success code=..." after consent; any other page leaves the
             // login pending and returns false.
-            bool check = value.ToLower().Contains("success") && value.Contains("code=");
-            if (check)
+            if (title.ToLower().Contains("success") && title.Contains("code="))
             {
                 // Takes the text between the first and second '=', so the code must be the only
                 // '=' value in the title.
-                string[] components = value.Split(new char[] { '=' });
+                string[] components = title.Split(new char[] { '=' });
                 if (components.Length > 1)
                 {
                     string code = components[1];
@@ -272,16 +270,16 @@ namespace Telerik.Windows.Controls.Cloud
                     // response is requested.
                     using (var postStream = await request.GetRequestStreamAsync())
                     {
-                        var writter = new StreamWriter(postStream);
-                        writter.Write("code=" + Uri.EscapeDataString(code) + "&");
-                        writter.Write("client_id=" + Uri.EscapeDataString(this.ClientId) + "&");
-                        writter.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
+                        var writer = new StreamWriter(postStream);
+                        writer.Write("code=" + Uri.EscapeDataString(code) + "&");
+                        writer.Write("client_id=" + Uri.EscapeDataString(this.ClientId) + "&");
+                        writer.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
                         // The redirect address sent here must match the one used in the
                         // authorization request, or Google rejects the code.
-                        writter.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
-                        writter.Write("grant_type=authorization_code");
+                        writer.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
+                        writer.Write("grant_type=authorization_code");
 
-                        await writter.FlushAsync();
+                        await writer.FlushAsync();
                     }
 
                     using (WebResponse response = await HttpWebRequestExt.GetResponseAsync(request))

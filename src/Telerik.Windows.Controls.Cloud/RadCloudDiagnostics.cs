@@ -20,7 +20,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         public RadCloudDiagnostics()
         {
-            this.ExceptionOccurred += OnExceptionOccured;
+            this.ExceptionOccurred += OnExceptionOccurred;
         }
 
         public bool IsUserNotifiedOnException { get; set; }
@@ -29,7 +29,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// Marking the exception handled and cancelled stops the base diagnostics from showing its
         /// own prompt.
         /// </summary>
-        private async void OnExceptionOccured(object sender, ExceptionOccurredEventArgs args)
+        private async void OnExceptionOccurred(object sender, ExceptionOccurredEventArgs args)
         {
             args.Handled = true;
             args.Cancel = true;

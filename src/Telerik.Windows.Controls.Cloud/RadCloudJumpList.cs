@@ -96,10 +96,10 @@ namespace Telerik.Windows.Controls.Cloud
         {
             // Copying the delegate first keeps a handler removed on another thread from causing a
             // null call between the check and the invoke.
-            var eh = this.CloudItemsLoaded;
-            if (eh != null)
+            var handler = this.CloudItemsLoaded;
+            if (handler != null)
             {
-                eh(this, args);
+                handler(this, args);
             }
         }
 

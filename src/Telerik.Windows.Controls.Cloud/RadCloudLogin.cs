@@ -609,9 +609,9 @@ namespace Telerik.Windows.Controls.Cloud
             // An e-mail input scope makes the on-screen keyboard show address keys in the prompt's
             // text box.
             InputScope inputScope = new InputScope();
-            InputScopeName inputEmailAddres = new InputScopeName();
-            inputEmailAddres.NameValue = InputScopeNameValue.EmailNameOrAddress;
-            inputScope.Names.Add(inputEmailAddres);
+            InputScopeName inputEmailAddress = new InputScopeName();
+            inputEmailAddress.NameValue = InputScopeNameValue.EmailNameOrAddress;
+            inputScope.Names.Add(inputEmailAddress);
             Style style = new Style(typeof(RadTextBox));
             style.Setters.Add(new Setter(TextBox.InputScopeProperty, inputScope));
 
@@ -918,12 +918,12 @@ namespace Telerik.Windows.Controls.Cloud
         private static void LoadSocialLoginToken(out LoginProvider provider, out string token)
         {
             provider = LoginProvider.Facebook;
-            byte[] loginProviderBytesProtected = ReadDataFromFile(LoginProviderFileName);
-            if (loginProviderBytesProtected != null)
+            byte[] loginProviderBytes = ReadDataFromFile(LoginProviderFileName);
+            if (loginProviderBytes != null)
             {
                 // Enum.Parse throws ArgumentException if the stored text is not a current member
                 // name.
-                provider = (LoginProvider)Enum.Parse(typeof(LoginProvider), (Encoding.UTF8.GetString(loginProviderBytesProtected, 0, loginProviderBytesProtected.Length)));
+                provider = (LoginProvider)Enum.Parse(typeof(LoginProvider), (Encoding.UTF8.GetString(loginProviderBytes, 0, loginProviderBytes.Length)));
             }
 
             token = string.Empty;
@@ -986,12 +986,12 @@ namespace Telerik.Windows.Controls.Cloud
                 {
                     using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(fileName, FileMode.Open, FileAccess.Read, store))
                     {
-                        using (Stream writer = new StreamReader(fileStream).BaseStream)
+                        using (Stream reader = new StreamReader(fileStream).BaseStream)
                         {
                             // The buffer is sized to the whole file, so one Read is expected to
                             // return all stored bytes.
-                            bytes = new byte[writer.Length];
-                            writer.Read(bytes, 0, bytes.Length);
+                            bytes = new byte[reader.Length];
+                            reader.Read(bytes, 0, bytes.Length);
                         }
                     }
                 }

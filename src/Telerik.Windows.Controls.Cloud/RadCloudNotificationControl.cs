@@ -217,23 +217,23 @@ namespace Telerik.Windows.Controls.Cloud
             {
                 // Entries seen longer ago than the period are dropped, e.g. with a period of 7
                 // days, an entry seen 8 days ago is removed.
-                DateTime removeNotificiationsFromBefore = DateTime.Now - this.MaxNotificationsPeriod.Value;
+                DateTime removeNotificationsFromBefore = DateTime.Now - this.MaxNotificationsPeriod.Value;
                 // Only seenNotificationsInfo is trimmed; the pruned ids stay in
                 // seenNotificationsIds until the control is created again.
-                this.FilterNotificationsInfo(notificationsInfo, removeNotificiationsFromBefore);
+                this.FilterNotificationsInfo(notificationsInfo, removeNotificationsFromBefore);
             }
 
             try
             {
-                using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForDomain())
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
                 {
                     // The old file is deleted first so the new XML fully replaces it.
-                    if (file.FileExists(SavedNotificationsFileName))
+                    if (store.FileExists(SavedNotificationsFileName))
                     {
-                        file.DeleteFile(SavedNotificationsFileName);
+                        store.DeleteFile(SavedNotificationsFileName);
                     }
 
-                    using (var stream = file.OpenFile(SavedNotificationsFileName, System.IO.FileMode.Create))
+                    using (var stream = store.OpenFile(SavedNotificationsFileName, System.IO.FileMode.Create))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(List<SeenNotificationInfo>));
                         using (XmlWriter writer = XmlWriter.Create(stream))
@@ -253,11 +253,11 @@ namespace Telerik.Windows.Controls.Cloud
         {
             try
             {
-                using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForDomain())
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
                 {
-                    if (file.FileExists(SavedNotificationsFileName))
+                    if (store.FileExists(SavedNotificationsFileName))
                     {
-                        using (var stream = file.OpenFile(SavedNotificationsFileName, System.IO.FileMode.Open))
+                        using (var stream = store.OpenFile(SavedNotificationsFileName, System.IO.FileMode.Open))
                         {
                             XmlSerializer serializer = new XmlSerializer(typeof(List<SeenNotificationInfo>));
                             // Any read or deserialization failure falls through to an empty list

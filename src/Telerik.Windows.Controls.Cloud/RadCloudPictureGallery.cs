@@ -360,11 +360,11 @@ namespace Telerik.Windows.Controls.Cloud
         private static void SaveImageConfirmed(Uri imageUri)
         {
             // Downloading the image
-            WebClient wc = new WebClient();
+            WebClient webClient = new WebClient();
             // The handler is static and receives no picture reference. Everything it needs comes
             // from the downloaded stream in the event args.
-            wc.OpenReadCompleted += OnWebClient_OpenReadCompleted;
-            wc.OpenReadAsync(imageUri);
+            webClient.OpenReadCompleted += OnWebClient_OpenReadCompleted;
+            webClient.OpenReadAsync(imageUri);
         }
 
         // This happens when the image is just downloaded - check SaveImageConfirmed method
@@ -375,15 +375,15 @@ namespace Telerik.Windows.Controls.Cloud
                 return;
             }
 
-            using (IsolatedStorageFile savedImageLocation = IsolatedStorageFile.GetUserStoreForDomain())
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain())
             {
                 // Make sure the file is properly cleared before the next usage
-                if (savedImageLocation.FileExists("TempIMAGE"))
+                if (store.FileExists("TempIMAGE"))
                 {
-                    savedImageLocation.DeleteFile("TempIMAGE");
+                    store.DeleteFile("TempIMAGE");
                 }
 
-                using (IsolatedStorageFileStream isfs = savedImageLocation.OpenFile("TempIMAGE", FileMode.OpenOrCreate))
+                using (IsolatedStorageFileStream isfs = store.OpenFile("TempIMAGE", FileMode.OpenOrCreate))
                 {
                     // Not all pictures are in jpg format, by converting them to bitmap and then to jpeg all should be fine
 
@@ -402,7 +402,7 @@ namespace Telerik.Windows.Controls.Cloud
                 }
 
                 // Different operation on ISFS can't be done in parallel
-                using (IsolatedStorageFileStream isfs = savedImageLocation.OpenFile("TempIMAGE", FileMode.Open, FileAccess.Read))
+                using (IsolatedStorageFileStream isfs = store.OpenFile("TempIMAGE", FileMode.Open, FileAccess.Read))
                 {
                     // We cannot pass a stream directly to the sharing task
                     // We save the image in the picture library, then send to sharing window referencing the saved picture

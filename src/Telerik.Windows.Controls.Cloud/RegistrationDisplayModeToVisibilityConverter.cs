@@ -17,9 +17,9 @@ namespace Telerik.Windows.Controls.Cloud
 		public object Convert( object value, Type targetType, object parameter, CultureInfo culture )
 		{
 			RegistrationDisplayMode mode = ( RegistrationDisplayMode )value;
-			string visibility = parameter.ToString();
+			string field = parameter.ToString();
 
-			switch( visibility )
+			switch( field )
 			{
 				case "password" :
 					return ( mode & RegistrationDisplayMode.RepeatPassword ) != RegistrationDisplayMode.RepeatPassword ? Visibility.Collapsed : Visibility.Visible;

@@ -111,16 +111,16 @@ namespace Telerik.Windows.Controls.Cloud
 
                     using (var postStream = await request.GetRequestStreamAsync())
                     {
-                        var writter = new StreamWriter(postStream);
-                        writter.Write("code=" + Uri.EscapeDataString(code) + "&");
-                        writter.Write("client_id=" + Uri.EscapeDataString(this.ClientId) + "&");
-                        writter.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
+                        var writer = new StreamWriter(postStream);
+                        writer.Write("code=" + Uri.EscapeDataString(code) + "&");
+                        writer.Write("client_id=" + Uri.EscapeDataString(this.ClientId) + "&");
+                        writer.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
                         // Must equal the redirect address used when starting the login, or the
                         // code exchange fails.
-                        writter.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
-                        writter.Write("grant_type=authorization_code");
+                        writer.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
+                        writer.Write("grant_type=authorization_code");
 
-                        await writter.FlushAsync();
+                        await writer.FlushAsync();
                     }
 
                     using (WebResponse response = await HttpWebRequestExt.GetResponseAsync(request))

@@ -57,11 +57,11 @@ namespace Telerik.Windows.Controls.Cloud.Calendar
 		/// 10:00 to Wednesday 12:00 yields the original, a Tuesday entry from midnight to midnight,
 		/// and a Wednesday entry from midnight to 12:00.
 		/// </summary>
-		IEnumerable<IAppointment> ExtendAppointments( IEnumerable<IAppointment> origianlAppointments )
+		IEnumerable<IAppointment> ExtendAppointments( IEnumerable<IAppointment> originalAppointments )
 		{
 			var extendedAppointments = new List<IAppointment>();
 
-			foreach( var app in origianlAppointments )
+			foreach( var app in originalAppointments )
 			{
 				// Throws if the source returns any appointment that is not an ICloudAppointment.
 				var cloudApp = ( ICloudAppointment )app;
