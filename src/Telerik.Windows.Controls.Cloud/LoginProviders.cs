@@ -302,8 +302,7 @@ namespace Telerik.Windows.Controls.Cloud
         internal override void StartLoginProcedure(WebBrowser browser)
         {
             string url = "https://accounts.google.com/o/oauth2/auth?" + "scope=" + this.Scopes + "&response_type=code" + "&redirect_uri=" + this.RedirectUri + "&client_id=" + this.ClientId;
-            Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
-            browser.Navigate(uri);
+            browser.Navigate(new Uri(url, UriKind.RelativeOrAbsolute));
         }
     }
 }

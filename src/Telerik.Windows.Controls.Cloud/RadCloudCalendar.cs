@@ -27,8 +27,7 @@ namespace Telerik.Windows.Controls.Cloud
             // leave a day highlighted.
             this.SelectedValue = null;
 
-            var cloudSource = CloudAppointmentSource.Current as AppointmentSource;
-            this.AppointmentSource = cloudSource;
+            this.AppointmentSource = CloudAppointmentSource.Current as AppointmentSource;
         }
 
         /// <summary>
@@ -49,8 +48,7 @@ namespace Telerik.Windows.Controls.Cloud
                 return;
             }
 
-            var tapPoint = e.GetPosition(phoneAppPage);
-            zoomTransition.ZoomPoint = tapPoint;
+            zoomTransition.ZoomPoint = e.GetPosition(phoneAppPage);
         }
 
         void OnItemTap(object sender, CalendarItemTapEventArgs e)
@@ -80,8 +78,7 @@ namespace Telerik.Windows.Controls.Cloud
             PhoneApplicationFrame frame = Application.Current.RootVisual as PhoneApplicationFrame;
             if (frame != null)
             {
-                Uri uri = new Uri(pageLocation, UriKind.RelativeOrAbsolute);
-                frame.Navigate(uri);
+                frame.Navigate(new Uri(pageLocation, UriKind.RelativeOrAbsolute));
             }
         }
 

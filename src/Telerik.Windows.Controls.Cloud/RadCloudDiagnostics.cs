@@ -61,8 +61,7 @@ namespace Telerik.Windows.Controls.Cloud
             // The stack trace hash goes with each report as an identifier, so the same failure
             // site yields the same value within one runtime.
             int hashCode = eventArgs.Exception.StackTrace.GetHashCode();
-            bool result = await CloudProvider.CurrentProvider.SendDiagnosticsInfoToCloudAsync(hashCode, this.DiagnosticInfo);
-            return result;
+            return await CloudProvider.CurrentProvider.SendDiagnosticsInfoToCloudAsync(hashCode, this.DiagnosticInfo);
         }
     }
 }

@@ -248,9 +248,7 @@ namespace Telerik.Windows.Controls.Cloud
             // Every sent item is flagged new so that it counts as unread until the backend or
             // another client clears the flag.
             item.IsNew = true;
-            bool result = await CloudProvider.CurrentProvider.SendFeedbackAsync(item);
-
-            return result;
+            return await CloudProvider.CurrentProvider.SendFeedbackAsync(item);
         }
 
         /// <summary>
@@ -316,8 +314,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             // Deletes exactly what the view currently shows, so with GetOnlyNewItems set only the
             // unread items are removed, and the list on screen is not refreshed afterwards.
-            bool result = await CloudProvider.CurrentProvider.DeleteFeedbackItemsAsync(this.conversationView.ItemsSource);
-            return result;
+            return await CloudProvider.CurrentProvider.DeleteFeedbackItemsAsync(this.conversationView.ItemsSource);
         }
       
         /// <summary>
@@ -327,8 +324,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// <returns>Indicates whether the operation succeeded or not.</returns>
         public async Task<bool> ClearHistoryAsync(IEnumerable<ICloudFeedbackItem> items)
         {
-            bool result = await CloudProvider.CurrentProvider.DeleteFeedbackItemsAsync(items);
-            return result;
+            return await CloudProvider.CurrentProvider.DeleteFeedbackItemsAsync(items);
         }
 
         /// <summary>

@@ -627,9 +627,7 @@ namespace Telerik.Windows.Controls.Cloud
             }
 
             // The entered text is passed on unchecked and may be empty.
-            string username = result.Text;
-
-            var reset = await CloudProvider.CurrentProvider.ResetPasswordForUserByEmailAsync(username);
+            var reset = await CloudProvider.CurrentProvider.ResetPasswordForUserByEmailAsync(result.Text);
 
             if (reset)
             {
@@ -679,8 +677,7 @@ namespace Telerik.Windows.Controls.Cloud
 
             // A fresh user object replaces the form's item on every load, so returning to the page
             // starts with an empty form.
-            var currentUser = Activator.CreateInstance(CloudProvider.Current.UserType) as ICloudUser;
-            this.loginForm.CurrentItem = currentUser;
+            this.loginForm.CurrentItem = Activator.CreateInstance(CloudProvider.Current.UserType) as ICloudUser;
 
             // SelectedProvider is set by StartTokenRetrievalProcedure just before navigating to
             // the browser page. A non-null value here means the control is loading again after
@@ -815,8 +812,7 @@ namespace Telerik.Windows.Controls.Cloud
             {
                 SocialLoginContext.Instance.SelectedProvider = provider;
 
-                Uri uri = new Uri(SocialLoginBrowserPageUri, UriKind.Relative);
-                parentPage.NavigationService.Navigate(uri);
+                parentPage.NavigationService.Navigate(new Uri(SocialLoginBrowserPageUri, UriKind.Relative));
             }
         }
 
@@ -839,10 +835,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             var entity = this.loginForm.CurrentItem as ICloudUser;
 
-            string username = entity.Username;
-            string password = entity.Password;
-
-            await this.LoginAsync(username, password);
+            await this.LoginAsync(entity.Username, entity.Password);
         }
 
         private void StartBusyMode()

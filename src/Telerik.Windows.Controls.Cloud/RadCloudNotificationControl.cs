@@ -262,8 +262,7 @@ namespace Telerik.Windows.Controls.Cloud
                             XmlSerializer serializer = new XmlSerializer(typeof(List<SeenNotificationInfo>));
                             // Any read or deserialization failure falls through to an empty list
                             // below instead of failing the constructor.
-                            var seenNotificationsInfo = (List<SeenNotificationInfo>)serializer.Deserialize(stream);
-                            return seenNotificationsInfo;
+                            return (List<SeenNotificationInfo>)serializer.Deserialize(stream);
                         }
                     }
                 }

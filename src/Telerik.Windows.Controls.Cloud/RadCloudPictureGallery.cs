@@ -177,8 +177,7 @@ namespace Telerik.Windows.Controls.Cloud
                 // The item list is copied, the picture is removed from the copy, and the copy is
                 // assigned back, so GalleryContext.Items gets a new reference instead of being
                 // modified in place. The other pictures keep their order.
-                var allItems = GalleryContext.Items.Cast<ICloudPictureItem>();
-                var items = allItems.ToList();
+                var items = GalleryContext.Items.Cast<ICloudPictureItem>().ToList();
                 items.Remove(picture);
                 GalleryContext.Items = items.AsEnumerable<ICloudPictureItem>();
             }
@@ -431,8 +430,7 @@ namespace Telerik.Windows.Controls.Cloud
             {
                 // RelativeOrAbsolute accepts the component-relative pack paths held in the page
                 // constants.
-                Uri uri = new Uri(pageLocation, UriKind.RelativeOrAbsolute);
-                frame.Navigate(uri);
+                frame.Navigate(new Uri(pageLocation, UriKind.RelativeOrAbsolute));
             }
         }
 

@@ -71,8 +71,7 @@ namespace Telerik.Windows.Controls.Cloud
         internal override void StartLoginProcedure(WebBrowser browser)
         {
             string url = "https://login.live.com/oauth20_authorize.srf" + "?client_id=" + this.ClientId + "&scope=" + this.Scopes + "&response_type=code" + "&redirect_uri=" + this.RedirectUri;
-            Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
-            browser.Navigate(uri);
+            browser.Navigate(new Uri(url, UriKind.RelativeOrAbsolute));
         }
 
         internal async override Task<bool> TryRetrieveAccessToken(WebBrowser browser, NavigationEventArgs args)
@@ -86,9 +85,7 @@ namespace Telerik.Windows.Controls.Cloud
                 return false;
             }
 
-            var containsCode = authUri.Contains("code=");
-
-            if (containsCode)
+            if (authUri.Contains("code="))
             {
                 // The first '=' is taken to belong to "code=", so the redirect address must carry
                 // no other query value before it.

@@ -69,20 +69,17 @@ namespace Telerik.Windows.Controls.Cloud.Calendar
 
 				if( app.StartDate.Date != app.EndDate.Date )
 				{
-					var startDate = app.StartDate.Date.AddDays( 1 );
-					var innerDate = startDate;
+					var innerDate = app.StartDate.Date.AddDays( 1 );
 					for( ; innerDate < app.EndDate.Date; innerDate = innerDate.AddDays( 1 ) )
 					{
-						var partApp = new PartialAppointment( cloudApp, innerDate, innerDate.AddDays( 1 ) );
-						extendedAppointments.Add( partApp );
+						extendedAppointments.Add( new PartialAppointment( cloudApp, innerDate, innerDate.AddDays( 1 ) ) );
 					}
 
 					// After the loop innerDate is the end day, so this last entry runs from that
 					// midnight to the real end time; an end at midnight adds none.
 					if( innerDate < app.EndDate )
 					{
-						var endDateApp = new PartialAppointment( cloudApp, innerDate, app.EndDate );
-						extendedAppointments.Add( endDateApp );
+						extendedAppointments.Add( new PartialAppointment( cloudApp, innerDate, app.EndDate ) );
 					}
 				}
 			}
@@ -97,18 +94,15 @@ namespace Telerik.Windows.Controls.Cloud.Calendar
 				extendedAppointments.Add( todayAppointment );
 			}
 
-			extendedAppointments = extendedAppointments.OrderBy( appointment => appointment.StartDate ).ToList();
-
-			return extendedAppointments;
+			return extendedAppointments.OrderBy( appointment => appointment.StartDate ).ToList();
 		}
 
 		void ReloadAppointments()
 		{
 			// Cleared first so the list rebinds even when the same source is assigned again.
 			this.DataContext = null;
-			var unrolledAppointments = CloudAppointmentSource.Current.GetAppointments( appointment => true );
-			IEnumerable<IAppointment> appointments = ExtendAppointments( unrolledAppointments );
-			this.DataContext = appointments;
+			var sourceAppointments = CloudAppointmentSource.Current.GetAppointments( appointment => true );
+			this.DataContext = ExtendAppointments( sourceAppointments );
 		}
 
 		void ConfigureAgendaList()
@@ -171,8 +165,7 @@ namespace Telerik.Windows.Controls.Cloud.Calendar
 
 		void UpdateAgendaViewTitle()
 		{
-			var dataItem = this.AgendaList.TopVisibleItem;
-			var currentGroup = dataItem as DataGroup;
+			var currentGroup = this.AgendaList.TopVisibleItem as DataGroup;
 			if( currentGroup == null )
 				return;
 

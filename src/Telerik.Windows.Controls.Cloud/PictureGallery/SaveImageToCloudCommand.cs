@@ -96,11 +96,11 @@ namespace Telerik.Windows.Controls.Cloud.PictureGallery
             // files are then kept.
             try
             {
-                var pictureid = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync(fileName, stream);
+                var pictureId = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync(fileName, stream);
                 var thumbnailId = await Telerik.Windows.Cloud.CloudProvider.CurrentProvider.UploadFileAsync("thumb_" + fileName, thumbnailStream);
 
                 // Update the older picture item.
-                existingItem.PictureId = pictureid;
+                existingItem.PictureId = pictureId;
                 existingItem.PictureThumbnailId = thumbnailId;
 
                 // The item is updated to point at the new files before the old ones are deleted, so

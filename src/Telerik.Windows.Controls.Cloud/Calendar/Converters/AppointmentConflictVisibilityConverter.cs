@@ -14,8 +14,7 @@ namespace Telerik.Windows.Controls.Cloud.Calendar.Converters
             // The group holds the appointments that share a slot. The marker is shown only when
             // there are two or more of them, and an empty group hides it.
             var conflictGroup = (DataGroup)value;
-            var count = conflictGroup.Items.Cast<object>().Count();
-            return count > 1 ? Visibility.Visible : Visibility.Collapsed;
+            return conflictGroup.Items.Cast<object>().Count() > 1 ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

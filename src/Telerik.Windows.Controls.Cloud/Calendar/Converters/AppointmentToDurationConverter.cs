@@ -15,7 +15,7 @@ namespace Telerik.Windows.Controls.Cloud.Calendar.Converters
             // with the original shows "start date to end time" instead of a duration.
             if (appointment is PartialAppointment)
             {
-                var partialAppointment = (appointment as PartialAppointment);
+                var partialAppointment = appointment as PartialAppointment;
                 if (partialAppointment.EndDate == partialAppointment.OriginalAppointment.EndDate)
                 {
                     var result = this.GetEndingDurationString(partialAppointment.OriginalAppointment);
@@ -29,7 +29,7 @@ namespace Telerik.Windows.Controls.Cloud.Calendar.Converters
 
                 // All other slices report the length of the whole original appointment, not the
                 // length of the slice.
-                appointment = (appointment as PartialAppointment).OriginalAppointment as ICloudAppointment;
+                appointment = partialAppointment.OriginalAppointment as ICloudAppointment;
             }
 
             var appointmentDuration = appointment.EndDate - appointment.StartDate;
