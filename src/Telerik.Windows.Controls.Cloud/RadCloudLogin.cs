@@ -609,9 +609,9 @@ namespace Telerik.Windows.Controls.Cloud
             // An e-mail input scope makes the on-screen keyboard show address keys in the prompt's
             // text box.
             InputScope inputScope = new InputScope();
-            InputScopeName inputEmailAddres = new InputScopeName();
-            inputEmailAddres.NameValue = InputScopeNameValue.EmailNameOrAddress;
-            inputScope.Names.Add(inputEmailAddres);
+            InputScopeName inputEmailAddress = new InputScopeName();
+            inputEmailAddress.NameValue = InputScopeNameValue.EmailNameOrAddress;
+            inputScope.Names.Add(inputEmailAddress);
             Style style = new Style(typeof(RadTextBox));
             style.Setters.Add(new Setter(TextBox.InputScopeProperty, inputScope));
 
@@ -627,9 +627,7 @@ namespace Telerik.Windows.Controls.Cloud
             }
 
             // The entered text is passed on unchecked and may be empty.
-            string username = result.Text;
-
-            var reset = await CloudProvider.CurrentProvider.ResetPasswordForUserByEmailAsync(username);
+            var reset = await CloudProvider.CurrentProvider.ResetPasswordForUserByEmailAsync(result.Text);
 
             if (reset)
             {
@@ -679,8 +677,7 @@ namespace Telerik.Windows.Controls.Cloud
 
             // A fresh user object replaces the form's item on every load, so returning to the page
             // starts with an empty form.
-            var currentUser = Activator.CreateInstance(CloudProvider.Current.UserType) as ICloudUser;
-            this.loginForm.CurrentItem = currentUser;
+            this.loginForm.CurrentItem = Activator.CreateInstance(CloudProvider.Current.UserType) as ICloudUser;
 
             // SelectedProvider is set by StartTokenRetrievalProcedure just before navigating to
             // the browser page. A non-null value here means the control is loading again after
@@ -815,8 +812,7 @@ namespace Telerik.Windows.Controls.Cloud
             {
                 SocialLoginContext.Instance.SelectedProvider = provider;
 
-                Uri uri = new Uri(SocialLoginBrowserPageUri, UriKind.Relative);
-                parentPage.NavigationService.Navigate(uri);
+                parentPage.NavigationService.Navigate(new Uri(SocialLoginBrowserPageUri, UriKind.Relative));
             }
         }
 
@@ -839,10 +835,7 @@ namespace Telerik.Windows.Controls.Cloud
         {
             var entity = this.loginForm.CurrentItem as ICloudUser;
 
-            string username = entity.Username;
-            string password = entity.Password;
-
-            await this.LoginAsync(username, password);
+            await this.LoginAsync(entity.Username, entity.Password);
         }
 
         private void StartBusyMode()
@@ -918,12 +911,12 @@ namespace Telerik.Windows.Controls.Cloud
         private static void LoadSocialLoginToken(out LoginProvider provider, out string token)
         {
             provider = LoginProvider.Facebook;
-            byte[] loginProviderBytesProtected = ReadDataFromFile(LoginProviderFileName);
-            if (loginProviderBytesProtected != null)
+            byte[] loginProviderBytes = ReadDataFromFile(LoginProviderFileName);
+            if (loginProviderBytes != null)
             {
                 // Enum.Parse throws ArgumentException if the stored text is not a current member
                 // name.
-                provider = (LoginProvider)Enum.Parse(typeof(LoginProvider), (Encoding.UTF8.GetString(loginProviderBytesProtected, 0, loginProviderBytesProtected.Length)));
+                provider = (LoginProvider)Enum.Parse(typeof(LoginProvider), (Encoding.UTF8.GetString(loginProviderBytes, 0, loginProviderBytes.Length)));
             }
 
             token = string.Empty;
@@ -986,12 +979,12 @@ namespace Telerik.Windows.Controls.Cloud
                 {
                     using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(fileName, FileMode.Open, FileAccess.Read, store))
                     {
-                        using (Stream writer = new StreamReader(fileStream).BaseStream)
+                        using (Stream reader = new StreamReader(fileStream).BaseStream)
                         {
                             // The buffer is sized to the whole file, so one Read is expected to
                             // return all stored bytes.
-                            bytes = new byte[writer.Length];
-                            writer.Read(bytes, 0, bytes.Length);
+                            bytes = new byte[reader.Length];
+                            reader.Read(bytes, 0, bytes.Length);
                         }
                     }
                 }

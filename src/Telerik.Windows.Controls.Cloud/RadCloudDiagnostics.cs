@@ -20,7 +20,7 @@ namespace Telerik.Windows.Controls.Cloud
 
         public RadCloudDiagnostics()
         {
-            this.ExceptionOccurred += OnExceptionOccured;
+            this.ExceptionOccurred += OnExceptionOccurred;
         }
 
         public bool IsUserNotifiedOnException { get; set; }
@@ -29,7 +29,7 @@ namespace Telerik.Windows.Controls.Cloud
         /// Marking the exception handled and cancelled stops the base diagnostics from showing its
         /// own prompt.
         /// </summary>
-        private async void OnExceptionOccured(object sender, ExceptionOccurredEventArgs args)
+        private async void OnExceptionOccurred(object sender, ExceptionOccurredEventArgs args)
         {
             args.Handled = true;
             args.Cancel = true;
@@ -61,8 +61,7 @@ namespace Telerik.Windows.Controls.Cloud
             // The stack trace hash goes with each report as an identifier, so the same failure
             // site yields the same value within one runtime.
             int hashCode = eventArgs.Exception.StackTrace.GetHashCode();
-            bool result = await CloudProvider.CurrentProvider.SendDiagnosticsInfoToCloudAsync(hashCode, this.DiagnosticInfo);
-            return result;
+            return await CloudProvider.CurrentProvider.SendDiagnosticsInfoToCloudAsync(hashCode, this.DiagnosticInfo);
         }
     }
 }

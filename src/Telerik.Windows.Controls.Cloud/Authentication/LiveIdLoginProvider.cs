@@ -71,8 +71,7 @@ namespace Telerik.Windows.Controls.Cloud
         internal override void StartLoginProcedure(WebBrowser browser)
         {
             string url = "https://login.live.com/oauth20_authorize.srf" + "?client_id=" + this.ClientId + "&scope=" + this.Scopes + "&response_type=code" + "&redirect_uri=" + this.RedirectUri;
-            Uri uri = new Uri(url, UriKind.RelativeOrAbsolute);
-            browser.Navigate(uri);
+            browser.Navigate(new Uri(url, UriKind.RelativeOrAbsolute));
         }
 
         internal async override Task<bool> TryRetrieveAccessToken(WebBrowser browser, NavigationEventArgs args)
@@ -86,9 +85,7 @@ namespace Telerik.Windows.Controls.Cloud
                 return false;
             }
 
-            var containsCode = authUri.Contains("code=");
-
-            if (containsCode)
+            if (authUri.Contains("code="))
             {
                 // The first '=' is taken to belong to "code=", so the redirect address must carry
                 // no other query value before it.
@@ -111,16 +108,16 @@ namespace Telerik.Windows.Controls.Cloud
 
                     using (var postStream = await request.GetRequestStreamAsync())
                     {
-                        var writter = new StreamWriter(postStream);
-                        writter.Write("code=" + Uri.EscapeDataString(code) + "&");
-                        writter.Write("client_id=" + Uri.EscapeDataString(this.ClientId) + "&");
-                        writter.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
+                        var writer = new StreamWriter(postStream);
+                        writer.Write("code=" + Uri.EscapeDataString(code) + "&");
+                        writer.Write("client_id=" + Uri.EscapeDataString(this.ClientId) + "&");
+                        writer.Write("client_secret=" + Uri.EscapeDataString(this.ClientSecret) + "&");
                         // Must equal the redirect address used when starting the login, or the
                         // code exchange fails.
-                        writter.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
-                        writter.Write("grant_type=authorization_code");
+                        writer.Write("redirect_uri=" + Uri.EscapeDataString(this.RedirectUri) + "&");
+                        writer.Write("grant_type=authorization_code");
 
-                        await writter.FlushAsync();
+                        await writer.FlushAsync();
                     }
 
                     using (WebResponse response = await HttpWebRequestExt.GetResponseAsync(request))
