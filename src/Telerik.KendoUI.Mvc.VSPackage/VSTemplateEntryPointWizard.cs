@@ -71,7 +71,7 @@ namespace Telerik.KendoUI.Mvc.VSPackage
         public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
             var prerequisitesHelper = new PrerequisitesHelper(false);
-            if (!prerequisitesHelper.CheckNutGetMinimalRequiredVersionInstalled())
+            if (!prerequisitesHelper.CheckNuGetMinimalRequiredVersionInstalled())
             {
                 MessageBox.Show(string.Format(MissingNuGetMessage, prerequisitesHelper.NuGetMinimalRequiredVersion));
                 throw new WizardCancelledException();
@@ -83,12 +83,12 @@ namespace Telerik.KendoUI.Mvc.VSPackage
 
             dte = (DTE)automationObject;
             var targetFramework = GetTargetFramework(replacementsDictionary);
-            var supportedFrameworks = this.GetMvcChoices(targetFramework);
+            var supportedMvcVersions = this.GetMvcChoices(targetFramework);
 
             // No MVC choices are available. With IDE 14.0 or later and a framework of 4.0 or
             // lower, the framework is named as the cause; otherwise the message asks for MVC 3 or
             // 4.
-            if (supportedFrameworks.Count == 0)
+            if (supportedMvcVersions.Count == 0)
             {
                 if (new Version(dte.Version) >= new Version("14.0") && targetFramework <= TargetFrameworkConstants.Net40Version)
                 {
@@ -103,7 +103,7 @@ namespace Telerik.KendoUI.Mvc.VSPackage
             }
 
             serviceProvider = new ServiceProvider(dte as Microsoft.VisualStudio.OLE.Interop.IServiceProvider);
-            projectConfigurator = new NewProjectConfigurator(serviceProvider, targetFramework, supportedFrameworks);
+            projectConfigurator = new NewProjectConfigurator(serviceProvider, targetFramework, supportedMvcVersions);
             
             if (!projectConfigurator.TryCollectData())
             {

@@ -76,7 +76,7 @@ namespace Telerik.KendoUI.Mvc.VSPackage
         public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
             var prerequisitesHelper = new PrerequisitesHelper(false);
-            if (!prerequisitesHelper.CheckNutGetMinimalRequiredVersionInstalled())
+            if (!prerequisitesHelper.CheckNuGetMinimalRequiredVersionInstalled())
             {
                 MessageBox.Show(string.Format(MissingNuGetMessage, prerequisitesHelper.NuGetMinimalRequiredVersion));
                 throw new WizardCancelledException();

@@ -63,11 +63,11 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
         /// </summary>
         protected override IList<IMasterPageLocator> GetMasterPageLocators(IPropertyDataDictionary arguments, IProjectWrap projectWrap)
         {
-            bool aspxUpdateShoulNotBeBlocked = true;
+            bool aspxUpdateShouldNotBeBlocked = true;
 
             if (arguments.ContainsKey("ShouldBlockASPXMasterPageUpdate"))
             {
-                aspxUpdateShoulNotBeBlocked = !(bool)arguments["ShouldBlockASPXMasterPageUpdate"].Value;
+                aspxUpdateShouldNotBeBlocked = !(bool)arguments["ShouldBlockASPXMasterPageUpdate"].Value;
             }
 
             bool razorUpdateShouldNotBeBlocked = true;
@@ -79,7 +79,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
 
             List<IMasterPageLocator> masterPageLocators = new List<IMasterPageLocator>();
 
-            if (aspxUpdateShoulNotBeBlocked)
+            if (aspxUpdateShouldNotBeBlocked)
             {
                 masterPageLocators.Add(new AspxMasterPageLocator(projectWrap));
             }

@@ -17,7 +17,7 @@ namespace Telerik.KendoUI.Mvc.VSX.AssemblyDiscovery
 
         private DistributionSearchInfo searchInfo;
         private KendoUIMvcDistributionTokenFactory distributionTokenFactory;
-        private FileBasedDistributionSearcher fileBasedDistribtuinSearcher;
+        private FileBasedDistributionSearcher fileBasedDistributionSearcher;
 
         public KendoUIMvcDistributionSearcher()
         {
@@ -78,20 +78,20 @@ namespace Telerik.KendoUI.Mvc.VSX.AssemblyDiscovery
         {
             get
             {
-                if (fileBasedDistribtuinSearcher == null)
+                if (fileBasedDistributionSearcher == null)
                 {
                     // Without a target version the Kendo-specific file searcher is used; otherwise
                     // the general one.
                     if (mvcVersion != TargetMvcVersion.None)
                     {
-                        fileBasedDistribtuinSearcher = new FileBasedDistributionSearcher(SearchInfo);
+                        fileBasedDistributionSearcher = new FileBasedDistributionSearcher(SearchInfo);
                     }
                     else
                     {
-                        fileBasedDistribtuinSearcher = new KendoUIFileBasedDistributionSearcher(SearchInfo);
+                        fileBasedDistributionSearcher = new KendoUIFileBasedDistributionSearcher(SearchInfo);
                     }
                 }
-                return fileBasedDistribtuinSearcher;
+                return fileBasedDistributionSearcher;
             }
         }
 

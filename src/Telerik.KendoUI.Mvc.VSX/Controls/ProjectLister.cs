@@ -8,7 +8,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
 {
     class ProjectLister : Telerik.VSX.Controls.ProjectLister
     {
-        private const string AssemblyMvcVersionProperyName = "AssemblyMvcVersion";
+        private const string AssemblyMvcVersionPropertyName = "AssemblyMvcVersion";
         public ProjectLister(FieldInfo fieldInfo)
             : base(fieldInfo)
         {
@@ -30,7 +30,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
 
             Helpers.ProjectSearcher projectSearcher = new Helpers.ProjectSearcher(context.DTE.Solution);
             // The AssemblyMvcVersion argument is required. Indexing throws when it is missing.
-            TargetMvcVersion targetMvcVersion = (TargetMvcVersion)arguments[AssemblyMvcVersionProperyName].Value;
+            TargetMvcVersion targetMvcVersion = (TargetMvcVersion)arguments[AssemblyMvcVersionPropertyName].Value;
             List<IProjectWrapUIComponents> collectionsList = projectSearcher.GetTelerikEnabledProjectsByMainAssemblyMvcVersion(targetMvcVersion);
             return collectionsList;
         }

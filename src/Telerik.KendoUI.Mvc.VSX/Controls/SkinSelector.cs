@@ -83,7 +83,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
         {
             string skinsFolder = string.Empty;
 
-            Lazy<string> lazyProjectSkinsFolder = new Lazy<string>(() => GetProjectSkins(context.Project));
+            Lazy<string> lazyProjectSkinsFolder = new Lazy<string>(() => GetProjectSkinsFolder(context.Project));
 
             // Project themes are used only when requested, not on CDN, and their folder exists;
             // the Lazy avoids resolving the project folder otherwise.
@@ -109,7 +109,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             return skins; 
         }
 
-        string GetProjectSkins(IProjectWrap project)
+        string GetProjectSkinsFolder(IProjectWrap project)
         {
             KendoUIMvcProjectFolders folders = new KendoUIMvcProjectFolders(project);
             string projectSkinsFolder = folders.GetSkinsFolder();

@@ -71,14 +71,14 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
 
         private void ReInitModel(IPropertyDataDictionary allPropertyValues)
         {
-            this.GetBinariesFolderPath(allPropertyValues["MainAssemblyLoadInformation"].Value.ToString());
-            var distributionMVcVersions = this.GetDistributionMvcVersions();
+            this.SetBinariesFolderPath(allPropertyValues["MainAssemblyLoadInformation"].Value.ToString());
+            var distributionMvcVersions = this.GetDistributionMvcVersions();
 
             var supportedMvcVersions = (IList<TargetMvcVersion>) allPropertyValues["SupportedMvcVersions"].Value;
 
             // Keeps distribution order, Mvc5 then Mvc4 then Mvc3, dropping versions the project does not
             // support.
-            var filteredVersions = this.GetFilteredMvcVersions(supportedMvcVersions, distributionMVcVersions);
+            var filteredVersions = this.GetFilteredMvcVersions(supportedMvcVersions, distributionMvcVersions);
 
             // Selection is cleared because the previous choice may no longer be in the filtered
             // list.
@@ -88,7 +88,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             this.SetListModelItems(filteredVersions.Select((x) => this.GetMvcListModelItem(x)).ToList());
         }
 
-        void GetBinariesFolderPath(string mainAssemblyLoadInformation)
+        void SetBinariesFolderPath(string mainAssemblyLoadInformation)
         {
             string mainAssemblyFolderPath = Path.GetDirectoryName(mainAssemblyLoadInformation);
             // Parent of the assembly's folder, which holds one subfolder per MVC version name,
@@ -120,11 +120,11 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             return mvcVersions;
         }
 
-        IList<TargetMvcVersion> GetFilteredMvcVersions(IList<TargetMvcVersion> supportedVersions, IList<TargetMvcVersion> distribuitonSupportedVersions)
+        IList<TargetMvcVersion> GetFilteredMvcVersions(IList<TargetMvcVersion> supportedVersions, IList<TargetMvcVersion> distributionSupportedVersions)
         {
             IList<TargetMvcVersion> filteredVersions = new List<TargetMvcVersion>();
 
-            foreach (var distributionSupportedVersion in distribuitonSupportedVersions)
+            foreach (var distributionSupportedVersion in distributionSupportedVersions)
             {
                 if (supportedVersions.Contains(distributionSupportedVersion))
                 {

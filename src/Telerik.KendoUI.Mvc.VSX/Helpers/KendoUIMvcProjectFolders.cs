@@ -22,8 +22,8 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 
             // Only major, minor and build are used. Example: version 2014.1.318.440 gives
             // Content\kendo\2014.1.318 under the project folder.
-            string skinsFoldername = string.Format("kendo/{0}", new Version(mainAssemblyVersion.Major, mainAssemblyVersion.Minor, mainAssemblyVersion.Build).ToString());
-            string skinsFolder = Path.Combine(this.project.ProjectFolderPath, Path.Combine("Content", skinsFoldername));
+            string skinsFolderName = string.Format("kendo/{0}", new Version(mainAssemblyVersion.Major, mainAssemblyVersion.Minor, mainAssemblyVersion.Build).ToString());
+            string skinsFolder = Path.Combine(this.project.ProjectFolderPath, Path.Combine("Content", skinsFolderName));
 
             return skinsFolder;
         }

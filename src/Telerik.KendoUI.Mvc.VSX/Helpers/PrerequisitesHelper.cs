@@ -77,7 +77,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 		/// Any failure while loading or reading the NuGet assemblies is reported as a missing
 		/// NuGet, the same as a version that is too old.
 		/// </summary>
-		public bool CheckNutGetMinimalRequiredVersionInstalled()
+		public bool CheckNuGetMinimalRequiredVersionInstalled()
 		{
 			try
 			{

@@ -175,8 +175,8 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 		/// </summary>
 		public virtual TargetMvcVersion GetMvcVersion()
 		{
-			ProjectAssemblyReferenceBase mvcAssemblRef = GetAssemblyReference(AspNetMvcAssemblyName);
-			if (mvcAssemblRef == null || mvcAssemblRef.Version == null)
+			ProjectAssemblyReferenceBase mvcAssemblyReference = GetAssemblyReference(AspNetMvcAssemblyName);
+			if (mvcAssemblyReference == null || mvcAssemblyReference.Version == null)
 			{
 				return TargetMvcVersion.None;
 			}
@@ -184,7 +184,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 			var possibleTargetMvcVersions = Enum.GetValues(typeof(TargetMvcVersion)).Cast<TargetMvcVersion>();
 			TargetMvcVersion maxMvcVersion = possibleTargetMvcVersions.Max();
 
-			int mvcAssemblyVersion = new Version(mvcAssemblRef.Version).Major;
+			int mvcAssemblyVersion = new Version(mvcAssemblyReference.Version).Major;
 			// This assumes the enum values equal the MVC major numbers. A lower major with no
 			// matching member is cast unchanged.
 			if ((int)maxMvcVersion >= mvcAssemblyVersion)

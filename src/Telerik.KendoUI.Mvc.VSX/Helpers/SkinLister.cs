@@ -68,9 +68,9 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 
 		private IList<string> FilterMobileSkins(IList<string> skins)
 		{
-			List<string> mobileSkins = new List<string>();
-			mobileSkins.AddRange(skins.Where(x => !x.StartsWith("mobile")));
-			return mobileSkins;
+			List<string> nonMobileSkins = new List<string>();
+			nonMobileSkins.AddRange(skins.Where(x => !x.StartsWith("mobile")));
+			return nonMobileSkins;
 		}
 
 		private IList<string> GetSkins(IList<string> skinFileNames)

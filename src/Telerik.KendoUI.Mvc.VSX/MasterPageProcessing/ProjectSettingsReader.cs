@@ -97,8 +97,8 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing
                 {
                     // Each locator is given its own main page through the shared filter; the path
                     // is relative to the project folder.
-                    MasterPageReader masterPagereader = new MasterPageReader(GetMasterPageContent(masterPageLocator.GetMainMasterPage(mvcMainMasterPageFilter)));
-                    settingsList.Add(masterPagereader.MasterPageSettings);
+                    MasterPageReader masterPageReader = new MasterPageReader(GetMasterPageContent(masterPageLocator.GetMainMasterPage(mvcMainMasterPageFilter)));
+                    settingsList.Add(masterPageReader.MasterPageSettings);
                 }
             }
 

@@ -132,18 +132,18 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             var distributionRedirectionHelper = new DistributionRedirectionHelper(context.Project, mvcVersion);
             string mainAssemblyLoadInfo = distributionRedirectionHelper.GetMainAssemblyLoadInfo();
 
-            var masterPageProcessing = new ProjectSettingsReader(context.Project);
+            var projectSettingsReader = new ProjectSettingsReader(context.Project);
 
             predata["MainAssemblyLoadInformation"] = PropertyData.Create(mainAssemblyLoadInfo);
             predata["TemplateFolder"] = PropertyData.Create(template.BaseFolderPath);
             
-            predata["MasterPageCreated"] = PropertyData.Create(masterPageProcessing.MasterPageDetected);
+            predata["MasterPageCreated"] = PropertyData.Create(projectSettingsReader.MasterPageDetected);
             // With no skin found in the project settings, the wizard falls back to "default";
             // PreviousSkin keeps the raw value, which may be null.
-            predata["DefaultSkinName"] = PropertyData.Create(masterPageProcessing.MasterPageSettings.Skin == null ? "default" : masterPageProcessing.MasterPageSettings.Skin.Name);
-            predata["PreviousSkin"] = PropertyData.Create(masterPageProcessing.MasterPageSettings.Skin);
-            predata["UseCdnSupport"] = PropertyData.Create(masterPageProcessing.UseCdnSupport);
-            predata["RenderRtl"] = PropertyData.Create(masterPageProcessing.MasterPageSettings.RenderRtl);
+            predata["DefaultSkinName"] = PropertyData.Create(projectSettingsReader.MasterPageSettings.Skin == null ? "default" : projectSettingsReader.MasterPageSettings.Skin.Name);
+            predata["PreviousSkin"] = PropertyData.Create(projectSettingsReader.MasterPageSettings.Skin);
+            predata["UseCdnSupport"] = PropertyData.Create(projectSettingsReader.UseCdnSupport);
+            predata["RenderRtl"] = PropertyData.Create(projectSettingsReader.MasterPageSettings.RenderRtl);
             // The main assembly version decides which cultures folder to look for, so the load
             // information must be computed first.
             predata["CopyGlobalResources"] = PropertyData.Create(CheckForGlobalResourcesFolder(mainAssemblyLoadInfo));
@@ -197,14 +197,14 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
         private IPropertyDataDictionary GetConvertProjectPreWizardData(IScenarioDef template)
         {
             IPropertyDataDictionary predata = new PropertyDataDictionary();
-            var masterPageProcessing = new ProjectSettingsReader(context.Project);
+            var projectSettingsReader = new ProjectSettingsReader(context.Project);
             predata["TemplateFolder"] = PropertyData.Create(template.BaseFolderPath);
-            predata["MasterPageCreated"] = PropertyData.Create(masterPageProcessing.MasterPageDetected);
-            predata["UseCdnSupport"] = PropertyData.Create(masterPageProcessing.UseCdnSupport);
-            predata["RenderRtl"] = PropertyData.Create(masterPageProcessing.MasterPageSettings.RenderRtl);
+            predata["MasterPageCreated"] = PropertyData.Create(projectSettingsReader.MasterPageDetected);
+            predata["UseCdnSupport"] = PropertyData.Create(projectSettingsReader.UseCdnSupport);
+            predata["RenderRtl"] = PropertyData.Create(projectSettingsReader.MasterPageSettings.RenderRtl);
             predata["WebConfigTemplateFolder"] = PropertyData.Create(context.Configuration.ProjectManagementFolders.CommonProjectTemplateFilesPath);
-            predata["DefaultSkinName"] = PropertyData.Create(masterPageProcessing.MasterPageSettings.Skin == null ? "default" : masterPageProcessing.MasterPageSettings.Skin.Name);
-            predata["PreviousSkin"] = PropertyData.Create(masterPageProcessing.MasterPageSettings.Skin);
+            predata["DefaultSkinName"] = PropertyData.Create(projectSettingsReader.MasterPageSettings.Skin == null ? "default" : projectSettingsReader.MasterPageSettings.Skin.Name);
+            predata["PreviousSkin"] = PropertyData.Create(projectSettingsReader.MasterPageSettings.Skin);
             predata["ShouldAddCompatibilityCss"] = PropertyData.Create(CheckShouldAddCompatibilityCss().ToString());
             predata["TargetMVCVersion"] = PropertyData.Create(context.GetTargetMvcVersion().ToString());
             
@@ -233,13 +233,13 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             // engine sets this to true.
             predata["ShouldShowSimplifiedWizard"] = PropertyData.Create(false.ToString());
 
-            IPropertyDataDictionary openAccessWizarDdata = new OpenAccessProjectTemplates(context.DTE, context.GetTargetFramework()).GetOAPreWizardData();
+            IPropertyDataDictionary openAccessWizardData = new OpenAccessProjectTemplates(context.DTE, context.GetTargetFramework()).GetOAPreWizardData();
             
             // Data-access template entries are copied last, so a key they share with the ones
             // above replaces the earlier value.
-            foreach (var key in openAccessWizarDdata)
+            foreach (var key in openAccessWizardData)
             {
-                predata[key.Key] = openAccessWizarDdata[key.Key];
+                predata[key.Key] = openAccessWizardData[key.Key];
             }
 
             predata["OpenAccessLinkUrl"] = PropertyData.Create("http://www.orm-vendor.example/products/orm.aspx?utm_source=VSX&utm_medium=project-wizard&utm_campaign=kendo-mvc");
@@ -263,11 +263,11 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             // is shown.
             predata["ShouldShowSimplifiedWizard"] = PropertyData.Create(true.ToString());
 
-            IPropertyDataDictionary openAccessWizarDdata = new OpenAccessProjectTemplates(context.DTE, context.GetTargetFramework()).GetOAPreWizardData();
+            IPropertyDataDictionary openAccessWizardData = new OpenAccessProjectTemplates(context.DTE, context.GetTargetFramework()).GetOAPreWizardData();
 
-            foreach (var key in openAccessWizarDdata)
+            foreach (var key in openAccessWizardData)
             {
-                predata[key.Key] = openAccessWizarDdata[key.Key];
+                predata[key.Key] = openAccessWizardData[key.Key];
             }
 
             predata["OpenAccessLinkUrl"] = PropertyData.Create("http://www.orm-vendor.example/products/orm.aspx?utm_source=VSX&utm_medium=project-wizard&utm_campaign=kendo-mvc");
@@ -293,8 +293,8 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
 
         private bool CheckShouldAddCompatibilityCss()
         {
-            var braking = new BrakingStyleSheetDetector(context.Project);
-            return braking.CheckForCompatibilityIssues();
+            var styleSheetDetector = new BrakingStyleSheetDetector(context.Project);
+            return styleSheetDetector.CheckForCompatibilityIssues();
         }
 
         private bool ShouldShowTargetMvcPage(TargetMvcVersion targetMvcVersion)

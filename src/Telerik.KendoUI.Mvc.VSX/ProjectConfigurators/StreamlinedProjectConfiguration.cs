@@ -106,8 +106,8 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
 
             // The installed distribution is looked up per project and target MVC version, so the
             // same machine can pass for one project and fail for another.
-            var internalWebRedirectionHelper = new DistributionRedirectionHelper(context.Project, mvcContext.GetTargetMvcVersion());
-            var webInstalled = internalWebRedirectionHelper.IsDistributionInstalled;
+            var distributionRedirectionHelper = new DistributionRedirectionHelper(context.Project, mvcContext.GetTargetMvcVersion());
+            var webInstalled = distributionRedirectionHelper.IsDistributionInstalled;
 
             return webInstalled;
         }      

@@ -10,7 +10,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Reader
     {
         private readonly string content;
         private PageSettings masterPageSettings;
-        private MasterPageSettingsExtractor settigsExtractor;
+        private MasterPageSettingsExtractor settingsExtractor;
 
         public MasterPageReader(string content)
         {
@@ -30,12 +30,12 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Reader
         {
             get
             {
-                if (settigsExtractor == null)
+                if (settingsExtractor == null)
                 {
-                    settigsExtractor = new MasterPageSettingsExtractor(this.content);
+                    settingsExtractor = new MasterPageSettingsExtractor(this.content);
                 }
 
-                return settigsExtractor;
+                return settingsExtractor;
             }
         }
 

@@ -38,7 +38,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
             return rawContent;
         }
 
-        void IContentUpdater.ClearExistantEntries(ref string rawContent)
+        void IContentUpdater.ClearExistingEntries(ref string rawContent)
         {
         }
 

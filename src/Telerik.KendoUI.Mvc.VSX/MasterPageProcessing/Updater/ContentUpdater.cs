@@ -23,7 +23,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
             this.contentEntries = contentEntries;
         }
 
-        public void ClearExistantEntries(ref string rawContent)
+        public void ClearExistingEntries(ref string rawContent)
         {
             var regexItemsToRemove = this.contentEntries.Select(x => x.EntryDetectorRegex);
             foreach (Regex regex in regexItemsToRemove)
@@ -57,13 +57,13 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
                 }
 
                 string entryContent = this.GetEntry(contentItem);
-                Match temp = contentItem.EntryDetectorRegex.Match(rawContent);
-                if (temp.Success)
+                Match entryMatch = contentItem.EntryDetectorRegex.Match(rawContent);
+                if (entryMatch.Success)
                 {
                     entriesToAdd.Add(entryContent);
                     // The replacement starts with a tab and ends with a newline, matching the tabs
                     // and trailing text the detector consumed.
-                    rawContent = rawContent.Replace(temp.Value,
+                    rawContent = rawContent.Replace(entryMatch.Value,
                         string.Format("\t{0}{1}", string.Join(System.Environment.NewLine + "\t", entriesToAdd), System.Environment.NewLine));
                     entriesToAdd.Clear();
                 }

@@ -29,8 +29,8 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
         protected void AddContentEntry(ref string rawContent, string entry)
         {
             string indentedEntry = string.Format("\t{0}{1}", entry, Environment.NewLine);
-            string empty = string.Format("$1${{ParentTagContent}}{0}$2", indentedEntry);
-            rawContent = HtmlHeadTagDetector.Replace(rawContent, empty);
+            string replacement = string.Format("$1${{ParentTagContent}}{0}$2", indentedEntry);
+            rawContent = HtmlHeadTagDetector.Replace(rawContent, replacement);
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
         string GetUpdatedContent(string rawContent);
 
         /// <summary>
-        /// Gets rid of any existant entries that will conflict with the current entries to add
+        /// Gets rid of any existing entries that will conflict with the current entries to add
         /// </summary>
-        void ClearExistantEntries(ref string rawContent);
+        void ClearExistingEntries(ref string rawContent);
     }
 }

@@ -70,7 +70,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
                 // the page is rebuilt rather than patched.
                 if (!updateOnly)
                 {
-                    contentUpdater.ClearExistantEntries(ref updatedContent);
+                    contentUpdater.ClearExistingEntries(ref updatedContent);
                 }
                 updatedContent = contentUpdater.GetUpdatedContent(updatedContent);
             }
