@@ -338,9 +338,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
 
             var assemblyVersion = assembly.GetName().Version;
             // The revision is dropped, so 2013.2.716.340 becomes the folder name 2013.2.716.
-            var versionedFolder = new Version(assemblyVersion.Major, assemblyVersion.Minor, assemblyVersion.Build).ToString();
-
-            return versionedFolder;
+            return new Version(assemblyVersion.Major, assemblyVersion.Minor, assemblyVersion.Build).ToString();
         }
 
         /// <summary>
@@ -356,9 +354,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
             string kendoMvcVersion = this.project.GetAssemblyReference("Kendo.Mvc").Version;
 
             string kendoVersionFolderName = GetKendoVersionedFolderName(kendoMvcVersion);
-            string globalResourcesRelativePath = Path.Combine("Scripts", "kendo", kendoVersionFolderName, GlobalResourcesName);
-
-            return globalResourcesRelativePath;
+            return Path.Combine("Scripts", "kendo", kendoVersionFolderName, GlobalResourcesName);
         }
 
         /// <summary>

@@ -57,9 +57,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
         {
             // Looks up the assembly reference by name; a null result means the project does not
             // reference the library.
-            bool result = ApplicationProjectAssemblyReference.Retrieve(wizardContext.Project.DteProject, "Telerik.Web.Mvc") != null;
-
-            return result;
+            return ApplicationProjectAssemblyReference.Retrieve(wizardContext.Project.DteProject, "Telerik.Web.Mvc") != null;
         }
 
         private TelerikMvcJQueryHandler GetTelerikMvcJQueryHandler(WizardContext wizardContext)

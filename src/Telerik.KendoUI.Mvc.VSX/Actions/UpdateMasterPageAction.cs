@@ -118,9 +118,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
         {
             string currentFolderVersion = GetFolderVersion(arguments);
 
-            var pageUpdater = new PageUpdater(masterPageContent, viewEngine, currentFolderVersion, Settings, this.shouldUpdateOnly);
-
-            return pageUpdater;
+            return new PageUpdater(masterPageContent, viewEngine, currentFolderVersion, Settings, this.shouldUpdateOnly);
         }
 
         /// <summary>
@@ -133,9 +131,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Actions
 
             var assembly = Assembly.LoadFrom(mainAssemblyPath);
             var version = assembly.GetName().Version;
-            var trimmedVersionString = new Version(version.Major, version.Minor, version.Build).ToString();
-
-            return trimmedVersionString;
+            return new Version(version.Major, version.Minor, version.Build).ToString();
         }
 
         /// <summary>

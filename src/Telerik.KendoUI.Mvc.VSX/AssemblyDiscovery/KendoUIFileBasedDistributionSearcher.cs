@@ -37,11 +37,7 @@ namespace Telerik.KendoUI.Mvc.VSX.AssemblyDiscovery
                     {
                         if (CheckFolderContainsDistribution(folderCandidate) && CheckIsSupportedVersion(folderCandidate))
                         {
-                            DistributionToken foundDistribution = null;
-
-                            foundDistribution = fileBasedDistributionTokenCreator(folderCandidate);
-
-                            localAssemblies.Add(foundDistribution);
+                            localAssemblies.Add(fileBasedDistributionTokenCreator(folderCandidate));
 
                             // Folder order from GetDirectories decides which version wins, since
                             // later matches are ignored.

@@ -25,14 +25,12 @@ namespace Telerik.KendoUI.Mvc.VSX.AssemblyDiscovery
                                                        DistributionConfiguration configuration)
         {
             var version = GetVersionWithoutRevision(assemblyWrap.AssemblyName.Version);
-            var title = string.Format(TitleFormatString, version, kind);
-            return title;
+            return string.Format(TitleFormatString, version, kind);
         }
 
         private Version GetVersionWithoutRevision(Version version)
         {
-            Version strippedVersion = new Version(version.Major, version.Minor, version.Build);
-            return strippedVersion;
+            return new Version(version.Major, version.Minor, version.Build);
         }
     }
 }

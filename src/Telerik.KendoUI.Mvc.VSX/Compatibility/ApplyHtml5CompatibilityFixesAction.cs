@@ -45,9 +45,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Compatibility
                 isUpdateOnly = (bool)arguments[UpdateOnlyPropertyKey].Value;
             }
             
-            var pageUpdater = new ModernizrPageUpdater(masterPageContent, viewEngine, isUpdateOnly);
-
-            return pageUpdater;
+            return new ModernizrPageUpdater(masterPageContent, viewEngine, isUpdateOnly);
         }
     }
 }

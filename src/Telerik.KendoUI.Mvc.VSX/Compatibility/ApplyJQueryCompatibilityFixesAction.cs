@@ -37,9 +37,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Compatibility
         /// </summary>
         protected override IPageUpdater CreatePageUpdater(ViewEngine viewEngine, IPropertyDataDictionary arguments, string masterPageContent)
         {
-            var pageUpdater = new BundleCompatibilityPageUpdater(masterPageContent);
-
-            return pageUpdater;
+            return new BundleCompatibilityPageUpdater(masterPageContent);
         }
     }
 }

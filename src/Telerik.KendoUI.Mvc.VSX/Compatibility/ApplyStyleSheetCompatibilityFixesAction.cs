@@ -38,9 +38,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Compatibility
         /// </summary>
         protected override IPageUpdater CreatePageUpdater(ViewEngine viewEngine, IPropertyDataDictionary arguments, string masterPageContent)
         {
-            var pageUpdater = new StyleSheetCompatibilityPageUpdater(masterPageContent, viewEngine);
-
-            return pageUpdater;
+            return new StyleSheetCompatibilityPageUpdater(masterPageContent, viewEngine);
         }
     }
 }

@@ -127,9 +127,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
         {
             // Throws an invalid cast unless the context is a KendoUIMvcWizardContext.
             TargetMvcVersion targetMvcVersion = ((KendoUIMvcWizardContext)context).GetTargetMvcVersion();
-            IList<ViewEngine> viewEngines = ViewEngineHelper.GetAvailableViewEngines(targetMvcVersion);
-            
-            return viewEngines;
+            return ViewEngineHelper.GetAvailableViewEngines(targetMvcVersion);
         }
         
         void UI_SelectedViewEngineChanged(object sender, EventArgs e)

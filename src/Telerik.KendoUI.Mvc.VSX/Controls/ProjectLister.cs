@@ -31,8 +31,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             Helpers.ProjectSearcher projectSearcher = new Helpers.ProjectSearcher(context.DTE.Solution);
             // The AssemblyMvcVersion argument is required. Indexing throws when it is missing.
             TargetMvcVersion targetMvcVersion = (TargetMvcVersion)arguments[AssemblyMvcVersionPropertyName].Value;
-            List<IProjectWrapUIComponents> collectionsList = projectSearcher.GetTelerikEnabledProjectsByMainAssemblyMvcVersion(targetMvcVersion);
-            return collectionsList;
+            return projectSearcher.GetTelerikEnabledProjectsByMainAssemblyMvcVersion(targetMvcVersion);
         }
     }
 }

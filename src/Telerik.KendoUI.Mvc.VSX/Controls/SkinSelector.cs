@@ -104,17 +104,13 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             }
 
             SkinLister lister = new SkinLister(skinsFolder, this.GetMainAssemblyVersion(allPropertyValues));
-            var skins = lister.GetNonMobileSkins(); 
-
-            return skins; 
+            return lister.GetNonMobileSkins();
         }
 
         string GetProjectSkinsFolder(IProjectWrap project)
         {
             KendoUIMvcProjectFolders folders = new KendoUIMvcProjectFolders(project);
-            string projectSkinsFolder = folders.GetSkinsFolder();
-
-            return projectSkinsFolder;
+            return folders.GetSkinsFolder();
         }
 
         private string GetDistributionSkinsFolder(IPropertyDataDictionary allPropertyValues)
@@ -128,9 +124,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             string mainAssemblyDirectory = Path.GetDirectoryName(loadInformation);
             // Goes four levels up from the assembly's folder to reach the distribution's styles
             // folder.
-            string distributionSkinsFolder = Path.Combine(mainAssemblyDirectory, @"..\..\..\..\styles");
-
-            return distributionSkinsFolder;
+            return Path.Combine(mainAssemblyDirectory, @"..\..\..\..\styles");
         }
 
         string GetMainAssemblyLoadInformation(IPropertyDataDictionary allPropertyValues)
@@ -143,8 +137,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
                 return string.Empty;
             }
 
-            string mainAssemblyLoadInformation = mainAssemblyPropertyData.Value as string;
-            return mainAssemblyLoadInformation;
+            return mainAssemblyPropertyData.Value as string;
         }
 
         Version GetMainAssemblyVersion(IPropertyDataDictionary allPropertyValues)

@@ -93,9 +93,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
             string mainAssemblyFolderPath = Path.GetDirectoryName(mainAssemblyLoadInformation);
             // Parent of the assembly's folder, which holds one subfolder per MVC version name,
             // such as Mvc5.
-            string binariesFolderPath = Path.GetDirectoryName(mainAssemblyFolderPath);
-
-            this.binariesFolderPath = binariesFolderPath;
+            this.binariesFolderPath = Path.GetDirectoryName(mainAssemblyFolderPath);
         }
 
         IList<TargetMvcVersion> GetDistributionMvcVersions()
@@ -138,8 +136,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Controls
         string GetMainAssemblyPath(TargetMvcVersion targetMvcVersion)
         {
             // Example: binaries folder plus Mvc4 gives binaries\Mvc4\Kendo.Mvc.dll.
-            string mainAssemblyPath = Path.Combine(this.binariesFolderPath, targetMvcVersion.ToString(), "Kendo.Mvc.dll");
-            return mainAssemblyPath;
+            return Path.Combine(this.binariesFolderPath, targetMvcVersion.ToString(), "Kendo.Mvc.dll");
         }
     }
 }

@@ -23,9 +23,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
             // Only major, minor and build are used. Example: version 2014.1.318.440 gives
             // Content\kendo\2014.1.318 under the project folder.
             string skinsFolderName = string.Format("kendo/{0}", new Version(mainAssemblyVersion.Major, mainAssemblyVersion.Minor, mainAssemblyVersion.Build).ToString());
-            string skinsFolder = Path.Combine(this.project.ProjectFolderPath, Path.Combine("Content", skinsFolderName));
-
-            return skinsFolder;
+            return Path.Combine(this.project.ProjectFolderPath, Path.Combine("Content", skinsFolderName));
         }
 
         protected virtual Version GetMainAssemblyVersion(string mainAssemblyLoadInformation)
@@ -39,9 +37,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
             // Requires the project to reference Kendo.Mvc; the reference is read once, at
             // construction.
             AssemblyWrap mainAssemblyWrap = project.GetAssemblyReference("Kendo.Mvc").GetAssemblyReference();
-            string result = mainAssemblyWrap.LoadInformation;
-
-            return result;
+            return mainAssemblyWrap.LoadInformation;
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 
 				// Projects before MVC 5 must also carry an MVC or MVC area project type. MVC 5
 				// projects skip this check.
-				if ((int)this.GetMvcVersion() < 5)
+				if (this.GetMvcVersion() < TargetMvcVersion.Mvc5)
 				{
 					// For projects before MVC 5, check if the types of the project contain any of the ASP.NET MVC project types.
 					// VS2015 RC has removed MVC project type, thus this check is not valid for VS2015

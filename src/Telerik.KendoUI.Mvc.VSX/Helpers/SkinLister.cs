@@ -49,8 +49,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 		{
 			// Passing null to FilterMobileSkins throws, so this fails when the folder is empty or
 			// null.
-			IList<string> skins = this.GetSkins();
-			return this.FilterMobileSkins(skins);
+			return this.FilterMobileSkins(this.GetSkins());
 		}
 
 		protected virtual IList<string> GetSkinFileNames(string skinsFolder)

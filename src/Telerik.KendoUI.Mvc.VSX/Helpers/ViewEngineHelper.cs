@@ -99,7 +99,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 			foreach (ProjectItem projectItem in projectItems)
 			{
 				// is a physical file
-				if (projectItem.Kind == "{6BB5F8EE-4483-11D3-8BCF-00C04F8EC28C}")
+				if (projectItem.Kind == Constants.vsProjectItemKindPhysicalFile)
 				{
 					// The file extension comes from the FullPath property, so the comparison
 					// follows the file on disk rather than the item's display name.
@@ -113,7 +113,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
 				}
 
 				// physical folder
-				if (projectItem.Kind == "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}")
+				if (projectItem.Kind == Constants.vsProjectItemKindPhysicalFolder)
 				{
 					GetViewTypes(projectItem.ProjectItems, ref hasRazorViews, ref hasWebFormsViews);
 				}

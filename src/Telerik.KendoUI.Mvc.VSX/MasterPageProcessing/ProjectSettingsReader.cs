@@ -30,7 +30,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing
             // Both ASPX and Razor layouts are checked, so a project mixing view engines merges
             // settings from both.
             this.locators.Add(new Telerik.VSX.Web.MasterPageProcessing.Locator.AspxMasterPageLocator(this.project));
-            this.locators.Add(new Telerik.VSX.Web.MasterPageProcessing.Locator.RazorMasterPageLocator(this.project));;
+            this.locators.Add(new Telerik.VSX.Web.MasterPageProcessing.Locator.RazorMasterPageLocator(this.project));
 
             this.masterPageSettingsInitialized = false;
             this.masterPageDetected = false;

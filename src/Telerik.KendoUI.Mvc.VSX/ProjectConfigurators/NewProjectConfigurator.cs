@@ -54,9 +54,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             ProjectConfigurationTypeSelector selector = new ProjectConfigurationTypeSelector(configurationContext);
            
             ProjectConfigurationType projectConfigurationType = selector.NewProject(supportedMvcVersions);
-            ProjectConfigurator projectConfigurator = new ProjectConfigurator(projectConfigurationType);
-
-            return projectConfigurator;
+            return new ProjectConfigurator(projectConfigurationType);
         }
     }
 }

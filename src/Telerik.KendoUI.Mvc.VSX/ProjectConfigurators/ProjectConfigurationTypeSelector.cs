@@ -29,7 +29,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
         public ProjectConfigurationTypeSelector(KendoUIMvcWizardContext context)
         {
             this.context = context;
-            projectSearcher = new ProjectSearcher(((_DTE)context.DTE).Solution);
+            projectSearcher = new ProjectSearcher(context.DTE.Solution);
             addDistributionToSolutionHelper = new AddDistributionToSolutionHelper();
         }
 
@@ -159,7 +159,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             IPropertyDataDictionary predata = new PropertyDataDictionary();
             predata["TemplateFolder"] = PropertyData.Create(template.BaseFolderPath);
 
-            predata["DteVersion"] = PropertyData.Create(((_DTE)context.DTE).Version);
+            predata["DteVersion"] = PropertyData.Create(context.DTE.Version);
 
             // Each flag is stored as a string ("True"/"False") rather than a bool, so these keys
             // must be read as strings.
@@ -187,9 +187,9 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
 
             predata["WebConfigTemplateFolder"] = PropertyData.Create(context.Configuration.ProjectManagementFolders.CommonProjectTemplateFilesPath);
             
-            // Adds the solution-distribution entries to predata, with 200 and the suppress-reason
-            // key as its inputs.
-            addDistributionToSolutionHelper.CheckSolutionDistribution(predata, context.GetSolutionDirectory(), 200, "SuppressSolutionDistributionReason");
+            // Adds the solution-distribution entries to predata, with the longest solution directory
+            // allowed and the suppress-reason key as its inputs.
+            addDistributionToSolutionHelper.CheckSolutionDistribution(predata, context.GetSolutionDirectory(), ConfigurationConstants.MaxAllowedSolutionDirectoryLength, "SuppressSolutionDistributionReason");
 
             return predata;
         }
@@ -208,7 +208,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             predata["ShouldAddCompatibilityCss"] = PropertyData.Create(CheckShouldAddCompatibilityCss().ToString());
             predata["TargetMVCVersion"] = PropertyData.Create(context.GetTargetMvcVersion().ToString());
             
-            addDistributionToSolutionHelper.CheckSolutionDistribution(predata, context.GetSolutionDirectory(), 200, "SuppressSolutionDistributionReason");
+            addDistributionToSolutionHelper.CheckSolutionDistribution(predata, context.GetSolutionDirectory(), ConfigurationConstants.MaxAllowedSolutionDirectoryLength, "SuppressSolutionDistributionReason");
 
             return predata;
         }
@@ -217,7 +217,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
         {
             IPropertyDataDictionary predata = new PropertyDataDictionary();
             predata["TemplateFolder"] = PropertyData.Create(template.BaseFolderPath);
-            predata["DteVersion"] = PropertyData.Create(((_DTE)context.DTE).Version);
+            predata["DteVersion"] = PropertyData.Create(context.DTE.Version);
             
             predata["MasterPageCreated"] = PropertyData.Create(true);
             predata["UseCdnSupport"] = PropertyData.Create(false);
@@ -250,7 +250,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
         {
             IPropertyDataDictionary predata = new PropertyDataDictionary();
             predata["TemplateFolder"] = PropertyData.Create(template.BaseFolderPath);
-            predata["DteVersion"] = PropertyData.Create(((_DTE)context.DTE).Version);
+            predata["DteVersion"] = PropertyData.Create(context.DTE.Version);
 
             predata["MasterPageCreated"] = PropertyData.Create(true);
             predata["UseCdnSupport"] = PropertyData.Create(false);
@@ -293,8 +293,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
 
         private bool CheckShouldAddCompatibilityCss()
         {
-            var styleSheetDetector = new BrakingStyleSheetDetector(context.Project);
-            return styleSheetDetector.CheckForCompatibilityIssues();
+            return new BrakingStyleSheetDetector(context.Project).CheckForCompatibilityIssues();
         }
 
         private bool ShouldShowTargetMvcPage(TargetMvcVersion targetMvcVersion)
@@ -304,8 +303,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             // solution project targets that MVC version.
             bool refAssemblyExists = kendoUIMvcDistributionSearcher.GetDistributions().Count > 0;
             bool mvcAssemblyExists = projectSearcher.CheckIfProjectsExist(targetMvcVersion);
-            bool shouldShowMvcTargetVersionPage = mvcAssemblyExists && refAssemblyExists;
-            return shouldShowMvcTargetVersionPage;
+            return mvcAssemblyExists && refAssemblyExists;
         }
     }
 }

@@ -107,9 +107,7 @@ namespace Telerik.KendoUI.Mvc.VSX.ProjectConfigurators
             // The installed distribution is looked up per project and target MVC version, so the
             // same machine can pass for one project and fail for another.
             var distributionRedirectionHelper = new DistributionRedirectionHelper(context.Project, mvcContext.GetTargetMvcVersion());
-            var webInstalled = distributionRedirectionHelper.IsDistributionInstalled;
-
-            return webInstalled;
+            return distributionRedirectionHelper.IsDistributionInstalled;
         }      
 
         public override IProjectWrap GetSelectedProjectWrap()

@@ -31,9 +31,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
         public IContentEntry CreateRemoveScriptEntry(string name)
         {
             // Only the detector regex is used, so version and CDN URL are given as empty.
-            Regex temp = CreateScriptEntry(string.Empty, name, name, string.Empty, false).EntryDetectorRegex;
-            var result = new RemoveContentEntry(temp);
-            return result;
+            return new RemoveContentEntry(CreateScriptEntry(string.Empty, name, name, string.Empty, false).EntryDetectorRegex);
         }
 
         public IContentEntry CreateAddStyleOperation(string name, string searchPattern, string version, bool createIfMissing)

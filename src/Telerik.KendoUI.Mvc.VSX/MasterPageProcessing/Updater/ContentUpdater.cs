@@ -85,10 +85,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
 
         private string GetEntry(IContentEntry contentItem)
         {
-            string result;
-
-            result = (this.useCdnSupport.HasValue && this.useCdnSupport.Value) ? contentItem.CdnEntry : contentItem.LocalEntry;
-            return result;
+            return (this.useCdnSupport.HasValue && this.useCdnSupport.Value) ? contentItem.CdnEntry : contentItem.LocalEntry;
         }
     }
 }

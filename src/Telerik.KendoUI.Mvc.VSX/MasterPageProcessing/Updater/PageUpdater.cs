@@ -87,8 +87,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
 
         private IContentUpdater CreateBodyTagUpdater()
         {
-            var updater = new BodyTagUpdater(upgradeSettings.RenderRtl);
-            return updater;
+            return new BodyTagUpdater(upgradeSettings.RenderRtl);
         }
 
         private IContentUpdater CreateContentUpdater()
@@ -107,9 +106,7 @@ namespace Telerik.KendoUI.Mvc.VSX.MasterPageProcessing.Updater
             IList<IContentEntry> scriptEntries = this.GetScriptEntries(entryFactory, distributionVersion);
             contentEntries.AddRange(scriptEntries);
 
-            IContentUpdater updater = new ContentUpdater(upgradeSettings.UseCdnSupport, contentEntries);
-
-            return updater;
+            return new ContentUpdater(upgradeSettings.UseCdnSupport, contentEntries);
         }
 
         private IList<IContentEntry> GetStyleEntries(IContentEntryFactory entryFactory, Version distributionVersion)
