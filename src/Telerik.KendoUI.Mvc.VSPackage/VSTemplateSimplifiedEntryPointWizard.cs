@@ -154,9 +154,7 @@ namespace Telerik.KendoUI.Mvc.VSPackage
         private static Version GetTargetFramework(Dictionary<string, string> replacementsDictionary)
         {
             var targetFrameworkInput = replacementsDictionary["$targetframeworkversion$"];
-            var targetFramework = new Version(targetFrameworkInput);
-
-            return targetFramework;
+            return new Version(targetFrameworkInput);
         }
 
         /// <summary>
