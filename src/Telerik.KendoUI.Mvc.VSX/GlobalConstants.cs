@@ -33,6 +33,6 @@ namespace Telerik.KendoUI.Mvc.VSX
         /// <summary>
         /// Product versions below this are compared against to decide right-to-left support.
         /// </summary>
-        public const string RtlMinimumSuportedVersion = "2012.3.0.0";
+        public const string RtlMinimumSupportedVersion = "2012.3.0.0";
     }
 }

@@ -26,7 +26,7 @@ namespace Telerik.KendoUI.Mvc.VSX.Helpers
                 var mainAssembly = (string)this.allPropertyValues["MainAssemblyLoadInformation"].Value;
 
                 var assemblyVersion = this.GetCurrentlyUsedAssemblyVersion(mainAssembly);
-                return assemblyVersion > new Version("2012.3.0.0");
+                return assemblyVersion > new Version(GlobalConstants.RtlMinimumSupportedVersion);
             }
 
             return true;
