@@ -4,7 +4,7 @@ namespace Telerik.Windows.Cloud
 {
     internal static class ReflectionHelper
     {
-        public static void SyncObjectProperyValues(object source, object target, Func<System.Reflection.PropertyInfo, bool> shouldIgnoreProperty)
+        public static void SyncObjectPropertyValues(object source, object target, Func<System.Reflection.PropertyInfo, bool> shouldIgnoreProperty)
         {
             // Properties come from the target type, so source must have the same properties;
             // GetValue on an object of an unrelated type throws.
@@ -32,8 +32,7 @@ namespace Telerik.Windows.Cloud
         {
             // Only the short type name is used, so types with the same name in different
             // namespaces give the same content type name.
-            var contentTypeName = t.Name;
-            return contentTypeName;
+            return t.Name;
         }
     }
 }

@@ -239,7 +239,7 @@ namespace Telerik.Windows.Cloud
             // Copies only plain data properties (see ShouldIgnoreProperty), then takes the server
             // timestamp and clears every local-change marker, because the record now matches the
             // source.
-            ReflectionHelper.SyncObjectProperyValues(source as DataItem, this, ShouldIgnoreProperty);
+            ReflectionHelper.SyncObjectPropertyValues(source as DataItem, this, ShouldIgnoreProperty);
             this.ModifiedAt = ((IDataItem)item).ModifiedAt;
             this.OnPropertyChanged(() => this.ModifiedAt);
             this.isObjectModifiedLocally = false;

@@ -573,7 +573,7 @@ namespace Telerik.Windows.Cloud
         private async Task PerformDeletionProcedures(SynchronizationProgress progress)
         {
             this.OnSynchronizationEvent("Start: analyze server deleted items: ", LogEventType.SynchronizationMessage);
-            await this.DeleteMultipleLocalItems(progress);
+            await this.DeleteItemsRemovedOnServer(progress);
             this.OnSynchronizationEvent("End: analyze server deleted items: ", LogEventType.SynchronizationMessage);
 
             this.OnSynchronizationEvent("Start: delete scheduled local items: ", LogEventType.SynchronizationMessage);
@@ -589,7 +589,7 @@ namespace Telerik.Windows.Cloud
         /// This removes local items whose ids no longer appear on the server. It fetches only ids
         /// on both sides.
         /// </summary>
-        private async Task DeleteMultipleLocalItems(SynchronizationProgress progress)
+        private async Task DeleteItemsRemovedOnServer(SynchronizationProgress progress)
         {
             this.OnSynchronizationEvent("   Start: analyzing server deleted items: ", LogEventType.SynchronizationMessage);
 
@@ -632,8 +632,7 @@ namespace Telerik.Windows.Cloud
                 }
 
                 this.OnSynchronizationEvent(string.Format("     Start: Deleting local item: {0}. SID: {1}", localDictionary[id].LocalStorageId, this.identificatorProvider.GetSynchronizationId()), LogEventType.SynchronizationMessage);
-                T itemToDelete = localDictionary[id];
-                await this.DeleteItemsLocally(new T[] { itemToDelete }, progress);
+                await this.DeleteItemsLocally(new T[] { localDictionary[id] }, progress);
                 this.OnSynchronizationEvent(string.Format("     End: Deleting local item: {0}. SID: {1}", localDictionary[id].LocalStorageId, this.identificatorProvider.GetSynchronizationId()), LogEventType.SynchronizationMessage);
             }
 

@@ -58,10 +58,10 @@ namespace Telerik.Windows.Cloud
 
         private static void RegisterContextForType<TItem>(ISynchronizationContext context)
         {
-            ISynchronizationContext currentContextExists = null;
+            ISynchronizationContext currentContext = null;
             // Registering a type again replaces the earlier context instead of failing on the
             // duplicate key.
-            if (contextPool.TryGetValue(typeof(TItem), out currentContextExists))
+            if (contextPool.TryGetValue(typeof(TItem), out currentContext))
             {
                 contextPool.Remove(typeof(TItem));
             }

@@ -77,7 +77,7 @@ namespace Telerik.Windows.Cloud
             T localUpdatedItem = this.dictionaryView[item.LocalStorageId];
             // Change tracking is paused around the copy and resumed after it.
             localUpdatedItem.SuspendPropertyChangeTracking();
-            ReflectionHelper.SyncObjectProperyValues(item, this.dictionaryView[item.LocalStorageId], info => SynchronizationContextView<T>.ShouldIgnoreProperty(info));
+            ReflectionHelper.SyncObjectPropertyValues(item, this.dictionaryView[item.LocalStorageId], info => SynchronizationContextView<T>.ShouldIgnoreProperty(info));
 
             localUpdatedItem.ResumePropertyChangeTracking();
             // The setters marked the item modified; one not modified locally must not count as modified.

@@ -233,7 +233,7 @@ namespace Telerik.Windows.Cloud.Azure
         /// </summary>
         public void SynchWithObject(ISynchronizableCloudItem source)
         {
-            ReflectionHelper.SyncObjectProperyValues(source as AzureSynchronizableCloudItem, this, ShouldIgnoreProperty);
+            ReflectionHelper.SyncObjectPropertyValues(source as AzureSynchronizableCloudItem, this, ShouldIgnoreProperty);
             this.ModifiedAt = source.ModifiedAt;
             this.IsObjectModifiedLocally = false;
             this.MarkObjectAsNotModified();
