@@ -51,18 +51,16 @@ namespace Telerik.Windows.Cloud
 
         async Task<T> ICloudService<T>.GetItemAsync(Guid id)
         {
-            var item = await this.everliveApp.WorkWith().Data<T>().GetById(id).ExecuteAsync();
-
-            return item;
+            return await this.everliveApp.WorkWith().Data<T>().GetById(id).ExecuteAsync();
         }
 
         async Task ICloudService<T>.UpdateAsync(IEnumerable<T> items, SynchronizationProgress progress)
         {
             // Items are sent one request at a time, and the first failure throws, leaving later
             // items unsent and unrecorded.
-            foreach (ISynchronizableCloudItem item in items)
+            foreach (T item in items)
             {
-                var updateResult = await this.everliveApp.WorkWith().Data<T>().Update(item as SynchronizableDataItem).TryExecuteAsync();
+                var updateResult = await this.everliveApp.WorkWith().Data<T>().Update(item).TryExecuteAsync();
 
                 if (updateResult.Success)
                 {

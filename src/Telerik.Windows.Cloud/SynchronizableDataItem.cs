@@ -240,7 +240,7 @@ namespace Telerik.Windows.Cloud
             // timestamp and clears every local-change marker, because the record now matches the
             // source.
             ReflectionHelper.SyncObjectPropertyValues(source as DataItem, this, ShouldIgnoreProperty);
-            this.ModifiedAt = ((IDataItem)item).ModifiedAt;
+            this.ModifiedAt = item.ModifiedAt;
             this.OnPropertyChanged(() => this.ModifiedAt);
             this.isObjectModifiedLocally = false;
             this.DirtyProperties = string.Empty;
@@ -271,7 +271,7 @@ namespace Telerik.Windows.Cloud
 
                 // Existing names are kept and only new ones appended, so repeated saves don't
                 // duplicate entries: "A" plus changes {A,B} gives "A,B".
-                string[] dp = this.DirtyProperties != null ?
+                string[] dirtyNames = this.DirtyProperties != null ?
                     this.DirtyProperties.Split(new char[] { ',' }) :
                     new string[0];
 
@@ -280,7 +280,7 @@ namespace Telerik.Windows.Cloud
                     StringBuilder sb = new StringBuilder(this.DirtyProperties);
                     foreach (var item in this.changedProperties)
                     {
-                        if (!dp.Contains(item))
+                        if (!dirtyNames.Contains(item))
                         {
                             if (sb.Length != 0)
                             {
@@ -307,9 +307,9 @@ namespace Telerik.Windows.Cloud
                 // Changes are replayed as property-change notifications so changedProperties is
                 // rebuilt after loading. This needs DirtyProperties to be set whenever the
                 // local-modified flag is true.
-                string[] dp = this.DirtyProperties.Split(new char[] { ',' });
+                string[] dirtyNames = this.DirtyProperties.Split(new char[] { ',' });
 
-                foreach (var item in dp)
+                foreach (var item in dirtyNames)
                 {
                     if (!this.changedProperties.Contains(item))
                     {
