@@ -273,8 +273,7 @@ namespace Telerik.Windows.Cloud.Azure
             // second pass starts.
             if (this.context.IsSynchronizing == false)
             {
-                var progress = await this.context.SynchronizeItemAsync(this);
-                return progress;
+                return await this.context.SynchronizeItemAsync(this);
             }
 
             return new SynchronizationProgress();
