@@ -156,10 +156,10 @@ namespace Telerik.Windows.Cloud
 
             foreach(var data in result)
             {
-                var appointmnet = data as IAppointment;
-                if( appointmnet != null)
+                var appointment = data as IAppointment;
+                if( appointment != null)
                 {
-                    this.AllAppointments.Add(appointmnet);
+                    this.AllAppointments.Add(appointment);
                 }                
             }
 
@@ -169,9 +169,9 @@ namespace Telerik.Windows.Cloud
         /// <summary>
         /// Explicit implementation that exposes the base filtering through the interface.
         /// </summary>
-        IEnumerable<IAppointment> ICloudAppointmentSource.GetAppointments(Func<IAppointment, bool> t)
+        IEnumerable<IAppointment> ICloudAppointmentSource.GetAppointments(Func<IAppointment, bool> appointmentFilter)
         {
-                        return base.GetAppointments(t);
+                        return base.GetAppointments(appointmentFilter);
         }
     }
 }

@@ -173,10 +173,10 @@ namespace Telerik.Windows.Cloud
             {
                 // T is constrained only to ICloudAppointment, so items that are not IAppointment
                 // are skipped.
-                var appointmnet = data as IAppointment;
-                if (appointmnet != null)
+                var appointment = data as IAppointment;
+                if (appointment != null)
                 {
-                    this.AllAppointments.Add(appointmnet);
+                    this.AllAppointments.Add(appointment);
                 }
             }
 
@@ -186,9 +186,9 @@ namespace Telerik.Windows.Cloud
         /// <summary>
         /// Explicit interface implementation that forwards to the base class filtering.
         /// </summary>
-        IEnumerable<IAppointment> ICloudAppointmentSource.GetAppointments(Func<IAppointment, bool> t)
+        IEnumerable<IAppointment> ICloudAppointmentSource.GetAppointments(Func<IAppointment, bool> appointmentFilter)
         {
-            return base.GetAppointments(t);
+            return base.GetAppointments(appointmentFilter);
         }
     }
 }
