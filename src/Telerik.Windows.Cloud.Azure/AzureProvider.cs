@@ -264,8 +264,7 @@ namespace Telerik.Windows.Cloud.Azure
             {
                 // The "as" cast adds a null entry when itemsType does not derive from AzureItem.
                 // The list keeps the same count and order as the response.
-                var trueItem = JsonConvert.DeserializeObject(item.ToString(), itemsType) as AzureItem;
-                resultItems.Add(trueItem);
+                resultItems.Add(JsonConvert.DeserializeObject(item.ToString(), itemsType) as AzureItem);
             }
 
             return resultItems;
@@ -401,7 +400,7 @@ namespace Telerik.Windows.Cloud.Azure
                 var nativeId = (CurrentUser as AzureUser).NativeId;
                 // The id is placed inside a quoted OData string literal, so each single quote is
                 // doubled to keep the literal closed. For example, O'Neil becomes O''Neil.
-                var escapedId = nativeId == null ? null : nativeId.ToString().Replace("'", "''");
+                var escapedId = nativeId == null ? null : nativeId.Replace("'", "''");
                 // This reads only the settings records whose createdBy matches the signed-in
                 // user's native id. The space before the quote is absent, so the filter text is
                 // passed exactly as formatted here.
@@ -415,8 +414,7 @@ namespace Telerik.Windows.Cloud.Azure
                 {
                     // The JSON is bound to the configured SettingsType. The "as" cast yields null
                     // when that type does not derive from AzureSettings.
-                    var settings = JsonConvert.DeserializeObject(firstItem.ToString(), settingsType) as AzureSettings;
-                    this.CurrentSettings = settings;
+                    this.CurrentSettings = JsonConvert.DeserializeObject(firstItem.ToString(), settingsType) as AzureSettings;
                     return;
                 }
             }
