@@ -21,8 +21,7 @@ namespace Telerik.WindowsPhone.VSX.Actions
         {
             // When ShouldExecute rejects the arguments, the whole unfold is skipped and no files
             // are produced.
-            var shouldExecute = ShouldExecute(arguments);
-            if (shouldExecute)
+            if (ShouldExecute(arguments))
             {
                 base.Execute(wizardContext, arguments);
             }

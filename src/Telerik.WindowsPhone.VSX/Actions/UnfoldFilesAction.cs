@@ -10,8 +10,7 @@ namespace Telerik.WindowsPhone.VSX.Actions
     {
         public override void Execute(WizardContext wizardContext, IPropertyDataDictionary arguments)
         {
-            var shouldExecute = this.ShouldExecute(arguments);
-            if (shouldExecute)
+            if (this.ShouldExecute(arguments))
             {
                 base.Execute(wizardContext, arguments);
             }

@@ -143,10 +143,10 @@ namespace Telerik.WindowsPhone.VSX.Helpers
             // Any failure reading or parsing the moniker is swallowed and treated as no moniker.
             try
             {
-                object targetFrameworVersionProperty = GetProjectProperty(DteProject, "TargetFrameworkMoniker");
-                if (targetFrameworVersionProperty != null)
+                object targetFrameworkMonikerProperty = GetProjectProperty(DteProject, "TargetFrameworkMoniker");
+                if (targetFrameworkMonikerProperty != null)
                 {
-                    targetFrameworkMoniker = new FrameworkName((string)targetFrameworVersionProperty);
+                    targetFrameworkMoniker = new FrameworkName((string)targetFrameworkMonikerProperty);
                 }
             }
             catch

@@ -9,7 +9,7 @@ namespace Telerik.WindowsPhone.VSX.Helpers
         /// Shared creator passed to the base factory; each call wraps the given DTE project in a
         /// new ProjectWrap.
         /// </summary>
-        private static ProjectWrapCreator<ProjectWrap> createWizardProject = new ProjectWrapCreator<ProjectWrap>(
+        private static ProjectWrapCreator<ProjectWrap> projectWrapCreator = new ProjectWrapCreator<ProjectWrap>(
             (Project p) =>
             {
                 return new ProjectWrap(p);
@@ -18,7 +18,7 @@ namespace Telerik.WindowsPhone.VSX.Helpers
         private static ProjectWrapFactory instance;
 
         private ProjectWrapFactory()
-            : base(ProjectWrapFactory.createWizardProject)
+            : base(ProjectWrapFactory.projectWrapCreator)
         {
         }
 

@@ -27,8 +27,7 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
         {
             // Throws if the wizard property is missing, not a string, or not a valid version
             // string.
-            Version targetFramework = new Version((string)this.GetPropertyData("TargetWPVersion").Value);
-            return targetFramework;
+            return new Version((string)this.GetPropertyData("TargetWPVersion").Value);
         }
 
         protected override Telerik.VSX.Internal.ProjectManagement.IProjectWrap GetProjectWrap(EnvDTE.Project project)

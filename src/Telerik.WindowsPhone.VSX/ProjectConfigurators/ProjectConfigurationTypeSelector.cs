@@ -28,7 +28,7 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             this.context = context;
             // The searcher is bound to the solution open when the selector is built, so a selector
             // should not be reused after the solution changes.
-            this.projectSearcher = new ProjectSearcher(((_DTE)context.DTE).Solution);
+            this.projectSearcher = new ProjectSearcher(context.DTE.Solution);
             this.addDistributionToSolutionHelper = new AddDistributionToSolutionHelper(); 
         }
 
@@ -39,7 +39,7 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             {
                 Scenario = template,
                 WizardForm = WizardForm.Create("Project Configuration Wizard", ProjectResources.NewProject, ProjectResources.WizardFormBackground),
-                PreWizardData = GetNewProjectPreWizardData(template, supportedWPVersions, (context.DTE as EnvDTE80.DTE2).Version),
+                PreWizardData = GetNewProjectPreWizardData(template, supportedWPVersions, context.DTE.Version),
                 WizardContext = context
             };
         }
@@ -116,9 +116,9 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             result["WindowsPhone71TargetFramework"] = WizardFramework.PropertyData.Create(TargetFrameworkConstants.SilverlightForWindowsPhone71);
             result["WindowsPhone8TargetFramework"] = WizardFramework.PropertyData.Create(TargetFrameworkConstants.SilverlightForWindowsPhone80);
 
-            // Convert passes the same 130 and reason key, so both wizards fill the distribution
+            // Convert passes the same length limit and reason key, so both wizards fill the distribution
             // keys the same way.
-            this.addDistributionToSolutionHelper.CheckSolutionDistribution(result, this.context.GetSolutionDirectory(), 130, "SuppressSolutionDistributionReason");
+            this.addDistributionToSolutionHelper.CheckSolutionDistribution(result, this.context.GetSolutionDirectory(), ConfigurationConstants.MaxAllowedSolutionDirectoryLength, "SuppressSolutionDistributionReason");
 
             return result;
         }
@@ -201,7 +201,7 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
         {
             var result = new WizardFramework.PropertyDataDictionary();
 
-            this.addDistributionToSolutionHelper.CheckSolutionDistribution(result, this.context.GetSolutionDirectory(), 130, "SuppressSolutionDistributionReason");
+            this.addDistributionToSolutionHelper.CheckSolutionDistribution(result, this.context.GetSolutionDirectory(), ConfigurationConstants.MaxAllowedSolutionDirectoryLength, "SuppressSolutionDistributionReason");
 
             return result;
         }

@@ -40,7 +40,7 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
             var options = this.GetProjectConfigurationTypeSelector().ProjectConfiguration();
             // The && short-circuits, so the solution framework check and its message boxes run
             // only after the configure prerequisites pass.
-            this.LaunchWizard(options, this.PrepareWizard, () => this.CheckConfigurationWizardPrerequisites((IAdvancedWizardContext)options.WizardContext) && this.CheckSolutionTargetFrameworksPrerequisitesAndNotifyIfNotMet());
+            this.LaunchWizard(options, this.PrepareWizard, () => this.CheckConfigurationWizardPrerequisites(options.WizardContext) && this.CheckSolutionTargetFrameworksPrerequisitesAndNotifyIfNotMet());
         }
 
         public void StartUpgradeWizard()
@@ -67,17 +67,14 @@ namespace Telerik.WindowsPhone.VSX.ProjectConfigurators
         protected override bool CheckConfigurationWizardSupported(IAdvancedWizardContext context)
         {
             var distributionRedirectionHelper = new DistributionRedirectionHelper(context.Project);
-            var result = distributionRedirectionHelper.IsDistributionInstalled;
-
-            return result;
+            return distributionRedirectionHelper.IsDistributionInstalled;
         }
 
         private ProjectConfigurationTypeSelector GetProjectConfigurationTypeSelector()
         {
-            var selectedProjects = ProjectWrapFactory.Instance.GetForFirstSelectedProject(this.serviceProvider);
-            var context = new WPWizardContext(selectedProjects, this.serviceProvider);
-            var result = new ProjectConfigurationTypeSelector(context);
-            return result;
+            var selectedProject = ProjectWrapFactory.Instance.GetForFirstSelectedProject(this.serviceProvider);
+            var context = new WPWizardContext(selectedProject, this.serviceProvider);
+            return new ProjectConfigurationTypeSelector(context);
         }
 
         /// <summary>

@@ -74,8 +74,7 @@ namespace Telerik.WindowsPhone.VSX.TargetFrameworkDetection
         {
             int lastDelimiterIndex = message.LastIndexOf(MissingPrerequisitesDelimiter);
             string messageWithoutDelimiter = message.Remove(lastDelimiterIndex, 1);
-            string finalMessage = messageWithoutDelimiter.Insert(lastDelimiterIndex, AndReplaceString);
-            return finalMessage;
+            return messageWithoutDelimiter.Insert(lastDelimiterIndex, AndReplaceString);
         }
     }
 }

@@ -66,8 +66,7 @@ namespace Telerik.WindowsPhone.VSX.TargetFrameworkDetection
             var wp7Checker = new TargetFrameworkSupportedChecker(TargetFrameworkConstants.SilverlightForWindowsPhone70, wp7Tools, silverlight4Tools);
             var wp71Checker = new TargetFrameworkSupportedChecker(TargetFrameworkConstants.SilverlightForWindowsPhone71, wp71Tools, silverlight4Tools, wp71Template);
 
-            var supportedTargetFrameworks = new SupportedTargetFrameworksFilter(wp7Checker, wp71Checker);
-            return supportedTargetFrameworks;
+            return new SupportedTargetFrameworksFilter(wp7Checker, wp71Checker);
         }
 
         /// <summary>
@@ -86,8 +85,7 @@ namespace Telerik.WindowsPhone.VSX.TargetFrameworkDetection
             var wp71Checker = new TargetFrameworkSupportedChecker(TargetFrameworkConstants.SilverlightForWindowsPhone71, wp71Tools, silverlight4Tools, wp71Template);
             var wp8Checker = new TargetFrameworkSupportedChecker(TargetFrameworkConstants.SilverlightForWindowsPhone80, wp8Tools, wp71Template);
 
-            var supportedTargetFrameworks = new SupportedTargetFrameworksFilter(wp71Checker, wp8Checker);
-            return supportedTargetFrameworks;
+            return new SupportedTargetFrameworksFilter(wp71Checker, wp8Checker);
         }
 
         /// <summary>
@@ -99,8 +97,7 @@ namespace Telerik.WindowsPhone.VSX.TargetFrameworkDetection
             var wp8Template = new WindowsPhoneTemplateWizardAssemblyPrerequisite(dteRegistryRoot);
 
             var wp8Checker = new TargetFrameworkSupportedChecker(TargetFrameworkConstants.SilverlightForWindowsPhone80, wp8Tools, wp8Template);
-            var supportedTargetFrameworks = new SupportedTargetFrameworksFilter(wp8Checker);
-            return supportedTargetFrameworks;
+            return new SupportedTargetFrameworksFilter(wp8Checker);
         }
     }
 }

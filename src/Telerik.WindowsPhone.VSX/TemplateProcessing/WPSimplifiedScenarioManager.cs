@@ -46,8 +46,7 @@ namespace Telerik.WindowsPhone.VSX.TemplateProcessing
         private static IScenarioDef GetScenario(string scenarioPath, string scenarioName, IScenarioFolder scenarioFolder)
         {
             var scenarioNavigator = new ScenarioFolderNavigator(scenarioFolder);
-            var scenario = scenarioNavigator.GetScenario(scenarioPath, scenarioName);
-            return scenario;
+            return scenarioNavigator.GetScenario(scenarioPath, scenarioName);
         }
     }
 }
