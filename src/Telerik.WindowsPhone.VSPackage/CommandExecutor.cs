@@ -41,12 +41,12 @@ namespace Telerik.WindowsPhone.VSPackage {
 				case CommandIds.CommandName.AddRadControlsScenarioContext:
 					// Opens the item template dialog on the "Pages" category with "About"
 					// preselected.
-					ScenarioManagerStart();
+					AddScenario();
 					break;
 			}
 		}
 
-		private void ScenarioManagerStart() {
+		private void AddScenario() {
 			VSTemplateDialogHelper.SelectItemTemplate(this.serviceProvider, "Pages", "About");
 		}
 

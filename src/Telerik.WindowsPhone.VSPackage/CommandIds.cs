@@ -2,8 +2,8 @@ namespace Telerik.WindowsPhone.VSPackage {
 	internal static class CommandIds {
 		/// <summary>
 		/// Values must equal the command ids in the command table, since Execute casts the raw uint
-		/// id to this enum. Context variants sit 4096 above their plain ones, e.g. 4624 + 4096 =
-		/// 8720 - 4096... ConvertProject 4624 + 3840 = 8464.
+		/// id to this enum. The context menu variants have ids of their own, e.g. ConvertProject 4624
+		/// and ConvertProjectContext 8464.
 		/// </summary>
 		internal enum CommandName : uint {
 			CreateProject = 4368,

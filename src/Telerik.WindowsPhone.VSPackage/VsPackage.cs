@@ -103,7 +103,7 @@ namespace Telerik.WindowsPhone.VSPackage {
 			// A separate configurator from the one CommandExecutor owns; upgrade requests from the
 			// monitor go through this instance.
 			var cfg = new Telerik.WindowsPhone.VSX.ProjectConfigurators.StreamlinedProjectConfiguration(this);
-			EventHandler upgradeRequested = (x, y) => {
+			EventHandler upgradeRequested = (sender, e) => {
 				cfg.StartUpgradeWizard();
 			};
 			var discovery = new WPDistributionSearcher();
