@@ -89,7 +89,7 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
             string microsoftPhoneControlsAssemblyVersion;
             // The returned bool is ignored, so a missing reference leaves the placeholder as an
             // empty string.
-            this.projectItemsHelper.TryGetProjectReferenceVersion(MicrosoftPhoneControlsAssemblyName, ((VSLangProj.VSProject)((global::EnvDTE.Project)this.projectWrap.DteProject).Object), out microsoftPhoneControlsAssemblyVersion);
+            this.projectItemsHelper.TryGetProjectReferenceVersion(MicrosoftPhoneControlsAssemblyName, ((VSLangProj.VSProject)this.projectWrap.DteProject.Object), out microsoftPhoneControlsAssemblyVersion);
             replacementsDictionary["$microsoftphonecontrolsversion$"] = microsoftPhoneControlsAssemblyVersion;
         }
 

@@ -44,7 +44,7 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
         public override void RunStarted(object automationObject, Dictionary<string, string> replacementsDictionary, WizardRunKind runKind, object[] customParams)
         {
             var targetFrameworkVersion = newProjectConfigurator.GetTargetWPVersion();
-            this.ValidateReplacementsDictionary(targetFrameworkVersion, replacementsDictionary);
+            this.PopulateReplacementsDictionary(targetFrameworkVersion, replacementsDictionary);
         }
 
         internal static void SetProjectConfigurator(NewProjectConfigurator newProjectConfigurator)
@@ -56,7 +56,7 @@ namespace Telerik.WindowsPhone.VSTemplateWizards
         /// Adds per-version project placeholders. Add throws if any key is already in the
         /// dictionary, so this runs once for each dictionary.
         /// </summary>
-        private void ValidateReplacementsDictionary(Version version, Dictionary<string, string> replacementsDictionary)
+        private void PopulateReplacementsDictionary(Version version, Dictionary<string, string> replacementsDictionary)
         {
             string targetFrameworkProfile = string.Empty;
             string appPlatformVersion = string.Empty;

@@ -17,15 +17,15 @@ namespace Telerik.WindowsPhone.VSTemplateWizards.Helpers
         /// </summary>
         public string GetSelectedFolderRelativePath(DTE dte, IProjectWrap projectWrap)
         {
-            var pathToProperty = projectWrap.ProjectFolderPath;
+            var projectFolderPath = projectWrap.ProjectFolderPath;
             var pathToSelectedFolder = this.GetSelectedFolder(dte, projectWrap);
-            var selctedFolderRelativePath = this.GetSelectedFolderRelativePath(pathToProperty, pathToSelectedFolder);
+            var selectedFolderRelativePath = this.GetSelectedFolderRelativePath(projectFolderPath, pathToSelectedFolder);
             // Template placeholders use forward slashes, so the Windows separators are swapped
             // before the value reaches the replacements.
-            selctedFolderRelativePath = selctedFolderRelativePath.Replace('\\', '/');
-            selctedFolderRelativePath = this.AddTrailingSlashIfNotEmpty(selctedFolderRelativePath);
+            selectedFolderRelativePath = selectedFolderRelativePath.Replace('\\', '/');
+            selectedFolderRelativePath = this.AddTrailingSlashIfNotEmpty(selectedFolderRelativePath);
 
-            return selctedFolderRelativePath;
+            return selectedFolderRelativePath;
         }
 
         /// <summary>
@@ -41,14 +41,14 @@ namespace Telerik.WindowsPhone.VSTemplateWizards.Helpers
                 return false;
             }
 
-            var desiredProjectRefernece = project.References.Item(referenceName);
+            var desiredProjectReference = project.References.Item(referenceName);
 
-            if (desiredProjectRefernece == null)
+            if (desiredProjectReference == null)
             {
                 return false;
             }
 
-            referenceVersion = desiredProjectRefernece.Version;
+            referenceVersion = desiredProjectReference.Version;
 
             return true;
         }

@@ -35,9 +35,7 @@ namespace Telerik.WindowsPhone.VSTemplateWizards.Helpers
 
             var projectItemRelativePath = this.GetRelativePathFromProjectItemXmlNode(projectItemNode, Path.DirectorySeparatorChar);
             var targetFileName = projectItemNode.Attributes["TargetFileName"].Value;
-            var targetFileRelativePath = Path.Combine(projectItemRelativePath, targetFileName);
-
-            return targetFileRelativePath;
+            return Path.Combine(projectItemRelativePath, targetFileName);
         }
 
         /// <summary>
@@ -75,9 +73,7 @@ namespace Telerik.WindowsPhone.VSTemplateWizards.Helpers
                 string.Format("./{0}:VSTemplate/{0}:TemplateContent/descendant::{0}:ProjectItem[text()={1}]",
                               namespacePrefix, ToXPathLiteral(innerText));
 
-            var projectItemXmlNode = this.vsTemplateXmlDocument.SelectSingleNode(xPathQuery, namespaceManager);
-
-            return projectItemXmlNode;
+            return this.vsTemplateXmlDocument.SelectSingleNode(xPathQuery, namespaceManager);
         }
 
         /// <summary>
