@@ -3,7 +3,7 @@ using CloudBackend;
 using SyriLin.Client;
 
 /// <summary>
-/// Job 9 of issue 3: EverliveAccountManager (016) reads account information from the backend
+/// EverliveAccountManager (016) reads account information from the backend
 /// stand-in, answering its WRAP challenge through the identity service.
 /// </summary>
 internal static class AccountStep

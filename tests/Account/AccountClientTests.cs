@@ -11,7 +11,7 @@ using Xunit;
 namespace DeveloperTools.Tests.Account
 {
     /// <summary>
-    /// Job 9 of issue 3: EverliveAccountManager against the backend stand-in's accounts endpoint
+    /// EverliveAccountManager against the backend stand-in's accounts endpoint
     /// and WRAP identity service, then the challenge rules and the error paths.
     /// </summary>
     public class AccountClientTests : IDisposable

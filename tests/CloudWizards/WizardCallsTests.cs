@@ -13,7 +13,7 @@ using Xunit;
 namespace DeveloperTools.Tests.CloudWizards
 {
     /// <summary>
-    /// Jobs 1–3 of issue 13: the calls the cloud wizards' dialogs make (sign-in, app list and new app, new synchronization
+    /// The calls the cloud wizards' dialogs make (sign-in, app list and new app, new synchronization
     /// app), against the backend stand-in, which the wizards' settings point at.
     /// </summary>
     public class WizardCallsTests : IClassFixture<WizardCallsTests.Backend>

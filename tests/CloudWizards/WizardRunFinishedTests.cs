@@ -11,7 +11,7 @@ using Xunit;
 namespace DeveloperTools.Tests.CloudWizards
 {
     /// <summary>
-    /// Job 4 of issue 13: each wizard's RunFinished unfolds its inner template through the Visual Studio stand-in's Solution2,
+    /// Each wizard's RunFinished unfolds its inner template through the Visual Studio stand-in's Solution2,
     /// and the generated project initialises the cloud provider with the key (and address) the wizard got.
     /// </summary>
     public class WizardRunFinishedTests : IDisposable
